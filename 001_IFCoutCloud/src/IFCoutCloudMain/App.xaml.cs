@@ -1,0 +1,14 @@
+using CommonUtils;
+
+namespace IFCoutCloudMain
+{
+    public partial class App 
+    {
+        /// <summary>
+        /// The main window opens through StartupUri in App.xaml, not from here.
+        /// </summary>
+        public App()
+        {
+        }
+    }
+}

@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+namespace IFCoutScheduledJobExecuter
+{
+    /// <summary>
+    /// XML-serialized root of a schedule file. The whole file is read into this type, and its
+    /// ConfigFiles are processed in list order.
+    /// </summary>
+    [System.Serializable]
+    public class ScheduleData
+    {
+        public SchedulePeriod _SchedulePeriod = SchedulePeriod.Hour;
+        public string ScheduleName { get; set; } = "";
+        public string ScheduleDescription { get; set; } = "";
+        public int Repetition_Interval { get; set; } = 1;
+        public int Hours { get; set; } = 1;
+        public int Repetition_Duration { get; set; } = 0;
+        public int Every { get; set; } = 0;
+        public int Am { get; set; } = 0;
+        public string SchedulePath { get; set; } = "";
+        public DateTime dateTime { get; set; } = DateTime.Now;
+        /// <summary>
+        /// This has no initializer, so a schedule file without this element leaves it null. Main
+        /// reports that case as an error 4 rather than treating it as an empty list.
+        /// </summary>
+        public List<IFCCloudSettings> ConfigFiles { get; set; }
+    }
+
+    [System.Serializable]
+    public class DrawingData
+    {
+        public SourceType _SourceType = SourceType.LocalMachine;
+        public string DWGPath { get; set; } = "";
+    }
+
+    /// <summary>
+    /// Class for saving the IFCout Cloud sattings
+    /// </summary>
+    [System.Serializable]
+    public class IFCCloudSettings
+    {
+        /// <summary>
+        /// Public fields are serialized by XmlSerializer just like public properties. Renaming any
+        /// field or property changes the XML element name and breaks reading existing files.
+        /// </summary>
+        public SourceType _SourceType = SourceType.LocalMachine;
+        /// <summary>
+        /// AutoCAD program that is going to be launched
+        /// </summary>
+        public SourceProgram m_SourceProgram;
+        /// <summary>
+        /// Property to hold the IFCout application that needs to be loaded
+        /// </summary>
+        public string IFCoutAppToLoad { get; set; } = "";
+        public string _sLastLaunchedLanguage { get; set; } = "";
+        /// <summary>
+        /// This is the first assembly netloaded by the generated script. The ADT and MEP scripts
+        /// skip it and load only IFCoutAppToLoad.
+        /// </summary>
+        public string IFCoutAppToLoadDBX { get; set; } = "";
+
+        public string LogFilesFolder { get; set; } = "";
+        /// <summary>
+        /// This is the full path of the executable started by RunExport. It is used as given, with
+        /// no existence check before launch.
+        /// </summary>
+        public string AutoCADLocation { get; set; } = "";
+        public string IFCFolderLocation { get; set; } = "";
+
+        public string ConfigFileName { get; set; } = "";
+        public double UnitMultiplier { get; set; } = 1.0;
+        public bool ShowColor { get; set; } = true;
+        public bool AddInsulation = false;
+        public bool UseMeshing { get; set; } = true;
+        public bool IncludeAcadEntities { get; set; } = true;
+        public bool ExportNestedEntities = false;
+        public List<string> PropList { get; set; } = new List<string>();
+        public List<DrawingData> _DrawingDataCol = new List<DrawingData>();
+        public List<Topic> AddProperties = new List<Topic>();
+        /// <summary>
+        /// This folder receives ifcoutscript.scr and is also the base of the .ifcc path written
+        /// into USERS1. The two are joined with a backslash, so a trailing separator here doubles
+        /// it.
+        /// </summary>
+        public string ConfigFilePath { get; set; } = "";
+        public string IFCVer { get; set; } = "";
+        public int R = 0;
+        public int G = 255;
+        public int B = 0;
+        public int MaxNumFaces = 100;
+        public double InsulationTranceperancy = 0.4;
+        public string GroupName = "";
+        public int IFCoutAppToLoadIndex { get; set; } = 0;
+        public bool PlaceIFCFileInSameFolder { get; set; } = false;
+        public bool ExportAllinFolder { get; set; } = false ;
+        public bool CombineFiles { get; set; } = false;
+        public bool UsePipeColor = false;
+        
+    }
+
+
+    /// <summary>
+    /// The setters only assign when the value differs, so setting a value has no other effect.
+    /// </summary>
+    [Serializable]
+    public class Topic
+    {
+        private string _Name, _Value, _Parent;
+        bool _IsChecked = false;
+        public int RED;
+        public int BLUE;
+        public int GREEN;
+
+        public Topic()
+        {
+            _Name = "";
+            _IsChecked = false;
+            _Value = "";
+            _Parent = "";
+        }
+        public string Name
+        {
+            get
+            {
+                return _Name;
+            }
+            set
+            {
+                if (_Name != value)
+                {
+                    _Name = value;
+                }
+            }
+        }
+        public string Parent
+        {
+            get
+            {
+                return _Parent;
+            }
+            set
+            {
+                if (_Parent != value)
+                {
+                    _Parent = value;
+                }
+            }
+        }
+
+        public bool IsChecked
+        {
+            get
+            {
+                return _IsChecked;
+            }
+            set
+            {
+                if (_IsChecked != value)
+                {
+                    _IsChecked = value;
+                }
+            }
+        }
+
+        public string Value
+        {
+            get
+            {
+                return _Value;
+            }
+            set
+            {
+                if (_Value != value)
+                {
+                    _Value = value;
+                }
+            }
+        }
+    }
+
+    public enum SchedulePeriod
+    {
+        Hour,
+        Day,
+        Week,
+    }
+
+    public enum SourceType
+    {
+        LocalMachine,
+        AdeskDrive,
+        AdeskBIM360,
+        MSAzure
+    }
+
+    public enum SourceProgram
+    {
+        PLANT3D,
+        ADS,
+        ADT,
+        AutoCAD,
+        Mechanical,
+        MEP,
+        Revit
+    }
+}
