@@ -43,10 +43,10 @@ public static class GlobalVars
             return;
 
         // This path is passed with /i only for ADS. It resolves under the user's roaming AppData,
-        // for example C:\Users\x\AppData\Roaming\Autodesk\ApplicationPlugins\...\ASTemplate.dwt\.
+        // for example C:\Users\x\AppData\Roaming\Autodesk\ApplicationPlugins\...\ASTemplate.dwt.
         string strPathToOpenDrawingScript =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
-           , "Autodesk\\ApplicationPlugins\\MDCIFCout_Cloud.bundle\\Contents\\ASTemplate.dwt\\");
+           , "Autodesk\\ApplicationPlugins\\MDCIFCout_Cloud.bundle\\Contents\\ASTemplate.dwt");
         // The script file is overwritten on every configuration. With ConfigFilePath "C:\cfg" the
         // result is "C:\cfg\ifcoutscript.scr".
         string filepath = Path.Combine(new string[] { _IFCCloudSettings.ConfigFilePath + "\\ifcoutscript.scr" });

@@ -25,19 +25,6 @@ namespace IFCout_Cloud_AS
         { }
     }
 
-    [Serializable]
-    public class TreeItemExport
-    {
-        public string Name { get; set; } = "";
-
-        public string ParentName { get; set; } = "";
-
-        public bool _isSelected = false;
-
-        public TreeItemExport()
-        { }
-    }
-
 
 
     /// <summary>

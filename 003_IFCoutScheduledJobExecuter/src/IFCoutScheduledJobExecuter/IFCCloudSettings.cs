@@ -181,6 +181,37 @@ namespace IFCoutScheduledJobExecuter
         }
     }
 
+    [Serializable]
+    public class TreeItemExport
+    {
+        public string Name { get; set; } = "";
+
+        public string ParentName { get; set; } = "";
+
+        public bool _isSelected = false;
+
+        public TreeItemExport()
+        { }
+    }
+
+    /// <summary>
+    /// One Plant 3D table of a project property file (.prtp) and its columns.
+    /// </summary>
+    [Serializable]
+    public class CustomizedProps
+    {
+        public string Name { get; set; } = "";
+        public string OrignalName { get; set; } = "";
+        public List<PropData> _PropData { get; set; } = new List<PropData>();
+    }
+
+    [Serializable]
+    public class PropData
+    {
+        public string Property { get; set; } = "";
+        public string ModifiedProperty { get; set; } = "";
+    }
+
     public enum SchedulePeriod
     {
         Hour,
