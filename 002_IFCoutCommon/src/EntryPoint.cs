@@ -1,5 +1,6 @@
 using GeometryGym.Ifc;
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 
 namespace IFCoutCommon
@@ -111,6 +112,28 @@ namespace IFCoutCommon
             }
         }
 
+        public void GenerateIFCModel(BrepSimpleClone brepSimpleClone, bool isQuazi)
+        {
+            GenerateIFCModel(brepSimpleClone);
+        }
+
+        public void GenerateIFCModelAll(List<Point3D> points, bool isQuazi) { }
+
+        public void SetNumOFEntities(int iCount) { }
+
+        public void SetExportLayer(bool bExportLayer) { }
+
+        public void SetExportedPropertyMode(ExportedPropertyMode mode) { }
+
+        public void SetFeatures(List<Feature> xAxisGrid, List<Feature> yAxisGrid) { }
+
+        public void SetExportWithValueOnly(bool bValueOnly)
+        {
+            IFCGenerator generator = _imode == 0 ? _IFCGenerator?.IfcUtils : (IFCGenerator)_IFCGenerator?.IfcUtils_ADVS;
+            if (generator != null)
+                generator.bExportWithValueOnly = bValueOnly;
+        }
+
         public void SetLanguage()
         {
             LanguageView languageView = new LanguageView();
@@ -192,6 +215,27 @@ namespace IFCoutCommon
                 retCode = mw.GetIFCCode();
                 m_bExactPoint = true;
             }
+        }
+
+        /// <summary>
+        /// The licence saved by an earlier sign-in, for the product sProd (",IFCout-Cloud", ...).
+        /// </summary>
+        public bool IsTerrain(string sProd)
+        {
+            return new IFCExact().IsTerrain(sProd);
+        }
+
+        /// <summary>
+        /// Signs in through IFCExact with the given email and password; the reason of a refusal
+        /// goes to csMessage.
+        /// </summary>
+        public async System.Threading.Tasks.Task<bool> SignInAsync(string sProd, string sEmail, string sPassword)
+        {
+            IFCExact mw = new IFCExact();
+            m_bExactPoint = await mw.SignInAsync(sProd, IsPointInBoundary(), sEmail, sPassword);
+            retCode = mw.GetIFCCode();
+            csMessage = mw.ErrorMessageLabel.Text;
+            return m_bExactPoint;
         }
 
         public string Pingal(bool _AdskCustomer, string CurrentVersion, int numCmd, string AcadVer, string sProd)

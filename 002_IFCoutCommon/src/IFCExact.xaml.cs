@@ -396,6 +396,23 @@ namespace IFCoutCommon
             
             return m_bExactPoint;
         }
+        internal bool IsTerrain(string sProduct)
+        {
+            _ProductName = sProduct;
+            return IsTerrain();
+        }
+        /// <summary>
+        /// Signs in with the credentials of another window, without showing this one.
+        /// </summary>
+        internal async Task<bool> SignInAsync(string sProduct, string sPointInBoundary, string sEmail, string sPassword)
+        {
+            _ProductName = sProduct;
+            _IsPointInBoundary = sPointInBoundary;
+            Email = sEmail;
+            PasswordEnc = sPassword;
+            await SinginAsync();
+            return m_bExactPoint;
+        }
         private void DisplayMessage(string message)
         {
             ErrorMessageLabel.Text = Translate(message);
@@ -528,7 +545,10 @@ namespace IFCoutCommon
         {
             DisplayMessage("");
             m_bExactPoint = false;
-            string sURL = "https://productvalidation.example/api/IsActiveNetwork/" + _IsPointInBoundary + "," + Email + "," + Password + _ProductName;
+            // The licence server's address is the registry value Services\LicenceServer.
+            string sServer = "";
+            ReadFromRegistry("Services", "LicenceServer", ref sServer);
+            string sURL = sServer + "/api/IsActiveNetwork/" + _IsPointInBoundary + "," + Email + "," + Password + _ProductName;
             await GetCodeAsync(sURL);
             if (retCode.Contains("800-"))
             {
@@ -567,8 +587,8 @@ namespace IFCoutCommon
             }
             if (retCode.ToUpper().Contains("ERROR-309"))
             {
-                m_bExactPoint = true;
-
+                // No network, service or answer: not licensed.
+                DisplayMessage(retCode);
             }
             else if (retCode.Length > 0)
             {
@@ -752,7 +772,7 @@ namespace IFCoutCommon
         
     }
     [Serializable]
-    class EntitlementResponse
+    public class EntitlementResponse
     {
         public bool IsValid { get; set; }
         public string UserId { get; set; } = "";

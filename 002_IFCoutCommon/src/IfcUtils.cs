@@ -357,20 +357,17 @@ namespace IFCoutCommon
                             {
                                 List<CEArc> arcs = polyline.Arcs;
 
-                                // Each segment conversion is given the whole polyline rather than
-                                // the segment, and the result is added once for every line and
-                                // every arc in the polyline.
                                 foreach (CELine lin in polyline.Lines)
                                 {
                                     IfcPolyline myLine = null;
-                                    SetLine(ref myLine, ce);
+                                    SetLine(ref myLine, lin);
                                     if (myLine != null) myCurves.Add(myLine);
                                 }
 
                                 foreach (CEArc arc in arcs)
                                 {
                                     IfcTrimmedCurve aCr = null;
-                                    SetArc(ref aCr, ce);
+                                    SetArc(ref aCr, arc);
                                     if (aCr != null) myCurves.Add(aCr);
                                 }
 

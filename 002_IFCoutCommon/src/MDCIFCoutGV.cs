@@ -274,8 +274,8 @@ namespace IFCoutCommon
             {
                 var key = Registry.CurrentUser;
                 // The second write leaves csValue as the stored value under csKey.
-                key.CreateSubKey(@"SOFTWARE\PelvoTo LLC\VELRENIALanguages\Settings\" + csSection).SetValue(csKey, RegistryValueKind.String);
-                key.CreateSubKey(@"SOFTWARE\PelvoTo LLC\VELRENIALanguages\Settings\" + csSection).SetValue(csKey, csValue, RegistryValueKind.String);
+                key.CreateSubKey(@"SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection).SetValue(csKey, RegistryValueKind.String);
+                key.CreateSubKey(@"SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection).SetValue(csKey, csValue, RegistryValueKind.String);
             }
             catch (Exception ex)
             {
@@ -286,7 +286,7 @@ namespace IFCoutCommon
         {
             try
             {
-                Registry.CurrentUser.DeleteSubKey(@"SOFTWARE\PelvoTo LLC\VELRENIALanguages\Settings\" + csSection);
+                Registry.CurrentUser.DeleteSubKey(@"SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection);
             }
             catch (Exception ex)
             {
@@ -302,7 +302,7 @@ namespace IFCoutCommon
         {
             try
             {
-                string csRegValue = "HKEY_CURRENT_USER" + @"\SOFTWARE\PelvoTo LLC\VELRENIALanguages\Settings\" + csSection;
+                string csRegValue = "HKEY_CURRENT_USER" + @"\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
                 csValue = (string)Registry.GetValue(csRegValue, csKey, "");
                 // Registry.GetValue returns null when the subkey does not exist. The "" default
                 // covers only a missing value name.

@@ -213,8 +213,7 @@ namespace IFCout_Cloud_AS
             ret._planes = _planes;
         }
         /// <summary>
-        /// Copies only the index lists of each plane. The point lists are left at the exchange
-        /// type's defaults.
+        /// Copies the index and point lists of each plane.
         /// </summary>
         private static void CvtMultiplanes(BrepSimpleClone brep, ref IFCoutCommon.BrepSimpleClone ret)
         {
@@ -232,6 +231,7 @@ namespace IFCout_Cloud_AS
                         _indexes.Add(idx);
                     }
                     pl._indexes = _indexes;
+                    pl._points = item1._points.ConvertAll(p => new IFCoutCommon.PointXYZ(p.x, p.y, p.z));
                     _planes.Add(pl);
                 }
                 _Multiplanes.Add(_planes);
@@ -460,7 +460,7 @@ namespace IFCout_Cloud_AS
             ret._cones = _co;
         }
         /// <summary>
-        /// Origin and RoleDescription are always reset here and not copied from the source.
+        /// Origin is always reset here and not copied from the source.
         /// PropNames and PropValues are passed as the same list instances.
         /// </summary>
         private static void CvtPlant3DPartData(BrepSimpleClone brep, ref IFCoutCommon.BrepSimpleClone ret)
@@ -484,7 +484,7 @@ namespace IFCout_Cloud_AS
 
             _ff.PnPClassName = brep._plnt.PnPClassName;
             _ff.Origin = new IFCoutCommon.PointXYZ(0, 0, 0);
-            _ff.RoleDescription = "";
+            _ff.RoleDescription = brep._plnt.RoleDescription;
             _ff.ExtendedType = brep._plnt.ExtendedType;
             _ff.InsulationDiameter = brep._plnt.InsulationDiameter;
             _ff.Transparency = brep._plnt.Transparency;
@@ -507,6 +507,29 @@ namespace IFCout_Cloud_AS
             }
             _ff.Features = lFeatures;
             ret._plnt = _ff;
+        }
+        /// <summary>
+        /// A half cylinder becomes its axis from the centre of the first end arc to the second, at
+        /// the first arc's radius. External surfaces, NURBS surfaces and texts carry nothing the
+        /// exchange types hold, so one empty record is handed on for each.
+        /// </summary>
+        private static void CvtOthers(BrepSimpleClone brep, ref IFCoutCommon.BrepSimpleClone ret)
+        {
+            foreach (var item in brep._halfCylinders)
+            {
+                var c1 = (CircularArc3d)item._curves[0];
+                var c2 = (CircularArc3d)item._curves[1];
+                ret._halfCylinders.Add(new IFCoutCommon.IFCHalfCylinder
+                {
+                    bIsVoid = item.bIsVoid,
+                    Radius = c1.Radius,
+                    startPt = new IFCoutCommon.PointXYZ(c1.Center.X, c1.Center.Y, c1.Center.Z),
+                    endPt = new IFCoutCommon.PointXYZ(c2.Center.X, c2.Center.Y, c2.Center.Z)
+                });
+            }
+            ret._externalSurfaces = brep._externalSurfaces.ConvertAll(e => new IFCoutCommon.IFCExternalSurface());
+            ret._nurbSurfaces = brep._nurbSurfaces.ConvertAll(n => new IFCoutCommon.IFCNurbSurface());
+            ret.Texts = brep.Texts.ConvertAll(t => new IFCoutCommon.CEText());
         }
         /// <summary>
         /// A point list that throws while being copied is left out entirely, so the output can have
@@ -575,6 +598,7 @@ namespace IFCout_Cloud_AS
             {
                 CvtMultiplanes(brep, ref ret);
             }
+            CvtOthers(brep, ref ret);
             CvtPlant3DPartData(brep, ref ret);
             CvtAllPoints(brep, ref ret);
             return ret;

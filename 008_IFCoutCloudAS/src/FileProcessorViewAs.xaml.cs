@@ -352,7 +352,7 @@ namespace IFCout_Cloud_AS
                                 }
                             }
                         }
-                        i += 4;
+                        i += 5;
                     }
                 }
             } catch {
@@ -635,6 +635,7 @@ namespace IFCout_Cloud_AS
                                                     // one stored in ds21. The local names are shifted by
                                                     // one against the fields they fill.
                                                     to.Angle = ds22;
+                                                    brep.AddToToruses(to);
                                                 }
                                             }
                                         }
@@ -702,7 +703,7 @@ namespace IFCout_Cloud_AS
                         AddHalfCylinder(obj, ref brep);
                     else if (obj[0].Equals("CONE") && obj.Count > 9)
                         AddCone(obj, ref brep);
-                    else if (obj[0].Equals("TORUS") && obj.Count >= 9)
+                    else if (obj[0].Equals("TORUS") && obj.Count > 9)
                         AddTorus(obj, ref brep);
                     else if (obj[0].Equals("ECCREDUCER") && obj.Count == 9)
                         AddEccReducer(obj, ref brep);
@@ -1019,7 +1020,7 @@ namespace IFCout_Cloud_AS
                     System.Collections.Specialized.StringCollection scCol = new System.Collections.Specialized.StringCollection();
                     mgExplode.ExplodeSolid(
                         id,
-                        MDCIFCoutCurrentGlobalVars.UnitMultiplier(),
+                        MDCIFCoutGV.UnitMultiplier,
                         plnt.PnPClassName,
                         1000,
                         MDCIFCoutGV._MinArea,

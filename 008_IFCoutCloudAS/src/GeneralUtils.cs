@@ -6,7 +6,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
-using IFCCadToAscadLib;
 
 namespace IFCout_Cloud_AS
 {
@@ -19,6 +18,35 @@ namespace IFCout_Cloud_AS
             // MDCIFCoutGV.UnitMultiplier, not the factor set by
             // MDCIFCoutCurrentGlobalVars.SetUnitMultiplier.
             return Math.Round(val * MDCIFCoutGV.UnitMultiplier, MDCIFCoutGV.RoundVal);
+        }
+
+        /// <summary>
+        /// Reads the named image from the calling plug-in's own resources; null when it is missing.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public static System.Windows.Media.Imaging.BitmapSource GetEmbeddedImage(string name)
+        {
+            try
+            {
+                return System.Windows.Media.Imaging.BitmapFrame.Create(System.Reflection.Assembly.GetCallingAssembly().GetManifestResourceStream(name));
+            }
+            catch { return null; }
+        }
+
+        /// <summary>
+        /// Adds each checked topic that names a property of the entity, with the value as text.
+        /// </summary>
+        public static void SetAcadProp(ref Plant3DPartData part, Autodesk.AutoCAD.DatabaseServices.Entity ent, List<Topic> props)
+        {
+            foreach (Topic t in props)
+            {
+                System.Reflection.PropertyInfo pi = t.IsChecked ? ent.GetType().GetProperty(t.Name) : null;
+                if (pi != null)
+                {
+                    part.PropNames.Add(t.Name);
+                    part.PropValues.Add(Convert.ToString(pi.GetValue(ent, null), CultureInfo.InvariantCulture));
+                }
+            }
         }
 
         public static double ConvertToDouble(string Value)
@@ -87,7 +115,7 @@ namespace IFCout_Cloud_AS
             SetCheckedProp(ref propKeys, ref propValues, "Welds", "Model Role", item.PureRole + " | " + item.Role + " | " + item.RoleDescription);
         }
 
-        private static void SetAttribs(ref List<string> propKeys, ref List<string> propValues, Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement atomic)
+        internal static void SetAttribs(ref List<string> propKeys, ref List<string> propValues, Autodesk.AdvanceSteel.ConstructionTypes.AtomicElement atomic)
         {
             for (int i = 0; i < 10; i++)
             {
@@ -96,9 +124,9 @@ namespace IFCout_Cloud_AS
                     // Indices 0 to 8 become "User Attribute 01" to "09"; index 9 becomes "User
                     // Attribute 10" without padding. Blank attributes are skipped.
                     if (i != 9)
-                        SetCheckedProp(ref propKeys, ref propValues, "User Attributes", "User Attribute 0" + (i + 1).ToString(), atomic.GetUserAttribute(i));
+                        SetCheckedProp(ref propKeys, ref propValues, "USER ATTRIBUTES", "User Attribute 0" + (i + 1).ToString(), atomic.GetUserAttribute(i));
                     else
-                        SetCheckedProp(ref propKeys, ref propValues, "User Attributes", "User Attribute " + (i + 1).ToString(), atomic.GetUserAttribute(i));
+                        SetCheckedProp(ref propKeys, ref propValues, "USER ATTRIBUTES", "User Attribute " + (i + 1).ToString(), atomic.GetUserAttribute(i));
                 }
             }
         }

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
-using IFCCadToAscadLib;
 using System.Windows.Media.Imaging;
 using System.Reflection;
 using IFCoutCommon;
@@ -53,6 +52,7 @@ namespace IFCout_Cloud_AS
         public int MaxNumFaces = 100;
         public bool ExportNestedEntities;
         public bool _bExportWithValueOnly;
+        public bool bReduceFileSize;
     }
 
     [Serializable()]
@@ -94,38 +94,6 @@ namespace IFCout_Cloud_AS
         public double HoleDimOrXDist { set; get; }
         public double HoleDepthOrYDist { set; get; }
         public List<Autodesk.AdvanceSteel.Geometry.Point3d> FeaturesPts { set; get; }
-    }
-
-    public abstract class ViewModelBase : INotifyPropertyChanged
-    {
-        protected ViewModelBase()
-        {
-        }
-
-        /// <summary>
-        /// Only a member access such as () =&gt; Name works; any other lambda body throws
-        /// InvalidCastException.
-        /// </summary>
-        public static string GetPropertyName<T>(Expression<Func<T>> e)
-        {
-            return ((MemberExpression)e.Body).Member.Name;
-        }
-
-        protected virtual void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
-        {
-            this.RaisePropertyChanged(ViewModelBase.GetPropertyName(propertyExpression));
-        }
-
-        protected void RaisePropertyChanged(string propertyName)
-        {
-            // Copying the handler first means a listener removed after the null check cannot lead
-            // to a call through null.
-            PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
-            if (propertyChanged == null)
-                return;
-            propertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
-        }
-        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     public class Topic : ViewModelBase
@@ -293,6 +261,12 @@ namespace IFCout_Cloud_AS
         internal static bool m_bExportMesh = true;
         internal static List<string> LogFileLines = new List<string>();
         public static bool _bIncludeAcadEntities = false;
+        // Set and read by the Plant 3D plug-in (MeltaVan).
+        internal static bool m_bShowColor = true;
+        internal static bool AddInsulation, UsePipeColor, ExportNestedEntities, bReduceFileSize, bMoveToOrigin, _ExplodeBlocksCheck;
+        internal static int R, G = 255, B, MaxNumber = 1000, ImportingProgram = 1, _HatchPatternOptions = -1;
+        internal static double InsulationTranceperancy = 0.4;
+        internal static List<string> PropKeys = new List<string>();
         internal static string IFCFolderLocation { get; set; } = "";
         /// <summary>
         /// Read by MultBy; set independently of MDCIFCoutCurrentGlobalVars.UnitMultiplier().

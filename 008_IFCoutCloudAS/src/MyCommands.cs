@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
-using CommonUtils;
 using MDCXDATAo1.XDATAo1;
 using System.Linq;
 using System.Threading.Tasks;
@@ -358,6 +357,8 @@ namespace IFCout_Cloud_AS
                 MDCIFCoutGV.UnitMultiplier = CloudSettings.UnitMultiplier;
                 MDCIFCoutGV.WriteToCommand("Unit Multiplier: " + MDCIFCoutGV.UnitMultiplier.ToString());
                 MDCIFCoutGV.IFCVer = CloudSettings.IFCVer;
+                string ver = MDCIFCoutGV.IFCVer.ToUpper();
+                MDCIFCoutGV._ReleaseVersion = ver.Contains("2X3") ? ReleaseVersion.IFC2x3_TC1 : ver.Contains("2X2") ? ReleaseVersion.IFC2x2 : ReleaseVersion.IFC4;
                 MDCIFCoutGV.WriteToCommand("IFC Version: " + MDCIFCoutGV.IFCVer.ToString());
                 MDCIFCoutGV._bExportWithValueOnly = CloudSettings._bExportWithValueOnly;
                 MDCIFCoutGV.WriteToCommand("ExportWithValueOnly: " + MDCIFCoutGV._bExportWithValueOnly.ToString());

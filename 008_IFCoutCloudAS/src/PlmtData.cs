@@ -13,6 +13,7 @@ namespace IFCout_Cloud_AS
     {
         public string AppName { get; set; } = "";
         public List<string> PropValues { get; set; } = new List<string>();
+        public string BlockName { get; set; } = "";
         public XDATAList()
         {
         }
@@ -38,6 +39,7 @@ namespace IFCout_Cloud_AS
         public List<ModelBody> modelbodies = new List<ModelBody>();
         public List<Feature> Features { get; set; } = new List<Feature>();
         public string PnPClassName { get; set; } = "";
+        public string ShortDescription { get; set; } = "";
         public string StructuralName { get; set; } = "";
         public Matrix3d Mat { get; set; } = Matrix3d.Identity;
         public string Category { get; set; } = "";

@@ -104,7 +104,7 @@ namespace IFCoutCloud
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameADS;
                 _PropertExport.Source = "ADS";
             }
-            else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT)
+            else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
             {
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
@@ -362,14 +362,14 @@ namespace IFCoutCloud
             }
             else
             {
-                if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT)
+                if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
                 {
                     SetPropFromFile();
                 }
             }
             if (PropertyList.Count == 0)
             {
-                if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT)
+                if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
                 {
                     SetStandardPlant();
                 }
@@ -621,7 +621,7 @@ namespace IFCoutCloud
         {
             try
             {
-                if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD))
+                if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD))
                 {
                     XmlSerializer deserializer = new XmlSerializer(typeof(List<CustomizedProps>));
                     StreamReader reader = new StreamReader(FileName);
@@ -744,7 +744,7 @@ namespace IFCoutCloud
                     _IFCCloudSettings.PropertyList = this.PropertyList;
                     _IFCCloudSettings._adsProperties = _adsProperties;
                 }
-                else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT)
+                else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
                 {
                     foreach (Topic t in PropertyList)
                     {
@@ -784,7 +784,7 @@ namespace IFCoutCloud
         {
             try
             {
-                if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD))
+                if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD))
                 {
                     XmlSerializer deserializer = new XmlSerializer(typeof(List<Topic>));
                     StreamReader reader = new StreamReader(FileName);
@@ -826,7 +826,7 @@ namespace IFCoutCloud
                 {
                     dlg.Filter = "Property File(*.prts) | *.prts";
                 }
-                else if (m_SourceProgram == SourceProgram.PLANT)
+                else if (m_SourceProgram == SourceProgram.PLANT3D)
                 {
                     dlg.Filter = "Property File(*.prtp) | *.prtp";
                 }
@@ -852,7 +852,7 @@ namespace IFCoutCloud
                 {
                     dlg.Filter = "Property File(*.prts) | *.prts";
                 }
-                else if (m_SourceProgram == SourceProgram.PLANT)
+                else if (m_SourceProgram == SourceProgram.PLANT3D)
                 {
                     dlg.Filter = "Property File(*.prtp) | *.prtp";
                 }
@@ -910,7 +910,7 @@ namespace IFCoutCloud
                     }
                 }
             }
-            else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT)
+            else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
             {
                 if (PropertyList.Count > 0)
                 {

@@ -1,5 +1,3 @@
-using CommonUtils;
-
 namespace IFCoutCloudMain
 {
     public partial class App 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
@@ -98,21 +99,34 @@ namespace IFCoutScheduledJobExecuter
         public bool ExportAllinFolder { get; set; } = false ;
         public bool CombineFiles { get; set; } = false;
         public bool UsePipeColor = false;
-        
+        /// <summary>
+        /// The properties to export, as the plug-ins read them; the members below are kept by the
+        /// program IFCoutCloud only, for its views.
+        /// </summary>
+        public List<Topic> PropertyList = new List<Topic>();
+        public List<TreeViewModel> _adsProperties = new List<TreeViewModel>();
+        public string PropFileNameADS = "";
+        public string PropFileNamePlant = "";
+        public string PropFileNameACAD = "";
+        public string NumDwgs = "";
+        public string NumProps = "";
     }
 
 
     /// <summary>
-    /// The setters only assign when the value differs, so setting a value has no other effect.
+    /// The setters only assign when the value differs; a change of IsChecked is announced, so
+    /// the program's Check All redraws its list.
     /// </summary>
     [Serializable]
-    public class Topic
+    public class Topic : INotifyPropertyChanged
     {
         private string _Name, _Value, _Parent;
         bool _IsChecked = false;
         public int RED;
         public int BLUE;
         public int GREEN;
+        public bool IsAdded;
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public Topic()
         {
@@ -161,6 +175,7 @@ namespace IFCoutScheduledJobExecuter
                 if (_IsChecked != value)
                 {
                     _IsChecked = value;
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsChecked"));
                 }
             }
         }
@@ -178,6 +193,30 @@ namespace IFCoutScheduledJobExecuter
                     _Value = value;
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// A node of the program's Advance Steel property tree. The parent stays out of the XML.
+    /// </summary>
+    [Serializable]
+    public class TreeViewModel
+    {
+        private TreeViewModel _parent;
+        public bool _isChecked;
+        public string Name { get; set; } = "";
+        public List<TreeViewModel> Children { get; set; } = new List<TreeViewModel>();
+        [XmlIgnore]
+        public bool IsChecked { get { return _isChecked; } set { _isChecked = value; } }
+
+        public TreeViewModel GetParent()
+        {
+            return _parent;
+        }
+
+        public void SetParent(TreeViewModel parent)
+        {
+            _parent = parent;
         }
     }
 

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Serialization;
+using Autodesk.AdvanceSteel.Modelling;
+using Autodesk.AutoCAD.DatabaseServices;
+using IFCout_Cloud_AS;
+using Xunit;
+using AsPoint = Autodesk.AdvanceSteel.Geometry.Point3d;
+using AsVector = Autodesk.AdvanceSteel.Geometry.Vector3d;
+using TreeItemExport = IFCoutScheduledJobExecuter.TreeItemExport;
+
+// One class: the tests share MDCIFCoutGV's static state.
+public class PluginTests
+{
+    static Plant3DPartData Read(Entity e)
+    {
+        var p = new Plant3DPartData();
+        Assert.True(new ADSEntity(e.ObjectId).SetEntityProps(new Transaction(), ref p));
+        return p;
+    }
+
+    static string Val(Plant3DPartData p, string key) => p.PropValues[p.PropNames.IndexOf(key)];
+
+    [Fact]
+    public void AdvanceSteelObjectsGiveTheirProperties()
+    {
+        var beam = new Beam { ProfName = "HEA200", Material = "S355", Assembly = "A", MainPartPrefix = "B", MainPartNumber = "12" };
+        beam.UserAttributes[0] = "fire 30";
+        beam.UserAttributes[9] = "zone 2";
+        var p = Read(beam);
+        Assert.Equal("BEAM", p.PnPClassName);
+        Assert.Equal("AB12", p.Mark);
+        Assert.Equal("HEA200", Val(p, "ProfName"));
+        Assert.Equal("S355", Val(p, "Material"));
+        Assert.Equal("fire 30", Val(p, "User Attribute 01"));
+        Assert.Equal("zone 2", Val(p, "User Attribute 10"));
+        Assert.Equal(p.PropNames.Count, p.propDisplayKeys.Count);
+
+        Assert.Equal("12", Val(Read(new Plate { Thickness = 12 }), "Thickness"));
+        var bolts = Read(new ScrewBoltPattern { Grade = "8.8", NumberOfScrews = 4 });
+        Assert.Equal("8.8", Val(bolts, "Grade"));
+        Assert.Equal("4", Val(bolts, "NumberOfScrews"));
+        // A bolt pattern that is no screw bolt pattern fails the cast and is not read.
+        var none = new Plant3DPartData();
+        Assert.False(new ADSEntity(new BoltPattern().ObjectId).SetEntityProps(new Transaction(), ref none));
+    }
+
+    [Fact]
+    public void SavedCategoriesPickUserAttributesUnderTheParentThePrtsFileWrites()
+    {
+        MDCIFCoutGV.SavedCategories = new List<TreeItemExport> {
+            new TreeItemExport { Name = "User Attribute 01", ParentName = "USER ATTRIBUTES" },
+            new TreeItemExport { Name = "Grade", ParentName = "SCREWBOLTPATTERN" } };
+        var beam = new Beam();
+        beam.UserAttributes[0] = "fire 30";
+        beam.UserAttributes[1] = "not picked";
+        List<string> keys = new List<string>(), values = new List<string>();
+        GeneralUtils.SetAttribs(ref keys, ref values, beam);
+        GeneralUtils.SetCheckedProp(ref keys, ref values, "BEAM", "Grade", "8.8");
+        Assert.Equal(new[] { "User Attribute 01" }, keys);
+        Assert.Equal(new[] { "fire 30" }, values);
+        MDCIFCoutGV.SavedCategories.Clear();
+    }
+
+    [Fact]
+    public void ConfigurationFileReadsWithTheProgramsEnums()
+    {
+        string xml = "<IFCCloudSettings><m_SourceProgram>ADS</m_SourceProgram><_SourceType>AdeskDrive</_SourceType>"
+            + "<PropertyList><Topic><Name>Grade</Name><Parent>PLATE</Parent><IsChecked>true</IsChecked></Topic></PropertyList></IFCCloudSettings>";
+        var s = (IFCCloudSettings)new XmlSerializer(typeof(IFCCloudSettings)).Deserialize(new StringReader(xml));
+        Assert.Equal(IFCoutScheduledJobExecuter.SourceProgram.ADS, s.m_SourceProgram);
+        Assert.Equal("PLATE", s.PropertyList[0].Parent);
+    }
+
+    [Fact]
+    public void ConvertedPartIsWrittenAsTheElementItsRoleMapsToWithHolesAndProperties()
+    {
+        var brep = new IFCout_Cloud_AS.BrepSimpleClone();
+        double[][] box = { new double[] { 0, 0, 0 }, new double[] { 100, 0, 0 }, new double[] { 100, 100, 0 }, new double[] { 0, 100, 0 } };
+        foreach (double z in new[] { 0.0, 10.0 })
+        {
+            var face = new IFCFlatPlane();
+            foreach (var c in box)
+                face._points.Add(new PointXYZ(c[0], c[1], z));
+            brep.AddToPlanes(face);
+        }
+        brep._plnt.PnPClassName = "ASTBEAM";
+        brep._plnt.RoleDescription = "Column";
+        brep._plnt.PropNames.Add("Profile Name");
+        brep._plnt.PropValues.Add("HEA200");
+        brep._plnt.Features.Add(new Feature { IsHole = true, Center = new AsPoint(50, 50, 10), Normal = new AsVector(0, 0, -1), HoleDimOrXDist = 20, HoleDepthOrYDist = 10 });
+        string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "column.ifc");
+
+        var entry = new IFCoutCommon.EntryPoint(1, file, IFCoutCommon.IFCVersion.IFC4, true);
+        entry.GenerateIFCModel((IFCoutCommon.BrepSimpleClone)brep, false);
+        Assert.True(entry.CreateTheIFCFile());
+        string ifc = File.ReadAllText(file);
+        Assert.Contains("IFCCOLUMN(", ifc);
+        Assert.Contains("IFCBOOLEANRESULT(.DIFFERENCE.", ifc);
+        Assert.Contains("'HEA200'", ifc);
+    }
+
+    [Fact]
+    public void UnitMultiplierTable()
+    {
+        MDCIFCoutCurrentGlobalVars._IFCUnits = IFCoutCommon.IFCUnits.Millimetre;
+        MDCIFCoutCurrentGlobalVars.SetUnitMultiplier(3);
+        Assert.Equal(304.8, MDCIFCoutCurrentGlobalVars.UnitMultiplier());
+        // An index above 4 is kept but leaves the factor; a negative one changes nothing.
+        MDCIFCoutCurrentGlobalVars.SetUnitMultiplier(7);
+        MDCIFCoutCurrentGlobalVars.SetUnitMultiplier(-1);
+        Assert.Equal(7, MDCIFCoutCurrentGlobalVars.MultiplierIndex());
+        Assert.Equal(304.8, MDCIFCoutCurrentGlobalVars.UnitMultiplier());
+    }
+}
