@@ -229,11 +229,13 @@ namespace IFCoutCommon
         }
 
         /// <summary>
-        /// Booleans are written as CSG and curve sets under shaprep; other items under the given type.
+        /// Booleans are written as CSG, surface models as SurfaceModel and curve sets under shaprep;
+        /// other items under the given type.
         /// </summary>
         protected void AddShape(IfcGeometricRepresentationItem item, string type)
         {
             ShapeRepresentationType t = item is IfcBooleanResult ? ShapeRepresentationType.CSG
+                : item is IfcShellBasedSurfaceModel ? ShapeRepresentationType.SurfaceModel
                 : item is IfcGeometricSet ? shaprep : (ShapeRepresentationType)Enum.Parse(typeof(ShapeRepresentationType), type);
             ShapeArray.Add(new IfcShapeRepresentation(item, t));
         }

@@ -20,7 +20,7 @@ using Autodesk.ProcessPower.PnP3dObjects;
 using Autodesk.ProcessPower.DataObjects;
 using Autodesk.ProcessPower.DataLinks;
 using System.Collections.Specialized;
-using MeltaVan.HelperClasses;
+using IFCout_Cloud_AS;
 using MDCIFCoutDBX.ExplodedSolids;
 using System.Runtime.InteropServices;
 
@@ -48,7 +48,8 @@ namespace MeltaVan
 
         IFCCloudSettings _CloudSettings;
 
-        ReleaseVersion _releaseVersion = ReleaseVersion.IFC4;
+        ReleaseVersion _releaseVersion = MDCIFCoutGV.IFCVer.ToUpper().Contains("2X3") ? ReleaseVersion.IFC2x3_TC1
+            : MDCIFCoutGV.IFCVer.ToUpper().Contains("2X2") ? ReleaseVersion.IFC2x2 : ReleaseVersion.IFC4;
 
         private Stopwatch watch;
 
@@ -59,7 +60,7 @@ namespace MeltaVan
 
         public string csMessage = "";
 
-        private bool _bIncludeAcadEntities;
+        private bool _bIncludeAcadEntities = MDCIFCoutGV._bIncludeAcadEntities;
 
         StringCollection entNames = new StringCollection();
 
@@ -1451,7 +1452,7 @@ namespace MeltaVan
                     {
                         AddCone(obj, ref brep);
                     }
-                    else if (obj[0].Equals("TORUS") && obj.Count >= 9)
+                    else if (obj[0].Equals("TORUS") && obj.Count > 9)
                     {
                         AddTorus(obj, ref brep);
                     }
@@ -1579,7 +1580,7 @@ namespace MeltaVan
         {
             try
             {
-                double x = GeneralUtils.ConvertToDouble(s);
+                d = GeneralUtils.ConvertToDouble(s);
                 return true;
             }
             catch
@@ -1885,9 +1886,8 @@ namespace MeltaVan
                 foreach (var key in MDCIFCoutGV.PropKeys)
                 {
 
-                    // Only keys of the form "source=x=target" are used here. The first part is
-                    // matched to the property name ignoring case, and the third part becomes the
-                    // exported name. Two-part keys are handled by AddCADEnt instead.
+                    // Keys have the form "source=x=target". The first part is matched to the
+                    // property name ignoring case, and the third part becomes the exported name.
                     string[] keyValue = key.Split('=');
                     if (keyValue.Length == 3 && keyValue[0].Equals(prop.Key, StringComparison.CurrentCultureIgnoreCase))
                     {
@@ -2021,10 +2021,10 @@ namespace MeltaVan
             foreach (var key in MDCIFCoutGV.PropKeys)
             {
                 string[] keyValue = key.Split('=');
-                // Two-part "name=value" keys describe plain AutoCAD properties. A topic is checked
-                // only when a checked entry with the same name exists in the settings' property
-                // list.
-                if (keyValue.Length == 2)
+                // The same "name=value=parent" keys name plain AutoCAD properties. A topic is
+                // checked only when a checked entry with the same name exists in the settings'
+                // property list.
+                if (keyValue.Length == 3)
                 {
                     Topic topic = new Topic();
                     topic.Name = keyValue[0];
@@ -2279,6 +2279,42 @@ namespace MeltaVan
             _AllBreps.Add(brep);
         }
 
+        /// <summary>
+        /// Explodes one Plant 3D part. A pipe's records are its wall and insulation cylinders and
+        /// go to DoPipe. For other parts the groups the exploder lists in _insulationIdices become
+        /// insulation breps (when insulation export is on), and the rest form one brep.
+        /// </summary>
+        private void ExplodeInDBX(MgExplodedSolids mgExplode, Plant3DPartData plnt, ADB.ObjectId id)
+        {
+            StringCollection entNames = new StringCollection();
+            StringCollection entNamesSub = new StringCollection();
+            _insulationIdices = new List<int>();
+            mgExplode.ExplodeSolid(id, MDCIFCoutGV.UnitMultiplier, plnt.PnPClassName,
+                    MDCIFCoutGV.MaxNumber, MDCIFCoutGV._MinArea, ref entNames, MDCIFCoutGV.m_bExportMesh, _bIncludeAcadEntities, MDCIFCoutGV.ImportingProgram, MDCIFCoutGV._ExplodeBlocksCheck, plnt.IsBlock, plnt.Mat.Translation, ref entNamesSub, MDCIFCoutGV.ExportNestedEntities, MDCIFCoutGV._HatchPatternOptions,
+                    plnt.InsulationDiameter,
+                    ref _insulationIdices);
+
+            List<List<StringCollection>> objData5 = new List<List<StringCollection>>();
+            mgExplode.ConvertFromMgdClass5(ref objData5);
+
+            if (plnt.ExtendedType.ToUpper().Equals("PIPE"))
+            {
+                this.DoPipe(objData5.SelectMany(o => o).ToList(), entNames, plnt);
+                return;
+            }
+
+            List<List<StringCollection>> objData7 = new List<List<StringCollection>>();
+            for (int i = 0; i < objData5.Count; i++)
+            {
+                if (!_insulationIdices.Contains(i))
+                    objData7.Add(objData5[i]);
+                else if (MDCIFCoutGV.AddInsulation)
+                    this.AddInsulation(plnt, objData5[i]);
+            }
+            var iadded = 0;
+            this.AddCombinedEnts(ref iadded, entNames, plnt, objData7, id);
+        }
+
         private void AddToShapesACAD(MgExplodedSolids mgExplode, Plant3DPartData plnt,
             ADB.ObjectId id
             )
@@ -2453,9 +2489,9 @@ namespace MeltaVan
 
                         var name = Path.GetFileNameWithoutExtension(ids.FileExport.FullPath) + ".ifc";
                         // The output is named after the export entry's file, with ".ifc" added,
-                        // inside the configured IFC folder. An existing file of that name is the
-                        // target again on every run.
-                        this.FilePath = Path.Combine(MDCIFCoutGV.IFCFolderLocation + "\\" + name);
+                        // inside the entry's IFC folder (the drawing's own or the configured one).
+                        // An existing file of that name is the target again on every run.
+                        this.FilePath = Path.Combine(ids.FileExport.IFCoutFilePath, name);
                         List<Plant3DPartData> _AllPlant3DPartEnts = new List<Plant3DPartData>();
                         this.SetAllEntIds(ids.db, ref _AllPlant3DPartEnts);
                         ids._AllPlant3DPartEnts = _AllPlant3DPartEnts;
@@ -2540,6 +2576,7 @@ namespace MeltaVan
                                 }
 
                                 this._name = this._name = id.ObjectClass.DxfName + " # " + "Faces= " + this.icount.ToString();
+                                this.PnPClassName = entData.PnPClassName;
 
                                 // The running entity count across all drawings is passed as the
                                 // "percentage". The bar's maximum is the model-space total from
@@ -2648,7 +2685,7 @@ namespace MeltaVan
             {
                 // IFC4 is used unless the release setting is IFC2x3 or IFC2x2.
                 IFCoutCommon.IFCVersion version = IFCoutCommon.IFCVersion.IFC4;
-                if (_releaseVersion == ReleaseVersion.IFC2x3)
+                if (_releaseVersion == ReleaseVersion.IFC2x3_TC1)
                 {
                     version = IFCoutCommon.IFCVersion.IFC2x3;
                 }

@@ -12,7 +12,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using MeltaVan.HelperClasses;
+using IFCout_Cloud_AS;
 using System.IO;
 
 using System.Xml.Serialization; 

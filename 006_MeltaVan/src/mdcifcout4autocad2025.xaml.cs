@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using CommonUtils;
 using System.Windows;
 using System.Management;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -11,15 +10,10 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 
-using PnP.DataLinks;
-using PnP.DataObjects;
-using LogTable;
-using PnP.DataLinks.LookUps;
-
 namespace MeltaVan
 {
     /// <summary>
-    /// Interaction logic for WelcomeScreen.xaml
+    /// Interaction logic for WelcomeScreen (007's MDCIFCoutWelcomeScreen_Fenlevel.xaml)
     /// </summary>
     public partial class WelcomeScreen : Window
     {

@@ -89,7 +89,7 @@ namespace IFCout_Cloud_AS
         public Autodesk.AdvanceSteel.Geometry.Vector3d Normal { set; get; } = Autodesk.AdvanceSteel.Geometry.Vector3d.kXAxis;
         public Autodesk.AdvanceSteel.Geometry.Vector3d PerpVector { set; get; } = new Autodesk.AdvanceSteel.Geometry.Vector3d();
         public bool IsHole { set; get; }
-        public Autodesk.AdvanceSteel.Geometry.Point3d Center { get; set; }
+        public Autodesk.AdvanceSteel.Geometry.Point3d Center { get; set; } = new Autodesk.AdvanceSteel.Geometry.Point3d();
         public Autodesk.AdvanceSteel.Geometry.Point3d HoleOrigin { get; set; }
         public double HoleDimOrXDist { set; get; }
         public double HoleDepthOrYDist { set; get; }

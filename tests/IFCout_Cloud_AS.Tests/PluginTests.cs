@@ -90,6 +90,8 @@ public class PluginTests
         brep._plnt.PropNames.Add("Profile Name");
         brep._plnt.PropValues.Add("HEA200");
         brep._plnt.Features.Add(new Feature { IsHole = true, Center = new AsPoint(50, 50, 10), Normal = new AsVector(0, 0, -1), HoleDimOrXDist = 20, HoleDepthOrYDist = 10 });
+        // A weld fillet feature has no centre of its own.
+        brep._plnt.Features.Add(new Feature { IsHole = false, HoleDimOrXDist = 5 });
         string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "column.ifc");
 
         var entry = new IFCoutCommon.EntryPoint(1, file, IFCoutCommon.IFCVersion.IFC4, true);
