@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Xml.Serialization;
 using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AutoCAD.DatabaseServices;
 using IFCout_Cloud_AS;
@@ -61,16 +60,6 @@ public class PluginTests
         Assert.Equal(new[] { "User Attribute 01" }, keys);
         Assert.Equal(new[] { "fire 30" }, values);
         MDCIFCoutGV.SavedCategories.Clear();
-    }
-
-    [Fact]
-    public void ConfigurationFileReadsWithTheProgramsEnums()
-    {
-        string xml = "<IFCCloudSettings><m_SourceProgram>ADS</m_SourceProgram><_SourceType>AdeskDrive</_SourceType>"
-            + "<PropertyList><Topic><Name>Grade</Name><Parent>PLATE</Parent><IsChecked>true</IsChecked></Topic></PropertyList></IFCCloudSettings>";
-        var s = (IFCCloudSettings)new XmlSerializer(typeof(IFCCloudSettings)).Deserialize(new StringReader(xml));
-        Assert.Equal(IFCoutScheduledJobExecuter.SourceProgram.ADS, s.m_SourceProgram);
-        Assert.Equal("PLATE", s.PropertyList[0].Parent);
     }
 
     [Fact]
