@@ -31,6 +31,19 @@ namespace IFCoutCloud
             DbxBox.Text = cfg.IFCoutAppToLoadDBX;
             IFCVerCombo.Text = cfg.IFCVer;
             FolderBox.Text = cfg.ConfigFilePath;
+            ShowColorCheck.IsChecked = cfg.ShowColor;
+            InsulationCheck.IsChecked = cfg.AddInsulation;
+            PipeColorCheck.IsChecked = cfg.UsePipeColor;
+            MeshingCheck.IsChecked = cfg.UseMeshing;
+            AcadEntitiesCheck.IsChecked = cfg.IncludeAcadEntities;
+            NestedCheck.IsChecked = cfg.ExportNestedEntities;
+            CombineCheck.IsChecked = cfg.CombineFiles;
+            SameFolderCheck.IsChecked = cfg.PlaceIFCFileInSameFolder;
+            MultiplierBox.Text = cfg.UnitMultiplier.ToString();
+            RBox.Text = cfg.R.ToString();
+            GBox.Text = cfg.G.ToString();
+            BBox.Text = cfg.B.ToString();
+            TransparencyBox.Text = cfg.InsulationTranceperancy.ToString();
             ConfigPanel.IsEnabled = true;
         }
 
@@ -45,6 +58,20 @@ namespace IFCoutCloud
             _cfg.IFCoutAppToLoadDBX = DbxBox.Text.Trim();
             _cfg.IFCVer = IFCVerCombo.Text;
             _cfg.ConfigFilePath = FolderBox.Text.Trim();
+            _cfg.ShowColor = ShowColorCheck.IsChecked == true;
+            _cfg.AddInsulation = InsulationCheck.IsChecked == true;
+            _cfg.UsePipeColor = PipeColorCheck.IsChecked == true;
+            _cfg.UseMeshing = MeshingCheck.IsChecked == true;
+            _cfg.IncludeAcadEntities = AcadEntitiesCheck.IsChecked == true;
+            _cfg.ExportNestedEntities = NestedCheck.IsChecked == true;
+            _cfg.CombineFiles = CombineCheck.IsChecked == true;
+            _cfg.PlaceIFCFileInSameFolder = SameFolderCheck.IsChecked == true;
+            // A number that does not parse keeps the configuration's value.
+            if (double.TryParse(MultiplierBox.Text, out double mult)) _cfg.UnitMultiplier = mult;
+            if (int.TryParse(RBox.Text, out int r)) _cfg.R = r;
+            if (int.TryParse(GBox.Text, out int g)) _cfg.G = g;
+            if (int.TryParse(BBox.Text, out int b)) _cfg.B = b;
+            if (double.TryParse(TransparencyBox.Text, out double t)) _cfg.InsulationTranceperancy = t;
         }
 
         private void New_Click(object sender, RoutedEventArgs e)

@@ -930,7 +930,7 @@ namespace IFCoutCloud
                             GeneralUtils.DisplayMessage("File: " + saveFileDialog.FileName + " has been saved");
 
                             _IFCCloudSettings.PropFileNamePlant = saveFileDialog.FileName;
-                            GeneralUtils.WriteToRegistry("Settings", "PropFileNamePLNTS", saveFileDialog.FileName);
+                            GeneralUtils.WriteToRegistry("Settings", "PropFileNamePLNT", saveFileDialog.FileName);
                         }
                         catch
                         {
