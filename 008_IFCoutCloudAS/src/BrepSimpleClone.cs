@@ -250,6 +250,7 @@ namespace IFCout_Cloud_AS
             {
                 var _ff = new IFCoutCommon.IFCSphere
                 {
+                    bIsVoid = item.bIsVoid,
                     Radius = item.Radius,
                     northPole = new IFCoutCommon.PointXYZ(item.northPole.X, item.northPole.Y, item.northPole.Z),
                     southPole = new IFCoutCommon.PointXYZ(item.southPole.X, item.southPole.Y, item.southPole.Z),
@@ -274,6 +275,7 @@ namespace IFCout_Cloud_AS
             {
                 var _ff = new IFCoutCommon.IFCCylinder
                 {
+                    bIsVoid = item.bIsVoid,
                     Radius = item.Radius,
                     startPt = new IFCoutCommon.PointXYZ(item.startPt.X, item.startPt.Y, item.startPt.Z),
                     endPt = new IFCoutCommon.PointXYZ(item.endPt.X, item.endPt.Y, item.endPt.Z),
@@ -290,6 +292,7 @@ namespace IFCout_Cloud_AS
             {
                 var _ff = new IFCoutCommon.IFCTorus
                 {
+                    bIsVoid = item.bIsVoid,
                     MajorRadius = item.MajorRadius,
                     ds21 = item.ds21,
                     ds22 = item.ds22,
@@ -418,6 +421,7 @@ namespace IFCout_Cloud_AS
             {
                 var _ff = new IFCoutCommon.IFCCone
                 {
+                    bIsVoid = item.bIsVoid,
                     Radius = item.Radius,
                     LowerBound = item.LowerBound,
                 };
@@ -510,8 +514,8 @@ namespace IFCout_Cloud_AS
         }
         /// <summary>
         /// A half cylinder becomes its axis from the centre of the first end arc to the second, at
-        /// the first arc's radius. External surfaces, NURBS surfaces and texts carry nothing the
-        /// exchange types hold, so one empty record is handed on for each.
+        /// the first arc's radius. External surfaces (hatches) hand on their points; NURBS surfaces
+        /// and texts carry nothing the exchange types hold: one empty record is handed on for each.
         /// </summary>
         private static void CvtOthers(BrepSimpleClone brep, ref IFCoutCommon.BrepSimpleClone ret)
         {
@@ -527,7 +531,7 @@ namespace IFCout_Cloud_AS
                     endPt = new IFCoutCommon.PointXYZ(c2.Center.X, c2.Center.Y, c2.Center.Z)
                 });
             }
-            ret._externalSurfaces = brep._externalSurfaces.ConvertAll(e => new IFCoutCommon.IFCExternalSurface());
+            ret._externalSurfaces = brep._externalSurfaces.ConvertAll(e => new IFCoutCommon.IFCExternalSurface { _AllPoints = e._AllPoints.ConvertAll(p => new IFCoutCommon.PointXYZ(p.x, p.y, p.z)) });
             ret._nurbSurfaces = brep._nurbSurfaces.ConvertAll(n => new IFCoutCommon.IFCNurbSurface());
             ret.Texts = brep.Texts.ConvertAll(t => new IFCoutCommon.CEText());
         }

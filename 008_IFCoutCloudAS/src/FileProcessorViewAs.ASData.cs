@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.ConstructionTypes;
 using Autodesk.AdvanceSteel.Modeler;
+using Autodesk.AdvanceSteel.Modelling;
 using Autodesk.AutoCAD.DatabaseServices;
 
 namespace IFCout_Cloud_AS
@@ -27,14 +28,26 @@ namespace IFCout_Cloud_AS
         /// <summary>
         /// Fills plnt from the Advance Steel object behind acEnt: DXF class, role, the properties
         /// picked in the configuration (SavedCategories), its body and its holes. Returns false for
-        /// anything that is not an atomic element, which the caller then treats as a plain AutoCAD
-        /// entity.
+        /// anything that is not an atomic element or a grid, which the caller then treats as a plain
+        /// AutoCAD entity. A grid gives one feature per axis (ends, label in Tag1) and its axes in
+        /// grid, X-parallel ones as U.
         /// </summary>
         private bool GetASData(Entity acEnt, ref Plant3DPartData plnt, Transaction acTrans, ref IFCoutGrid grid, MDCIFCoutDBX.ExplodedSolids.MgExplodedSolids mgExplode, ref List<BrepSimpleClone> _AllBreps) {
+            FilerObject obj = DatabaseManager.Open(DatabaseManager.GetFilerObjectId(new Autodesk.AdvanceSteel.CADLink.Database.ObjectId(acEnt.ObjectId.OldIdPtr), false));
+            if (obj is Grid1D) {
+                plnt.PnPClassName = acEnt.ObjectId.ObjectClass.DxfName;
+                foreach (var axis in ((Grid1D)obj).Axes) {
+                    plnt.Features.Add(new Feature { StartPt = axis.Line.StartPoint, EndPt = axis.Line.EndPoint, Tag1 = axis.Label });
+                    bool u = (axis.Line.EndPoint - axis.Line.StartPoint).GetNormal().IsParallelTo(Autodesk.AdvanceSteel.Geometry.Vector3d.kXAxis);
+                    (u ? grid.uAxes : grid.vAxes).Add(axis.Line);
+                    (u ? grid.TagsU : grid.TagsV).Add(axis.Label);
+                }
+                return true;
+            }
             Plant3DPartData all = new Plant3DPartData();
             if (!new ADSEntity(acEnt.ObjectId).SetEntityProps(acTrans, ref all))
                 return false;
-            AtomicElement atom = DatabaseManager.Open(DatabaseManager.GetFilerObjectId(new Autodesk.AdvanceSteel.CADLink.Database.ObjectId(acEnt.ObjectId.OldIdPtr), false)) as AtomicElement;
+            AtomicElement atom = obj as AtomicElement;
             if (atom == null)
                 return false;
             plnt.ObjectId = acEnt.ObjectId;

@@ -391,6 +391,7 @@ namespace IFCout_Cloud_AS
                         // GetVector.
                         if (GetDouble(obj[3], ref major) && GetDouble(obj[4], ref minor)) {
                             elp.Center = new PointXYZ(ptCntr.X, ptCntr.Y, ptCntr.Z);
+                            elp.Normal = new VectorXYZ(ptNorm.X, ptNorm.Y, ptNorm.Z);
                             Autodesk.AutoCAD.Geometry.Vector3d maj = new Autodesk.AutoCAD.Geometry.Vector3d();
                             if (GetVector(obj[5], ref maj)) {
                                 Autodesk.AutoCAD.Geometry.Vector3d min = new Autodesk.AutoCAD.Geometry.Vector3d();
@@ -1204,7 +1205,7 @@ namespace IFCout_Cloud_AS
             IFCoutCommon.IFCVersion ifcversion = IFCoutCommon.IFCVersion.IFC4;
             // IFC4 is the default. Only the two older releases change it.
             if (MDCIFCoutGV._ReleaseVersion == ReleaseVersion.IFC2x3_TC1)
-                ifcversion = IFCoutCommon.IFCVersion.IFC2x3_TC1;
+                ifcversion = IFCoutCommon.IFCVersion.IFC2x3;
             else if (MDCIFCoutGV._ReleaseVersion == ReleaseVersion.IFC2x2)
                 ifcversion = IFCoutCommon.IFCVersion.IFC2x2;
             IFCoutCommon.EntryPoint entryPt = new IFCoutCommon.EntryPoint(1, _filename, ifcversion, MDCIFCoutGV._ShowColor);

@@ -63,7 +63,7 @@ namespace IFCout_Cloud_AS
         }
 
         /// <summary>
-        /// Adds at most one key/value pair, for the first saved category that matches, so propKeys
+        /// Adds at most one key/value pair, for the first ticked category that matches, so propKeys
         /// and propValues stay the same length and aligned by index. Nothing is added when no
         /// categories are saved.
         /// </summary>
@@ -74,6 +74,8 @@ namespace IFCout_Cloud_AS
 
             foreach (TreeItemExport item in MDCIFCoutGV.SavedCategories)
             {
+                if (!item._isSelected)
+                    continue;
                 // A category with a parent matches only when both parent and name agree. A
                 // category with an empty parent matches the name under any parent.
                 if (item.ParentName.Length > 0)

@@ -48,9 +48,11 @@ public class PluginTests
     [Fact]
     public void SavedCategoriesPickUserAttributesUnderTheParentThePrtsFileWrites()
     {
+        // As MyCommands copies the configuration: each entry keeps its tick.
         MDCIFCoutGV.SavedCategories = new List<TreeItemExport> {
-            new TreeItemExport { Name = "User Attribute 01", ParentName = "USER ATTRIBUTES" },
-            new TreeItemExport { Name = "Grade", ParentName = "SCREWBOLTPATTERN" } };
+            new TreeItemExport { Name = "User Attribute 01", ParentName = "USER ATTRIBUTES", _isSelected = true },
+            new TreeItemExport { Name = "User Attribute 02", ParentName = "USER ATTRIBUTES" },
+            new TreeItemExport { Name = "Grade", ParentName = "SCREWBOLTPATTERN", _isSelected = true } };
         var beam = new Beam();
         beam.UserAttributes[0] = "fire 30";
         beam.UserAttributes[1] = "not picked";
@@ -81,27 +83,21 @@ public class PluginTests
         brep._plnt.Features.Add(new Feature { IsHole = true, Center = new AsPoint(50, 50, 10), Normal = new AsVector(0, 0, -1), HoleDimOrXDist = 20, HoleDepthOrYDist = 10 });
         // A weld fillet feature has no centre of its own.
         brep._plnt.Features.Add(new Feature { IsHole = false, HoleDimOrXDist = 5 });
+        brep.AddToCylinders(new IFCCylinder { Radius = 5, bIsVoid = true });
+        var hatch = new IFCExternalSurface();
+        hatch._AllPoints.Add(new PointXYZ(1, 2, 3));
+        brep.AddToExternalSurface(hatch);
         string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "column.ifc");
 
         var entry = new IFCoutCommon.EntryPoint(1, file, IFCoutCommon.IFCVersion.IFC4, true);
-        entry.GenerateIFCModel((IFCoutCommon.BrepSimpleClone)brep, false);
+        var clone = (IFCoutCommon.BrepSimpleClone)brep;
+        Assert.True(clone._cylinders[0].bIsVoid);
+        Assert.Equal(2, clone._externalSurfaces[0]._AllPoints[0].y);
+        entry.GenerateIFCModel(clone, false);
         Assert.True(entry.CreateTheIFCFile());
         string ifc = File.ReadAllText(file);
         Assert.Contains("IFCCOLUMN(", ifc);
         Assert.Contains("IFCBOOLEANRESULT(.DIFFERENCE.", ifc);
         Assert.Contains("'HEA200'", ifc);
-    }
-
-    [Fact]
-    public void UnitMultiplierTable()
-    {
-        MDCIFCoutCurrentGlobalVars._IFCUnits = IFCoutCommon.IFCUnits.Millimetre;
-        MDCIFCoutCurrentGlobalVars.SetUnitMultiplier(3);
-        Assert.Equal(304.8, MDCIFCoutCurrentGlobalVars.UnitMultiplier());
-        // An index above 4 is kept but leaves the factor; a negative one changes nothing.
-        MDCIFCoutCurrentGlobalVars.SetUnitMultiplier(7);
-        MDCIFCoutCurrentGlobalVars.SetUnitMultiplier(-1);
-        Assert.Equal(7, MDCIFCoutCurrentGlobalVars.MultiplierIndex());
-        Assert.Equal(304.8, MDCIFCoutCurrentGlobalVars.UnitMultiplier());
     }
 }

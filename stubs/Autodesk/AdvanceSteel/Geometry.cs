@@ -45,6 +45,13 @@ namespace Autodesk.AdvanceSteel.Geometry
     {
     }
 
+    public class LineSeg3d : Curve3d
+    {
+        public Point3d StartPoint { get; }
+        public Point3d EndPoint { get; }
+        public LineSeg3d(Point3d start, Point3d end) { StartPoint = start; EndPoint = end; }
+    }
+
     public class Point
     {
     }

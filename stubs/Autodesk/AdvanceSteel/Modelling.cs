@@ -1,4 +1,5 @@
 // Stand-in for Autodesk.AdvanceSteel.Modelling (Advance Steel's beams, plates, welds, bolts, special parts and features).
+using System.Collections.Generic;
 using Autodesk.AdvanceSteel.CADAccess;
 using Autodesk.AdvanceSteel.ConstructionTypes;
 using Autodesk.AdvanceSteel.Geometry;
@@ -160,5 +161,9 @@ namespace Autodesk.AdvanceSteel.Modelling
     public class ConnectionHolePlate : ConstructionElement { }
     public class BeamShortening : ConstructionElement { }
     public class UserDefinedPoint : ConstructionElement { }
-    public class Grid1D : ConstructionElement { }
+    // A grid: its axes, each a line and its label, as code or a test puts them in.
+    public class Grid1D : ConstructionElement
+    {
+        public List<(LineSeg3d Line, string Label)> Axes { get; } = new List<(LineSeg3d Line, string Label)>();
+    }
 }
