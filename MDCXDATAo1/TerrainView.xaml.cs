@@ -12,8 +12,9 @@ namespace MDCXDATAo1.XDATAo1
 {
     /// <summary>
     /// Licence window. The app store (address in the registry value Services\AppStore) is asked
-    /// first, then the licence saved by IFCoutCommon's sign-in; without network, service or answer
-    /// nothing is licensed. Shown as a dialog it signs in through IFCoutCommon.
+    /// first, for the user id given or, when that is empty, the one MDCSETUSERID / MDCSADSETUSERID
+    /// registered; then the licence saved by IFCoutCommon's sign-in. Without network, service or
+    /// answer nothing is licensed. Shown as a dialog it signs in through IFCoutCommon.
     /// </summary>
     public partial class TerrainView : Window
     {
@@ -38,13 +39,14 @@ namespace MDCXDATAo1.XDATAo1
             _bQuazi = false;
             _sRet = "";
             string sStore = Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\MDCIFCout_Cloud\Settings\Services", "AppStore", "") as string ?? "";
-            if (sStore.Length > 0 && _userId.Length > 0)
+            string sUser = _userId.Trim().Length > 0 ? _userId : Registry.GetValue(@"HKEY_CURRENT_USER\SOFTWARE\Northwind Tools Inc\MDCIFCout_Cloud\Settings\USERID", "ONLINEUSERID", "") as string ?? "";
+            if (sStore.Length > 0 && sUser.Length > 0)
             {
                 try
                 {
                     using (HttpClient client = new HttpClient())
                     {
-                        string json = await client.GetStringAsync(sStore + "?userid=" + Uri.EscapeDataString(_userId) + "&appid=" + Uri.EscapeDataString(_appId));
+                        string json = await client.GetStringAsync(sStore + "?userid=" + Uri.EscapeDataString(sUser) + "&appid=" + Uri.EscapeDataString(_appId));
                         EntitlementResponse r = JsonConvert.DeserializeObject<EntitlementResponse>(json);
                         _sRet = r.Message;
                         _bQuazi = true;

@@ -1020,7 +1020,7 @@ namespace IFCout_Cloud_AS
                     System.Collections.Specialized.StringCollection scCol = new System.Collections.Specialized.StringCollection();
                     mgExplode.ExplodeSolid(
                         id,
-                        MDCIFCoutGV.UnitMultiplier,
+                        MDCIFCoutCurrentGlobalVars.UnitMultiplier(),
                         plnt.PnPClassName,
                         1000,
                         MDCIFCoutGV._MinArea,

@@ -45,11 +45,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsErased { get; set; }
     }
 
+    public class DBObjectCollection : Collection<DBObject>
+    {
+    }
+
     public abstract class Entity : DBObject
     {
         public Colors.Color Color { get; set; } = new Colors.Color();
         public string Layer { get; set; } = "0";
         public ObjectId LayerId { get; set; }
+        // The sub-entities Explode gives: those code or a test put in.
+        public DBObjectCollection ExplodedEntities { get; } = new DBObjectCollection();
+        public void Explode(DBObjectCollection entitySet)
+        {
+            foreach (DBObject obj in ExplodedEntities)
+                entitySet.Add(obj);
+        }
     }
 
     public class LayerTableRecord : DBObject
@@ -81,9 +92,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
+    // Placed by its insertion point only (no rotation or scale).
     public class BlockReference : Entity
     {
         public ObjectId BlockTableRecord { get; set; }
+        public Point3d Position { get; set; }
+        public Matrix3d BlockTransform => Matrix3d.Displacement(Position - Point3d.Origin);
     }
 
     public class Transaction : IDisposable

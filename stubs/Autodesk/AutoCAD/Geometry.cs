@@ -44,6 +44,7 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public static Vector3d operator *(Vector3d v, double d) => new Vector3d(v.X * d, v.Y * d, v.Z * d);
         internal Vector3d Add(Vector3d v) => new Vector3d(X + v.X, Y + v.Y, Z + v.Z);
+        public Vector3d TransformBy(Matrix3d m) => m.Apply(X, Y, Z, 0) - Point3d.Origin;
     }
 
     // Affine 4x4 matrix, row-major; only the top three rows are stored.
@@ -52,6 +53,7 @@ namespace Autodesk.AutoCAD.Geometry
         private readonly double[] m;
         private Matrix3d(double[] values) { m = values; }
         public static Matrix3d Identity => new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0 });
+        public static Matrix3d Displacement(Vector3d v) => new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z });
         private double[] M => m ?? Identity.m;
         public Vector3d Translation => new Vector3d(M[3], M[7], M[11]);
         internal Point3d Apply(double x, double y, double z, double w)
