@@ -29,7 +29,8 @@ namespace Autodesk.AutoCAD.Runtime
             if (ns.StartsWith("Autodesk.AdvanceSteel"))
             {
                 Name = "Ast" + t.Name + "Repr";
-                DxfName = "AST" + t.Name.ToUpperInvariant();
+                // A grid's DXF name is ASTGRID, the name the plug-in looks for.
+                DxfName = "AST" + (t.Name == "Grid1D" ? "GRID" : t.Name.ToUpperInvariant());
             }
             else if (ns.StartsWith("Autodesk.ProcessPower"))
             {
