@@ -125,7 +125,11 @@ namespace IFCoutCommon
 
         public void SetExportedPropertyMode(ExportedPropertyMode mode) { }
 
-        public void SetFeatures(List<Feature> xAxisGrid, List<Feature> yAxisGrid) { }
+        public void SetFeatures(List<Feature> xAxisGrid, List<Feature> yAxisGrid)
+        {
+            IFCGenerator generator = _imode == 0 ? _IFCGenerator?.IfcUtils : (IFCGenerator)_IFCGenerator?.IfcUtils_ADVS;
+            generator?.AddGrid(xAxisGrid, yAxisGrid);
+        }
 
         public void SetExportWithValueOnly(bool bValueOnly)
         {

@@ -40,6 +40,7 @@ namespace IFCoutCommon
         protected List<int> AllPointsIndexes;
         protected string SolidModel = "Brep";
         readonly Dictionary<Tuple<double, double, double>, IfcCartesianPoint> _points = new Dictionary<Tuple<double, double, double>, IfcCartesianPoint>();
+        readonly Dictionary<Tuple<int, int, int, double>, IfcSurfaceStyle> _styles = new Dictionary<Tuple<int, int, int, double>, IfcSurfaceStyle>();
 
         internal void SetFilePath(string file)
         {
@@ -79,9 +80,38 @@ namespace IFCoutCommon
             return RevolveAlong(cy, 2 * Math.PI);
         }
 
+        /// <summary>
+        /// A closed solid between the two end arcs (see IFCHalfCylinder); without a start direction,
+        /// half a turn about the axis from any side.
+        /// </summary>
         protected void ExportHalfCylinder(IFCHalfCylinder cy)
         {
-            AddShape(RevolveAlong(cy, Math.PI), SolidModel);
+            if (cy.StartDir == null || cy.Normal == null)
+            {
+                AddShape(RevolveAlong(cy, Math.PI), SolidModel);
+                return;
+            }
+            double[] x = Unit(Vec(cy.StartDir)), y = Unit(Cross(Vec(cy.Normal), x));
+            int n = cy.IsReducer ? Segments : Segments / 2;
+            List<IfcCartesianPoint>[] rings = { new List<IfcCartesianPoint>(), new List<IfcCartesianPoint>() };
+            for (int i = 0; i < 2; i++)
+                for (int j = 0; j <= n; j++)
+                {
+                    PointXYZ c = i == 0 ? cy.startPt : cy.endPt;
+                    double r = i == 1 && cy.IsReducer ? cy.Radius2 : cy.Radius, t = 2 * Math.PI * (j % Segments) / Segments;
+                    IfcCartesianPoint pt = null;
+                    GetPointFromList(ref pt, new PointXYZ(c.x + r * (x[0] * Math.Cos(t) + y[0] * Math.Sin(t)),
+                        c.y + r * (x[1] * Math.Cos(t) + y[1] * Math.Sin(t)), c.z + r * (x[2] * Math.Cos(t) + y[2] * Math.Sin(t))));
+                    rings[i].Add(pt);
+                }
+            List<IfcFace> faces = new List<IfcFace>();
+            for (int j = 0; j < n; j++)
+                AddFace(faces, new List<IfcCartesianPoint> { rings[0][j], rings[0][j + 1], rings[1][j + 1], rings[1][j] });
+            AddFace(faces, Enumerable.Reverse(rings[0]).ToList());
+            AddFace(faces, rings[1]);
+            // The flat side of a half cylinder; for a reducer its points coincide and no face is added.
+            AddFace(faces, new List<IfcCartesianPoint> { rings[0][n], rings[1][n], rings[1][0], rings[0][0] });
+            AddShape(new IfcFacetedBrep(new IfcClosedShell(faces)), SolidModel);
         }
 
         IfcFacetedBrep RevolveAlong(IFCCylinder cy, double angle)
@@ -100,7 +130,11 @@ namespace IFCoutCommon
                 double t = 2 * Math.PI * i / Segments;
                 profile.Add(new[] { tor.MinorRadius * Math.Sin(t), Math.Max(0, tor.MajorRadius + tor.MinorRadius * Math.Cos(t)) });
             }
-            return Revolve(profile, tor.Center, Vec(tor.AxisOfSymmetry), Vec(tor.ReferenceAxis), tor.FullTorus || tor.Angle <= 0 ? 2 * Math.PI : tor.Angle);
+            // A partial torus (an elbow) runs from ds21 to ds22, measured from ReferenceAxis.
+            double sweep = tor.ds22 - tor.ds21;
+            if (sweep <= 0)
+                sweep += 2 * Math.PI;
+            return Revolve(profile, tor.Center, Vec(tor.AxisOfSymmetry), Vec(tor.ReferenceAxis), tor.FullTorus ? 2 * Math.PI : sweep, tor.FullTorus ? 0 : tor.ds21);
         }
 
         protected IfcSolidModel DoSingleSphere(IFCSphere sp)
@@ -120,11 +154,12 @@ namespace IFCoutCommon
 
         /// <summary>
         /// Turns a closed profile (distance along the axis, radius) about the axis through origin,
-        /// starting on refDir, and closes a partial turn with the profile at both ends.
+        /// starting at the angle start from refDir, and closes a partial turn with the profile at
+        /// both ends. A missing or zero axis is Z.
         /// </summary>
-        IfcFacetedBrep Revolve(List<double[]> profile, PointXYZ origin, double[] axis, double[] refDir, double angle)
+        IfcFacetedBrep Revolve(List<double[]> profile, PointXYZ origin, double[] axis, double[] refDir, double angle, double start = 0)
         {
-            double[] a = Unit(axis ?? new[] { 0, 0, 1.0 });
+            double[] a = Unit(axis != null && Dot(axis, axis) > 0 ? axis : new[] { 0, 0, 1.0 });
             double[] x = refDir == null ? null : Unit(Sub(refDir, Mul(a, Dot(a, refDir))));
             if (x == null || double.IsNaN(x[0]))
                 x = Unit(Cross(a, Math.Abs(a[0]) < 0.9 ? new[] { 1.0, 0, 0 } : new[] { 0, 1.0, 0 }));
@@ -135,7 +170,7 @@ namespace IFCoutCommon
             for (int i = 0; i < profile.Count; i++)
                 for (int j = 0; j <= n; j++)
                 {
-                    double t = angle * (full && j == n ? 0 : j) / n, u = profile[i][0], r = profile[i][1];
+                    double t = start + angle * (full && j == n ? 0 : j) / n, u = profile[i][0], r = profile[i][1];
                     GetPointFromList(ref grid[i, j], new PointXYZ(origin.x + a[0] * u + r * (x[0] * Math.Cos(t) + y[0] * Math.Sin(t)),
                         origin.y + a[1] * u + r * (x[1] * Math.Cos(t) + y[1] * Math.Sin(t)), origin.z + a[2] * u + r * (x[2] * Math.Cos(t) + y[2] * Math.Sin(t))));
                 }
@@ -238,6 +273,28 @@ namespace IFCoutCommon
                 : item is IfcShellBasedSurfaceModel ? ShapeRepresentationType.SurfaceModel
                 : item is IfcGeometricSet ? shaprep : (ShapeRepresentationType)Enum.Parse(typeof(ShapeRepresentationType), type);
             ShapeArray.Add(new IfcShapeRepresentation(item, t));
+            if (!m_bShowColor)
+                return;
+            // One style for each colour and transparency, shared by the shapes that have it.
+            Tuple<int, int, int, double> key = Tuple.Create(_brepSimpleClone.RED, _brepSimpleClone.GREEN, _brepSimpleClone.BLUE, _currentPart.Transparency);
+            IfcSurfaceStyle style;
+            if (!_styles.TryGetValue(key, out style))
+                _styles[key] = style = new IfcSurfaceStyle(new IfcSurfaceStyleRendering(new IfcColourRgb(_db, key.Item1 / 255.0, key.Item2 / 255.0, key.Item3 / 255.0), key.Item4));
+            new IfcStyledItem(item, style);
+        }
+
+        /// <summary>
+        /// One grid in the building, at the height of its first U axis: each axis is named by Tag1
+        /// on a line from StartPt to EndPt. IFC needs both U and V axes, so without either no grid is made.
+        /// </summary>
+        internal void AddGrid(List<Feature> uAxes, List<Feature> vAxes)
+        {
+            if (uAxes.Count == 0 || vAxes.Count == 0)
+                return;
+            Func<Feature, IfcGridAxis> axis = f => new IfcGridAxis(f.Tag1,
+                new IfcPolyline(new IfcCartesianPoint(_db, f.StartPt.x, f.StartPt.y), new IfcCartesianPoint(_db, f.EndPt.x, f.EndPt.y)), true);
+            IfcLocalPlacement placement = new IfcLocalPlacement(new IfcAxis2Placement3D(new IfcCartesianPoint(_db, 0, 0, uAxes[0].StartPt.z)));
+            new IfcGrid(_building, placement, uAxes.Select(axis).ToList(), vAxes.Select(axis).ToList()) { Name = "Grid" };
         }
 
         /// <summary>

@@ -190,11 +190,6 @@ namespace IFCoutCommon
             }
         }
 
-        void DoTesselate(IFCTessellate tesel, ref List<IfcFace> faces)
-        {
-           
-        }
-
         /// <summary>
         /// Adds the analytic primitives of the current clone: half cylinders, tori, spheres, cones,
         /// external surfaces, cylinders and NURBS faces. Each kind runs in its own try block, so a
@@ -383,32 +378,6 @@ namespace IFCoutCommon
                     foreach (var ns in _brepSimpleClone._nurbSurfaces)
                     {
 						SetFacesFromNurbSurface(ns, ref faces);
-                    }
-                }
-            }
-            catch
-            {
-
-            }
-
-            try
-            {
-                if(_brepSimpleClone._tesselates.Count > 0)
-                {
-                    // The list lsts is not read anywhere. The faces list holds whatever
-                    // DoTesselate adds.
-                    List<Tuple<double, double, double>> lsts = new List<Tuple<double, double, double>>();
-                    List<IfcFace> faces = new List<IfcFace>();
-                    foreach(var tsel in _brepSimpleClone._tesselates)
-                    {
-                        DoTesselate(tsel, ref faces);
-                    }
-                    if (faces.Count > 0)
-                    {
-                        // All tessellated faces from every tessellation of the part form one
-                        // closed shell and one faceted brep.
-                        IfcFacetedBrep bRep = new IfcFacetedBrep(new IfcClosedShell(faces));
-                        this.AddShape(bRep, "Brep");
                     }
                 }
             }

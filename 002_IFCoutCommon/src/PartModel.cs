@@ -54,14 +54,18 @@ namespace IFCoutCommon
         public StringCollection entNames;
         public string Name;
         public bool _IsInsulation;
+        public int RED, BLUE, GREEN;
 
         /// <summary>
-        /// The colours, the ellipse flag and the face count are the plug-in's; nothing here reads them.
+        /// The ellipse flag and the face count are the plug-in's; nothing here reads them.
         /// </summary>
         public BrepSimpleClone(StringCollection entNames, int iEllipCylinder, string Name, int RED, int BLUE, int GREEN, int _iFaceCount)
         {
             this.entNames = entNames;
             this.Name = Name;
+            this.RED = RED;
+            this.BLUE = BLUE;
+            this.GREEN = GREEN;
         }
     }
 
@@ -170,8 +174,15 @@ namespace IFCoutCommon
         public PointXYZ startPt, endPt;
     }
 
+    /// <summary>
+    /// Half a turn at Radius from StartDir (centre to the first end arc's start) about Normal (that
+    /// arc's); a reducer is a full turn from Radius at startPt to Radius2 at endPt.
+    /// </summary>
     public class IFCHalfCylinder : IFCCylinder
     {
+        public VectorXYZ StartDir, Normal;
+        public double Radius2;
+        public bool IsReducer;
     }
 
     public class IFCTorus

@@ -519,12 +519,17 @@ namespace IFCout_Cloud_AS
             {
                 var c1 = (CircularArc3d)item._curves[0];
                 var c2 = (CircularArc3d)item._curves[1];
+                var dir = c1.StartPoint - c1.Center;
                 ret._halfCylinders.Add(new IFCoutCommon.IFCHalfCylinder
                 {
                     bIsVoid = item.bIsVoid,
                     Radius = c1.Radius,
                     startPt = new IFCoutCommon.PointXYZ(c1.Center.X, c1.Center.Y, c1.Center.Z),
-                    endPt = new IFCoutCommon.PointXYZ(c2.Center.X, c2.Center.Y, c2.Center.Z)
+                    endPt = new IFCoutCommon.PointXYZ(c2.Center.X, c2.Center.Y, c2.Center.Z),
+                    StartDir = new IFCoutCommon.VectorXYZ(dir.X, dir.Y, dir.Z),
+                    Normal = new IFCoutCommon.VectorXYZ(c1.Normal.X, c1.Normal.Y, c1.Normal.Z),
+                    Radius2 = c2.Radius,
+                    IsReducer = item._isReducer
                 });
             }
             ret._externalSurfaces = brep._externalSurfaces.ConvertAll(e => new IFCoutCommon.IFCExternalSurface());

@@ -21,6 +21,7 @@ namespace GeometryGym.Ifc
     {
         readonly double[] _xyz;
         public IfcCartesianPoint(DatabaseIfc db, double x, double y, double z) : base(db) { _xyz = new[] { x, y, z }; }
+        public IfcCartesianPoint(DatabaseIfc db, double x, double y) : base(db) { _xyz = new[] { x, y }; }
         internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { _xyz }; }
     }
 
@@ -202,6 +203,43 @@ namespace GeometryGym.Ifc
         { _item = item; _type = type; item.Database.GetContext(); }
         internal override IEnumerable<object> Args(ReleaseVersion release)
         { return new object[] { Database.GetContext(), "Body", _type.ToString(), new[] { _item } }; }
+    }
+
+    public class IfcColourRgb : BaseClassIfc
+    {
+        readonly double _red, _green, _blue;
+        public IfcColourRgb(DatabaseIfc db, double red, double green, double blue) : base(db) { _red = red; _green = green; _blue = blue; }
+        internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { null, _red, _green, _blue }; }
+    }
+
+    /// <summary>Attributes in the same order in IFC2X3, IFC4 and IFC4X3 (Transparency is Shading's from IFC4).</summary>
+    public class IfcSurfaceStyleRendering : BaseClassIfc
+    {
+        readonly IfcColourRgb _colour;
+        readonly double _transparency;
+        public IfcSurfaceStyleRendering(IfcColourRgb colour, double transparency) : base(colour.Database) { _colour = colour; _transparency = transparency; }
+        internal override IEnumerable<object> Args(ReleaseVersion release)
+        { return new object[] { _colour, _transparency, null, null, null, null, null, null, new Raw(".NOTDEFINED.") }; }
+    }
+
+    public class IfcSurfaceStyle : BaseClassIfc
+    {
+        readonly IfcSurfaceStyleRendering _rendering;
+        public IfcSurfaceStyle(IfcSurfaceStyleRendering rendering) : base(rendering.Database) { _rendering = rendering; }
+        internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { null, new Raw(".BOTH."), new[] { _rendering } }; }
+    }
+
+    /// <summary>IFC2X3 styles an item only through an IfcPresentationStyleAssignment.</summary>
+    public class IfcStyledItem : BaseClassIfc
+    {
+        readonly IfcGeometricRepresentationItem _item;
+        readonly BaseClassIfc _style;
+        public IfcStyledItem(IfcGeometricRepresentationItem item, IfcSurfaceStyle style) : base(item.Database)
+        {
+            _item = item;
+            _style = Database.Release == ReleaseVersion.IFC2x3 ? Database.Ent("IfcPresentationStyleAssignment", (object)new[] { style }) : style;
+        }
+        internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { _item, new[] { _style }, null }; }
     }
 
     public class IfcProductDefinitionShape : BaseClassIfc

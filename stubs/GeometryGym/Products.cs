@@ -18,6 +18,12 @@ namespace GeometryGym.Ifc
     {
         internal readonly List<IfcObjectDefinition> Contained = new List<IfcObjectDefinition>();
         public IfcBuilding(DatabaseIfc db, string name) : base(db) { Name = name; }
+        internal void Contain(IfcObjectDefinition product)
+        {
+            if (Contained.Count == 0)
+                new IfcRelationship(Database, "IfcRelContainedInSpatialStructure", Contained, this);
+            Contained.Add(product);
+        }
         internal override IEnumerable<object> Args(ReleaseVersion release)
         { return base.Args(release).Concat(new object[] { null, null, null, new Raw(".ELEMENT."), null, null, null }); }
     }
@@ -77,6 +83,12 @@ namespace GeometryGym.Ifc
             { "IfcElectricMotor", "IfcEnergyConversionDevice" }, { "IfcCompressor", "IfcFlowMovingDevice" }, { "IfcUnitaryEquipment", "IfcEnergyConversionDevice" },
         };
         static readonly string[] Typed2x3 = { "IfcRailing", "IfcSlab", "IfcStair", "IfcFooting", "IfcCovering" };
+        // Predefined types that the schemas before this one do not hold (where they have the attribute).
+        static readonly Dictionary<object, ReleaseVersion> Since = new Dictionary<object, ReleaseVersion>
+        {
+            { IfcStairTypeEnum.LADDER, ReleaseVersion.IFC4X3 }, { IfcPlateTypeEnum.WEB_PLATE, ReleaseVersion.IFC4X3 },
+            { IfcHeatExchangerTypeEnum.TURNOUTHEATING, ReleaseVersion.IFC4X3 },
+        };
         readonly IfcObjectPlacement _placement;
         readonly IfcProductDefinitionShape _representation;
 
@@ -85,11 +97,7 @@ namespace GeometryGym.Ifc
             _placement = placement;
             _representation = representation;
             if (host is IfcBuilding building)
-            {
-                if (building.Contained.Count == 0)
-                    new IfcRelationship(Database, "IfcRelContainedInSpatialStructure", building.Contained, building);
-                building.Contained.Add(this);
-            }
+                building.Contain(this);
             else
                 new IfcRelationship(Database, "IfcRelVoidsElement", host, this);
         }
@@ -103,18 +111,52 @@ namespace GeometryGym.Ifc
         {
             List<object> args = base.Args(release).Concat(new object[] { _placement, _representation, null }).ToList();
             string name = StepName(release);
+            object type = Type;
+            ReleaseVersion since;
+            if (type != null && Since.TryGetValue(type, out since) && release < since && (release != ReleaseVersion.IFC2x3 || Typed2x3.Contains(name)))
+            {
+                args[4] = type.ToString();
+                type = new Raw(".USERDEFINED.");
+            }
             if (name == "IfcMechanicalFastener")
                 args.AddRange(new object[] { null, null });
             if (release != ReleaseVersion.IFC2x3)
             {
                 if (!(this is IfcVirtualElement) || release == ReleaseVersion.IFC4X3)
-                    args.Add(Type);
+                    args.Add(type);
             }
             else if (Typed2x3.Contains(name))
-                args.Add(Type);
+                args.Add(type);
             else if (name == "IfcBuildingElementProxy" || name == "IfcDistributionControlElement")
                 args.Add(null);
             return args;
+        }
+    }
+
+    public class IfcGridAxis : BaseClassIfc
+    {
+        readonly string _tag;
+        readonly IfcCurve _curve;
+        readonly bool _sameSense;
+        public IfcGridAxis(string tag, IfcCurve curve, bool sameSense) : base(curve.Database) { _tag = tag; _curve = curve; _sameSense = sameSense; }
+        internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { _tag, _curve, _sameSense }; }
+    }
+
+    /// <summary>A grid in its building; PredefinedType (from IFC4) is left unset.</summary>
+    public class IfcGrid : IfcObjectDefinition
+    {
+        readonly IfcObjectPlacement _placement;
+        readonly List<IfcGridAxis> _uAxes, _vAxes;
+        public IfcGrid(IfcBuilding host, IfcObjectPlacement placement, List<IfcGridAxis> uAxes, List<IfcGridAxis> vAxes) : base(host.Database)
+        {
+            _placement = placement;
+            _uAxes = uAxes;
+            _vAxes = vAxes;
+            host.Contain(this);
+        }
+        internal override IEnumerable<object> Args(ReleaseVersion release)
+        {
+            return base.Args(release).Concat(new object[] { _placement, null, _uAxes, _vAxes, null }).Concat(release == ReleaseVersion.IFC2x3 ? new object[0] : new object[] { null });
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -44,6 +45,107 @@ namespace IFCoutCommon.Tests
                 foreach (Match r in Regex.Matches(Regex.Replace(line.Substring(line.IndexOf('=')), "'([^']|'')*'", "''"), @"#\d+"))
                     Assert.Contains(r.Value, ids);
             return data;
+        }
+
+        static List<double[]> Points(string[] data)
+        {
+            return data.Select(l => Regex.Match(l, @"=IFCCARTESIANPOINT\(\((.*)\)\);$")).Where(m => m.Success)
+                .Select(m => m.Groups[1].Value.Split(',').Select(v => double.Parse(v, CultureInfo.InvariantCulture)).ToArray()).ToList();
+        }
+
+        static string[] Write(int mode, string name, BrepSimpleClone part, bool showColor = false, IFCVersion release = IFCVersion.IFC4)
+        {
+            string path = NewPath(name);
+            EntryPoint p = new EntryPoint(mode, path, release, showColor);
+            p.GenerateIFCModel(part, false);
+            Assert.True(p.CreateTheIFCFile(), p.csMessage);
+            return ReadStep(path, release == IFCVersion.IFC2x3 ? "IFC2X3" : "IFC4");
+        }
+
+        [Fact]
+        public void ElbowLiesWithinItsAngles()
+        {
+            BrepSimpleClone part = Part("Elbow");
+            part._toruses.Add(new IFCTorus { MajorRadius = 100, MinorRadius = 10, ds21 = 0, ds22 = Math.PI / 2, Center = new PointXYZ(0, 0, 0),
+                AxisOfSymmetry = new VectorXYZ(0, 0, 1), ReferenceAxis = new VectorXYZ(1, 0, 0) });
+            List<double[]> pts = Points(Write(0, "elbow.ifc", part));
+            Assert.All(pts, c => Assert.True(c[0] > -1e-9 && c[1] > -1e-9, string.Join(",", c)));
+            Assert.Contains(pts, c => Math.Abs(c[0]) < 1e-9 && Math.Abs(c[1] - 110) < 1e-9);
+        }
+
+        [Fact]
+        public void SphereWithoutPolesGivesABrep()
+        {
+            BrepSimpleClone part = Part("ASTBEAM");
+            part._spheres.Add(new IFCSphere { Radius = 5, Center = new PointXYZ(10, 0, 0), northPole = new PointXYZ(), southPole = new PointXYZ() });
+            string[] data = Write(1, "sphere.ifc", part);
+            Assert.Single(data, l => l.Contains("=IFCFACETEDBREP("));
+            Assert.DoesNotContain(data, l => l.Contains("NaN"));
+            Assert.Contains(Points(data), c => Math.Abs(c[0] - 15) < 1e-9 || Math.Abs(c[0] - 5) < 1e-9);
+        }
+
+        [Fact]
+        public void HalfCylinderTurnsFromItsStartDirectionAndReducerSpansItsTwoCircles()
+        {
+            BrepSimpleClone part = Part("Reducer");
+            part._halfCylinders.Add(new IFCHalfCylinder { Radius = 10, startPt = new PointXYZ(0, 0, 0), endPt = new PointXYZ(0, 0, 50),
+                StartDir = new VectorXYZ(1, 0, 0), Normal = new VectorXYZ(0, 0, 1) });
+            part._halfCylinders.Add(new IFCHalfCylinder { IsReducer = true, Radius = 20, Radius2 = 12, startPt = new PointXYZ(100, 0, 0),
+                endPt = new PointXYZ(100, 8, 40), StartDir = new VectorXYZ(1, 0, 0), Normal = new VectorXYZ(0, 0, 1) });
+            string[] data = Write(0, "halfcylinder.ifc", part);
+            Assert.Equal(2, data.Count(l => l.Contains("=IFCFACETEDBREP(")));
+            List<double[]> pts = Points(data);
+            Assert.All(pts.Where(c => c[0] < 50), c => Assert.True(c[1] > -1e-9, string.Join(",", c)));
+            Assert.Contains(pts, c => Math.Abs(c[1] - 10) < 1e-9 && c[2] == 50);
+            // The reducer's ends are circles of its two radii about its two (offset) centres.
+            Assert.Equal(48, pts.Count(c => c[0] > 50));
+            Assert.All(pts.Where(c => c[0] > 50), c => Assert.Equal(c[2] == 0 ? 20 : 12, Math.Sqrt(Math.Pow(c[0] - 100, 2) + Math.Pow(c[1] - (c[2] == 0 ? 0 : 8), 2)), 6));
+        }
+
+        [Fact]
+        public void ShowColorStylesEachShapeOfThePart()
+        {
+            foreach (bool show in new[] { true, false })
+            {
+                BrepSimpleClone part = new BrepSimpleClone(new StringCollection(), 0, "part", 255, 51, 0, 0);
+                part._plnt.PnPClassName = "ASTBEAM";
+                part._plnt.Transparency = 0.4;
+                part._cylinders.Add(new IFCCylinder { Radius = 5, startPt = new PointXYZ(0, 0, 0), endPt = new PointXYZ(0, 0, 100) });
+                part._spheres.Add(new IFCSphere { Radius = 5, Center = new PointXYZ(0, 0, 0) });
+                string[] data = Write(1, "colour" + show + ".ifc", part, show, IFCVersion.IFC2x3);
+                Assert.Equal(show ? 2 : 0, data.Count(l => Regex.IsMatch(l, @"=IFCSTYLEDITEM\(#\d+,\(#\d+\),\$\);")));
+                Assert.Equal(show ? 2 : 0, data.Count(l => Regex.IsMatch(l, @"=IFCPRESENTATIONSTYLEASSIGNMENT\(\(#\d+\)\);")));
+                Assert.Equal(show ? 1 : 0, data.Count(l => l.EndsWith("=IFCCOLOURRGB($,1.,0.,0.2);")));
+                Assert.Equal(show ? 1 : 0, data.Count(l => Regex.IsMatch(l, @"=IFCSURFACESTYLERENDERING\(#\d+,0\.4,\$,\$,\$,\$,\$,\$,\.NOTDEFINED\.\);")));
+            }
+        }
+
+        [Fact]
+        public void SetFeaturesWritesGridWithTaggedAxes()
+        {
+            string path = NewPath("grid.ifc");
+            EntryPoint p = new EntryPoint(1, path, IFCVersion.IFC4, false);
+            p.SetFeatures(new List<Feature> { new Feature { Tag1 = "A", EndPt = new PointXYZ(6000, 0, 0) }, new Feature { Tag1 = "B", StartPt = new PointXYZ(0, 5000, 0), EndPt = new PointXYZ(6000, 5000, 0) } },
+                new List<Feature> { new Feature { Tag1 = "1", EndPt = new PointXYZ(0, 5000, 0) } });
+            Assert.True(p.CreateTheIFCFile(), p.csMessage);
+
+            string[] data = ReadStep(path, "IFC4");
+            Assert.Contains(data, l => Regex.IsMatch(l, @"=IFCGRID\('[^']{22}',#\d+,'Grid',\$,\$,#\d+,\$,\(#\d+,#\d+\),\(#\d+\),\$,\$\);"));
+            foreach (string tag in new[] { "A", "B", "1" })
+                Assert.Contains(data, l => Regex.IsMatch(l, @"=IFCGRIDAXIS\('" + tag + @"',#\d+,\.T\.\);"));
+            Assert.Contains(data, l => l.EndsWith("=IFCCARTESIANPOINT((6000.,5000.));"));
+        }
+
+        [Fact]
+        public void SteelModelTessellationWritesItsFaces()
+        {
+            BrepSimpleClone part = Part("3DSOLID");
+            PointXYZ a = new PointXYZ(0, 0, 0), b = new PointXYZ(10, 0, 0), c = new PointXYZ(0, 10, 0), d = new PointXYZ(0, 0, 10);
+            part._tesselates.Add(new IFCTessellate { _AllPoints = new List<List<PointXYZ>> { new List<PointXYZ> { a, c, b }, new List<PointXYZ> { a, b, d }, new List<PointXYZ> { a, d, c }, new List<PointXYZ> { b, c, d } } });
+            string[] data = Write(1, "mesh.ifc", part);
+            Assert.Single(data, l => l.Contains("=IFCFACETEDBREP("));
+            Assert.Equal(4, data.Count(l => l.Contains("=IFCFACE(")));
+            Assert.Contains(data, l => l.EndsWith("=IFCCARTESIANPOINT((0.,0.,10.));"));
         }
 
         [Fact]

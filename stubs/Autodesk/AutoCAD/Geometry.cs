@@ -77,7 +77,8 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public Point3d Center { get; }
         public double Radius { get; }
-        private readonly Vector3d Normal, ReferenceVector;
+        public Vector3d Normal { get; }
+        private readonly Vector3d ReferenceVector;
         private readonly double StartAngle, EndAngle;
 
         public CircularArc3d(Point3d center, Vector3d normal, Vector3d refVec, double radius, double startAngle, double endAngle)
