@@ -514,7 +514,8 @@ namespace IFCout_Cloud_AS
         }
         /// <summary>
         /// A half cylinder becomes its axis from the centre of the first end arc to the second, at
-        /// the first arc's radius. External surfaces (hatches) hand on their points; NURBS surfaces
+        /// the first arc's radius, turning from that arc's start about its normal; a reducer also
+        /// carries the second arc's radius. External surfaces (hatches) hand on their points; NURBS surfaces
         /// and texts carry nothing the exchange types hold: one empty record is handed on for each.
         /// </summary>
         private static void CvtOthers(BrepSimpleClone brep, ref IFCoutCommon.BrepSimpleClone ret)
