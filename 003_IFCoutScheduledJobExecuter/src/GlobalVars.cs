@@ -187,7 +187,7 @@ public static class GlobalVars
         }
         catch
         {
-
+            throw;
         }
     }
 
@@ -210,11 +210,9 @@ public static class GlobalVars
             if (reader != null)
             {
 
-                System.IO.StreamReader file = new System.IO.StreamReader(jobfile);
+                using (System.IO.StreamReader file = new System.IO.StreamReader(jobfile))
                 if (file != null)
                 {
-                    // The reader is closed only on success. If Deserialize throws, the stream is
-                    // left open until collection.
                     CloudSettings = reader.Deserialize(file) as IFCoutScheduledJobExecuter.IFCCloudSettings;
                     file.Close();
                     if (CloudSettings != null)
@@ -249,7 +247,7 @@ public static class GlobalVars
             new XmlSerializer(typeof(IFCoutScheduledJobExecuter.ScheduleData));
             if (reader != null)
             {
-                System.IO.StreamReader file = new System.IO.StreamReader(jobfile);
+                using (System.IO.StreamReader file = new System.IO.StreamReader(jobfile))
                 if (file != null)
                 {
                     // The ref parameter is assigned only when deserialization completes. On an

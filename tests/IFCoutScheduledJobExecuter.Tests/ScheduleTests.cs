@@ -50,12 +50,19 @@ public class ScheduleTests : IDisposable
             GlobalVars.ProcessOneConfiguration(schedule.ConfigFiles[1], schedule);
             Assert.Equal(new[] { "SETVAR", "USERS1", _folder + "\\Steel.ifcc", "netload", "dbx.dll", "netload", "app.dll", "MDCIFCoutCloud_AS", "FileDia", "1" },
                 File.ReadAllLines(script));
+            Assert.Contains("Ending Scheduled job :Steel", output.ToString());
+
+            // A program that cannot be started is reported, not logged as ended.
+            output.GetStringBuilder().Clear();
+            schedule.ConfigFiles[0].AutoCADLocation = Path.Combine(_folder, "missing.exe");
+            GlobalVars.ProcessOneConfiguration(schedule.ConfigFiles[0], schedule);
+            Assert.Contains("Error 1 starting job :Nightly", output.ToString());
+            Assert.DoesNotContain("Ending Scheduled job", output.ToString());
         }
         finally
         {
             Console.SetOut(console);
         }
-        Assert.Contains("Ending Scheduled job :Steel", output.ToString());
         string[] steps = File.ReadAllLines(Path.Combine(_folder, "acad.log"));
         Assert.Equal(2, Array.FindAll(steps, l => l == "acad: script ended").Length);
         Assert.Contains("acad: /product ADVS", steps);

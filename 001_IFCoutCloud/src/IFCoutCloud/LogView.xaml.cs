@@ -220,8 +220,8 @@ namespace IFCoutCloud
 
         private void DeleteButton_Click(object sender, RoutedEventArgs e)
         {
-            // SelectedItems holds the display names, not paths, so each path is rebuilt as folder
-            // + name + ".txt".
+            // SelectedItems holds the display names, not paths, so each path is looked up by the
+            // name's place in the list.
             IList sel = LogFilesList.SelectedItems;
             if (sel.Count > 0)
             {
@@ -235,7 +235,7 @@ namespace IFCoutCloud
                     // skipped and the rest are still attempted.
                     try
                     {
-                        File.Delete(Path.Combine(folder, s) + ".txt");
+                        File.Delete(_logFilePaths[LogFilesList.Items.IndexOf(s)]);
                     }
                     catch { }
                 }

@@ -624,7 +624,7 @@ namespace IFCoutCloud
                 if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD))
                 {
                     XmlSerializer deserializer = new XmlSerializer(typeof(List<CustomizedProps>));
-                    StreamReader reader = new StreamReader(FileName);
+                    using (StreamReader reader = new StreamReader(FileName))
                     if (reader != null)
                     {
                         List<CustomizedProps> ndData = (List<CustomizedProps>)deserializer.Deserialize(reader);
@@ -652,7 +652,8 @@ namespace IFCoutCloud
                     {
                         PropertyList = PropertyList.OrderBy(n => n.Name).ToList();
                         PropertiesListView.ItemsSource = PropertyList;
-                        _IFCCloudSettings.PropFileNameACAD = FileName;
+                        if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D) _IFCCloudSettings.PropFileNamePlant = FileName;
+                        else _IFCCloudSettings.PropFileNameACAD = FileName;
                     }
                     else
                     {
@@ -662,7 +663,7 @@ namespace IFCoutCloud
                 else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.ADS)
                 {
                     XmlSerializer deserializer = new XmlSerializer(typeof(List<TreeItemExport>));
-                    StreamReader reader = new StreamReader(FileName);
+                    using (StreamReader reader = new StreamReader(FileName))
                     if (reader != null)
                     {
                         treeExport = (List<TreeItemExport>)deserializer.Deserialize(reader);
@@ -756,7 +757,7 @@ namespace IFCoutCloud
                     _IFCCloudSettings.NumProps = inum.ToString();
                     _IFCCloudSettings.PropertyList = PropertyList;
                 }
-                else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD)
+                else if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.ADT))
                 {
                     foreach (Topic t in PropertyList)
                     {
@@ -787,7 +788,7 @@ namespace IFCoutCloud
                 if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD))
                 {
                     XmlSerializer deserializer = new XmlSerializer(typeof(List<Topic>));
-                    StreamReader reader = new StreamReader(FileName);
+                    using (StreamReader reader = new StreamReader(FileName))
                     if (reader != null)
                     {
                         PropertyList = (List<Topic>)deserializer.Deserialize(reader);
@@ -797,7 +798,8 @@ namespace IFCoutCloud
                     {
                         PropertyList = PropertyList.OrderBy(n => n.Name).ToList();
                         PropertiesListView.ItemsSource = PropertyList;
-                        _IFCCloudSettings.PropFileNameACAD = FileName;
+                        if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D) _IFCCloudSettings.PropFileNamePlant = FileName;
+                        else _IFCCloudSettings.PropFileNameACAD = FileName;
                     }
                     else
                     {
