@@ -265,14 +265,17 @@ namespace IFCoutCommon
 
             try
             {
-                // The advanced faces built from NURBS surfaces are gathered here, but no shape is
-                // added from them in this method.
+                // The advanced faces built from NURBS surfaces become one advanced brep.
                 if (_brepSimpleClone._nurbSurfaces.Count > 0)
                 {
                     List<IfcAdvancedFace> faces = new List<IfcAdvancedFace>();
                     foreach (IFCNurbSurface pl in _brepSimpleClone._nurbSurfaces)
                     {
                         SetFacesFromNurbSurface(pl, ref faces);
+                    }
+                    if (faces.Count > 0)
+                    {
+                        AddShape(new IfcAdvancedBrep(faces), "AdvancedBrep");
                     }
 
                 }

@@ -372,13 +372,14 @@ namespace IFCoutCommon
             {
                 if (_brepSimpleClone._nurbSurfaces.Count > 0)
                 {
-                    // The faces built from NURBS surfaces go into this local list only. Nothing in
-                    // this method adds them as a shape.
+                    // The faces built from NURBS surfaces become one advanced brep.
                     List<IfcAdvancedFace> faces = new List<IfcAdvancedFace>();
                     foreach (var ns in _brepSimpleClone._nurbSurfaces)
                     {
 						SetFacesFromNurbSurface(ns, ref faces);
                     }
+                    if (faces.Count > 0)
+                        this.AddShape(new IfcAdvancedBrep(faces), "AdvancedBrep");
                 }
             }
             catch
@@ -505,8 +506,8 @@ namespace IFCoutCommon
                 {
                     try
                     {
-                        // Each curve becomes its own "Curve3D" shape. Polylines are exported line
-                        // segment by line segment, and their Arcs list is read but not exported.
+                        // Each curve becomes its own "Curve3D" shape. Polylines are exported segment
+                        // by segment, their lines and then their arcs.
                         foreach (var crv in brepSimpleClone._curves)
                         {
                             if (crv is CELine)
@@ -578,6 +579,12 @@ namespace IFCoutCommon
                                         IfcPolyline ln = new IfcPolyline(start, end);
                                         this.AddShape(ln, "Curve3D");
                                     }
+                                    foreach (var arc in _arcs)
+                                    {
+                                        IfcTrimmedCurve aCr = null;
+                                        SetArc(ref aCr, arc);
+                                        this.AddShape(aCr, "Curve3D");
+                                    }
                                 }
                             }
                             else
@@ -607,16 +614,16 @@ namespace IFCoutCommon
                                          cl.CalculatedRadius);
                                     // directed wrt position3d
                                      circle.Position = position;
-                                      bool bSense = false;
+                                      bool bSense = true;
                                       IfcTrimmingSelect ifc1 
                                           = new IfcTrimmingSelect(pt2);
                                     IfcTrimmingSelect ifc2
                                         = new IfcTrimmingSelect(pt3);
                                        IfcTrimmedCurve curve
-                                           = new IfcTrimmedCurve(circle, ifc1,ifc2, bSense,IfcTrimmingPreference.PARAMETER);
+                                           = new IfcTrimmedCurve(circle, ifc1,ifc2, bSense,IfcTrimmingPreference.CARTESIAN);
                                     if (!curve.SenseAgreement)
                                     {
-                                        curve = new IfcTrimmedCurve(circle, ifc1, ifc2, (!bSense), IfcTrimmingPreference.PARAMETER);
+                                        curve = new IfcTrimmedCurve(circle, ifc1, ifc2, (!bSense), IfcTrimmingPreference.CARTESIAN);
                                     }
 
                                     this.AddShape(curve, "Curve3D");
@@ -799,10 +806,11 @@ namespace IFCoutCommon
                 return;
             }
             
-            // A weld is created from _rep as it stands on entry. This check comes before the line
-            // that rebuilds _rep from ShapeArray.
+            // A weld builds its own _rep from ShapeArray (none when it has no shapes) and is created
+            // even without shapes.
             if (_currentPart.PnPClassName.ToUpper().Equals("ASTWELD", StringComparison.CurrentCultureIgnoreCase))
             {        
+                _rep = ShapeArray.Count > 0 ? new IfcProductDefinitionShape(ShapeArray) : null;
                 IfcFastener fast = new IfcFastener(_building, null, _rep);
                 fast.PredefinedType = IfcFastenerTypeEnum.WELD;
                 SetProperties(fast, "WELD");

@@ -6,7 +6,7 @@ namespace GeometryGym.Ifc
 {
     public enum IfcBooleanOperator { UNION, DIFFERENCE }
     public enum IfcTrimmingPreference { CARTESIAN, PARAMETER }
-    public enum ShapeRepresentationType { Brep, CSG, Curve3D, GeometricCurveSet, SurfaceModel, SweptSolid }
+    public enum ShapeRepresentationType { Brep, CSG, Curve3D, GeometricCurveSet, SurfaceModel, SweptSolid, AdvancedBrep }
 
     public interface IfcBooleanOperand { }
     public interface IfcGeometricSetSelect { }
@@ -90,6 +90,13 @@ namespace GeometryGym.Ifc
     {
         readonly IfcClosedShell _outer;
         public IfcFacetedBrep(IfcClosedShell outer) : base(outer.Database) { _outer = outer; }
+        internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { _outer }; }
+    }
+
+    public class IfcAdvancedBrep : IfcSolidModel
+    {
+        readonly IfcClosedShell _outer;
+        public IfcAdvancedBrep(List<IfcAdvancedFace> faces) : base(faces[0].Database) { _outer = new IfcClosedShell(faces.ConvertAll(f => (IfcFace)f)); }
         internal override IEnumerable<object> Args(ReleaseVersion release) { return new object[] { _outer }; }
     }
 

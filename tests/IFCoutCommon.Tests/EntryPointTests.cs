@@ -195,6 +195,38 @@ namespace IFCoutCommon.Tests
         }
 
         [Fact]
+        public void SteelPolylineWritesItsArcs()
+        {
+            BrepSimpleClone part = Part("LWPOLYLINE");
+            CEPolyline pl = new CEPolyline();
+            pl.Lines.Add(new CELine { StartPt = new PointXYZ(0, 0, 0), EndPt = new PointXYZ(7, 0, 0) });
+            pl.Arcs.Add(new CEArc { Pt1 = new PointXYZ(7, 2, 0), Pt2 = new PointXYZ(7, 0, 0), Pt3 = new PointXYZ(7, 4, 0), CalculatedRadius = 2 });
+            part._curves.Add(pl);
+            string[] data = Write(1, "steelpolyline.ifc", part);
+            Assert.Single(data, l => l.Contains("=IFCPOLYLINE("));
+            Assert.Single(data, l => Regex.IsMatch(l, @"=IFCTRIMMEDCURVE\(#\d+,\(#\d+\),\(#\d+\),\.T\.,\.CARTESIAN\.\);"));
+        }
+
+        [Fact]
+        public void WeldGetsItsOwnShape()
+        {
+            string path = NewPath("weld.ifc");
+            EntryPoint p = new EntryPoint(1, path, IFCVersion.IFC4, false);
+            BrepSimpleClone beam = Part("ASTBEAM"), weld = Part("ASTWELD");
+            beam._cylinders.Add(new IFCCylinder { Radius = 5, startPt = new PointXYZ(0, 0, 0), endPt = new PointXYZ(0, 0, 100) });
+            weld._spheres.Add(new IFCSphere { Radius = 3, Center = new PointXYZ(0, 0, 100) });
+            p.GenerateIFCModel(beam, false);
+            p.GenerateIFCModel(weld, false);
+            Assert.True(p.CreateTheIFCFile(), p.csMessage);
+
+            string[] data = ReadStep(path, "IFC4");
+            string shape = Regex.Match(data.Single(l => l.Contains("=IFCFASTENER(")), @",(#\d+),\$,\.WELD\.\);$").Groups[1].Value;
+            string beamShape = Regex.Match(data.Single(l => l.Contains("=IFCBEAM(")), @",(#\d+),\$,\.BEAM\.\);$").Groups[1].Value;
+            Assert.NotEqual(beamShape, shape);
+            Assert.Contains(data, l => l.StartsWith(shape + "=IFCPRODUCTDEFINITIONSHAPE("));
+        }
+
+        [Fact]
         public void SteelPartGetsElementOfItsRoleWithHolesCut()
         {
             string path = NewPath("steel.ifc");
