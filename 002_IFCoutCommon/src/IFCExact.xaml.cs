@@ -759,7 +759,7 @@ namespace IFCoutCommon
                     {
                         Email = "NA";
                     }
-                    string sURL = "https://productvalidation.example/api/ErrorLog/" + pa + "||" + sprod + "|| " + Email + "||VELRENIA||" + smsg;
+                    string sURL = "https://productvalidation.example/api/ErrorLog/" + pa + "||" + sprod + "|| " + Email + "||VELRENIA||" + Uri.EscapeDataString(smsg);
                     GetCode(sURL);
                 }
                 catch

@@ -300,10 +300,9 @@ namespace IFCoutCommon
             else if (StructuralName.Equals("AcPpDb3dPipeInlineAsset", StringComparison.CurrentCultureIgnoreCase))
             {
 
-                // The pipe fitting is created before the class name is tested. In the Valve and
-                // connector branches it stays in the model as well, next to the element those
-                // branches create.
-                IfcPipeFitting pipeFit = new IfcPipeFitting(_building, null, _rep, null);
+                // The pipe fitting is created before the class name is tested, except for a Valve,
+                // which becomes a valve alone; the connector branch types this same fitting.
+                IfcPipeFitting pipeFit = plnt.PnPClassName.Equals("Valve", StringComparison.CurrentCultureIgnoreCase) ? null : new IfcPipeFitting(_building, null, _rep, null);
                 // Apart from the Valve and connector branches, these class-name comparisons are
                 // case-sensitive. A name that matches none of them becomes a junction.
                 if (plnt.PnPClassName.Equals("Elbow"))
@@ -337,7 +336,7 @@ namespace IFCoutCommon
                 }
                 else if (plnt.PnPClassName.Equals("ACPPCONNECTOR", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    IfcPipeFitting iIp = new IfcPipeFitting(_building, null, _rep, null);
+                    IfcPipeFitting iIp = pipeFit;
                     iIp.PredefinedType = IfcPipeFittingTypeEnum.CONNECTOR;
                     iIp.Name = plnt.PnPClassName;
                     SetProperties(iIp, "Connector");

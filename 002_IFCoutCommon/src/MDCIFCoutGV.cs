@@ -111,11 +111,12 @@ namespace IFCoutCommon
                       "&sl=" + fromLanguage +
                       "&tl=" + csTo +
                       "&dt=t&q=" + HttpUtility.UrlEncode(word);
-            var webClient = new WebClient
+            string result;
+            using (var webClient = new WebClient
             {
                 Encoding = Encoding.UTF8
-            };
-            var result = webClient.DownloadString(url);
+            })
+                result = webClient.DownloadString(url);
             try
             {
                 // Takes the text from character 4 up to the next double quote. A reply that is too
