@@ -131,6 +131,7 @@ namespace IFCout_Cloud_AS
         private void CancelButton_Click(object sender, RoutedEventArgs e) {
             MessageBoxResult dialogResult = MessageBox.Show("Are you sure you want to end export now?", "Close Confirmation", System.Windows.MessageBoxButton.YesNo);
             if (dialogResult == MessageBoxResult.Yes) {
+                CancellationPending = true;
                 this.Close();
             }
         }
@@ -1010,7 +1011,7 @@ namespace IFCout_Cloud_AS
         private void Tesselate(MDCIFCoutDBX.ExplodedSolids.MgExplodedSolids mgExplode, Autodesk.AutoCAD.DatabaseServices.Transaction acTrans, ref Plant3DPartData plnt, Autodesk.AutoCAD.DatabaseServices.ObjectId id,  ref List<BrepSimpleClone> _AllBreps , bool bExportMesh) {
             int iCount = 0;
             System.Collections.Specialized.StringCollection sc = new System.Collections.Specialized.StringCollection();
-            using (mgExplode) {
+            {
                 var Use2Apis = 1;
                 bExportMesh = true;
                 bool WithFacets = true;
