@@ -64,8 +64,9 @@ namespace IFCout_Cloud_AS
             {
                 // A drawing that fails to open is reported, and the remaining ones are still
                 // counted.
+                Autodesk.AdvanceSteel.CADLink.Database.Database _db = null;
                 try {
-                    Autodesk.AdvanceSteel.CADLink.Database.Database _db = Autodesk.AdvanceSteel.CADLink.Database.Database.CreateDatabase();
+                    _db = Autodesk.AdvanceSteel.CADLink.Database.Database.CreateDatabase();
                     _db.Open(dbIds.FileName);
                     Autodesk.AdvanceSteel.DocumentManagement.Document acDoc = new Autodesk.AdvanceSteel.DocumentManagement.Document();
                     acDoc.registerDatabase(_db);
@@ -73,9 +74,14 @@ namespace IFCout_Cloud_AS
                         DocumentManager.LockDocument(acDoc);
                         Autodesk.AutoCAD.DatabaseServices.Database acCurDb = (Autodesk.AutoCAD.DatabaseServices.Database) Autodesk.AutoCAD.Runtime.RXObject.Create(_db.Internal, false);
                         _iCount += (int)acCurDb.ApproxNumObjects;
+                        DocumentManager.UnlockDocument(acDoc);
+                        acDoc.deregisterDatabase(acDoc.CurrentDatabase);
+                        _db.ReleaseDatabase();
                     }
                 } catch (Exception exc) {
                     MDCIFCoutGV.WriteToCommand("Error reading drawing File: " + dbIds.FileName + " Error is " + exc.Message);
+                    if (_db != null)
+                        _db.ReleaseDatabase();
                 }
             }
             // The maximum is the sum of approximate object counts, e.g. drawings of 400 and 600
@@ -108,8 +114,8 @@ namespace IFCout_Cloud_AS
             // measured against the bar's maximum.
             this.ProgressBar.Value = e.ProgressPercentage;
             this.TextLabel.Text = "Processing...  " + e.ProgressPercentage.ToString() + " / " + _iCount.ToString() + " Aprox. [ " + _name + " ]";
-            this.ResultsBox.Items.Add(PnPClassName);
-            MDCIFCoutGV.LogFileLines.Add("\nExporting : " + PnPClassName);
+            this.ResultsBox.Items.Add(e.UserState);
+            MDCIFCoutGV.LogFileLines.Add("\nExporting : " + e.UserState);
         }
 
         void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
@@ -661,17 +667,17 @@ namespace IFCout_Cloud_AS
                     Autodesk.AutoCAD.Geometry.Vector3d p1vec1 = new Autodesk.AutoCAD.Geometry.Vector3d();
                     Autodesk.AutoCAD.Geometry.Vector3d p2vec1 = new Autodesk.AutoCAD.Geometry.Vector3d();
                     if (GetVector(obj[3], ref p1vec1) && GetVector(obj[4], ref p2vec1)) {
-                        double dia1 = 0;
-                        double dia2 = 0;
-                        if (GetDouble(obj[5], ref dia1) && GetDouble(obj[6], ref dia2)) {
+                        double rad1 = 0;
+                        double rad2 = 0;
+                        if (GetDouble(obj[5], ref rad1) && GetDouble(obj[6], ref rad2)) {
                             int bisVoid = 0;
                             if (GetInt(obj[7], ref bisVoid)) {
                                 // As with half cylinders, only a void flag of 0 produces geometry.
                                 if (bisVoid == 0) {
                                     // Each end becomes a full circle in the plane normal to its
                                     // vector.
-                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d1 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p1Cntr, p1vec1, dia1);
-                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d2 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p2Cntr, p2vec1, dia2);
+                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d1 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p1Cntr, p1vec1, rad1);
+                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d2 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p2Cntr, p2vec1, rad2);
                                     hc._curves.Add(c3d1);
                                     hc._curves.Add(c3d2);
                                     hc._surfaceType = SurfaceType.HalfCylinder;
@@ -987,9 +993,9 @@ namespace IFCout_Cloud_AS
                                 // numbered continuously and the progress bar follows the same
                                 // count.
                                 PnPClassName = jcnt.ToString() + "-" + plnt.PnPClassName.Replace("AST", "");
-                                // ReportProgress posts to the UI thread, which reads PnPClassName
-                                // and _name there to label the entry.
-                                worker.ReportProgress(jcnt);
+                                // ReportProgress posts to the UI thread with this member's name,
+                                // and the handler reads _name there to label the entry.
+                                worker.ReportProgress(jcnt, PnPClassName);
                                 jcnt++;
                                 _AllBreps.Add(brep);
                             } catch {
@@ -1146,6 +1152,8 @@ namespace IFCout_Cloud_AS
                         acDoc.registerDatabase(_db);
                     } catch (Exception exc) {
                         MDCIFCoutGV.WriteToCommand("Error reading drawing File: " + dbIds.FileName + " Error is " + exc.Message);
+                        if (_db != null)
+                            _db.ReleaseDatabase();
                         continue;
                     }
                     if (_db != null && acDoc != null) {
