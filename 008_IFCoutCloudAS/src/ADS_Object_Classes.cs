@@ -186,9 +186,9 @@ namespace IFCout_Cloud_AS
         protected string Material { get; set; }
 
         /// <summary>
-        /// The key "RoleDescription" is added here a second time, with the value already captured
-        /// by the ConstructionElement level. A consumer that builds a dictionary from propKeys will
-        /// therefore see that key twice.
+        /// The key "RoleDescription" is added here a second time, read here as well since the
+        /// ConstructionElement level runs only after this one. A consumer that builds a dictionary
+        /// from propKeys will therefore see that key twice.
         /// </summary>
         internal void SetParentData(AtomicElement atom)
         {
@@ -200,6 +200,7 @@ namespace IFCout_Cloud_AS
                 PreliminaryPartPrefix = atom.PreliminaryPartPrefix;
                 SinglePartNumber = atom.SinglePartNumber;
                 MainPartNumber = atom.MainPartNumber;
+                RoleDescription = atom.RoleDescription;
                 SinglePartPrefix = atom.SinglePartPrefix;
                 MainPartPrefix = atom.MainPartPrefix;
                 ItemNumber = atom.ItemNumber;

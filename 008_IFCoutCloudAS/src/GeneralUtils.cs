@@ -224,15 +224,17 @@ namespace IFCout_Cloud_AS
                 }
                 catch { }
 
-                Ping ping = new Ping();
-                string host = "google.com";
-                byte[] buffer = new byte[32];
-                int timeout = 1000;
-                PingOptions pingOptions = new PingOptions();
-                PingReply reply = ping.Send(host, timeout, buffer, pingOptions);
+                using (Ping ping = new Ping())
+                {
+                    string host = "google.com";
+                    byte[] buffer = new byte[32];
+                    int timeout = 1000;
+                    PingOptions pingOptions = new PingOptions();
+                    PingReply reply = ping.Send(host, timeout, buffer, pingOptions);
 
-                if (reply.Status == IPStatus.Success)
-                    return true;
+                    if (reply.Status == IPStatus.Success)
+                        return true;
+                }
 
                 DisplayMessage("WARNING : No Internet connection was detected");
                 return true;
@@ -295,8 +297,11 @@ namespace IFCout_Cloud_AS
             {
                 const string csRoot = @"SOFTWARE\";
                 Microsoft.Win32.RegistryKey oBaseRegistryKey = Microsoft.Win32.Registry.CurrentUser;
-                oBaseRegistryKey.CreateSubKey(csRoot + @"Northwind Tools Inc\MDCIFCout_Cloud\Settings\" + csSection).SetValue(csKey, Microsoft.Win32.RegistryValueKind.String);
-                oBaseRegistryKey.CreateSubKey(csRoot + @"Northwind Tools Inc\MDCIFCout_Cloud\Settings\" + csSection).SetValue(csKey, csValue, Microsoft.Win32.RegistryValueKind.String);
+                using (Microsoft.Win32.RegistryKey oKey = oBaseRegistryKey.CreateSubKey(csRoot + @"Northwind Tools Inc\MDCIFCout_Cloud\Settings\" + csSection))
+                {
+                    oKey.SetValue(csKey, Microsoft.Win32.RegistryValueKind.String);
+                    oKey.SetValue(csKey, csValue, Microsoft.Win32.RegistryValueKind.String);
+                }
             }
             catch { }
         }

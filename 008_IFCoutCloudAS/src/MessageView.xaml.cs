@@ -17,14 +17,11 @@ namespace IFCout_Cloud_AS
             this.OKButton.Content = "Close";
             SetMessage(sMessage);
         }
-        /// <summary>
-        /// The title argument is ignored; this constructor shows the same fixed title as the
-        /// single-argument one.
-        /// </summary>
         public MessageView(string sMessage, string title)
         {
             InitializeComponent();
             DisplayMessage(sMessage);
+            this.Title = title;
         }
         /// <summary>
         /// This assumes the document's first block is a Paragraph; any other block type makes the

@@ -223,9 +223,7 @@ namespace IFCout_Cloud_AS
             try
             {
                 XmlSerializer SerializerObj = new XmlSerializer(typeof(IFCCloudSettings));
-                // The reader is closed only on the success path; an exception during Deserialize
-                // leaves it for the finalizer.
-                StreamReader ReadFileStream = new StreamReader(MDCIFCoutGV.WorkingFolder_Location);
+                using (StreamReader ReadFileStream = new StreamReader(MDCIFCoutGV.WorkingFolder_Location))
                 if (ReadFileStream != null)
                 {
                     CloudSettings = (IFCCloudSettings)SerializerObj.Deserialize(ReadFileStream);
@@ -386,14 +384,15 @@ namespace IFCout_Cloud_AS
                 }
                 // Incremented once per run that gets past the settings step.
                 MDCIFCoutGV.bRevmo8CommandIssued++;
-                // Exceptions thrown while processing are swallowed, so the outer handler never
-                // shows them and the log is still written.
+                // Exceptions thrown while processing go to the command line and the log, not to the
+                // outer handler's message.
                 try
                 {
                     ProcessFiles(CloudSettings, _isquazi);
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    MDCIFCoutGV.WriteToCommand("Error IFCout : " + ex.Message);
                 }
             }
             catch (System.Exception e)
@@ -606,11 +605,8 @@ namespace IFCout_Cloud_AS
                         }                        
                     }
                     XmlSerializer SerializerObj1 = new XmlSerializer(LL.GetType());
-                    // The writer is not closed if Serialize throws; the error is only written to
-                    // the command line.
-                    StreamWriter WriteFileStream1 = new StreamWriter(fileName);
-                    SerializerObj1.Serialize(WriteFileStream1, LL);
-                    WriteFileStream1.Close();
+                    using (StreamWriter WriteFileStream1 = new StreamWriter(fileName))
+                        SerializerObj1.Serialize(WriteFileStream1, LL);
                     GeneralUtils.DisplayMessage("File " + fileName + " has been saved");
                     return;
 
