@@ -667,17 +667,17 @@ namespace IFCout_Cloud_AS
                     Autodesk.AutoCAD.Geometry.Vector3d p1vec1 = new Autodesk.AutoCAD.Geometry.Vector3d();
                     Autodesk.AutoCAD.Geometry.Vector3d p2vec1 = new Autodesk.AutoCAD.Geometry.Vector3d();
                     if (GetVector(obj[3], ref p1vec1) && GetVector(obj[4], ref p2vec1)) {
-                        double rad1 = 0;
-                        double rad2 = 0;
-                        if (GetDouble(obj[5], ref rad1) && GetDouble(obj[6], ref rad2)) {
+                        double dia1 = 0;
+                        double dia2 = 0;
+                        if (GetDouble(obj[5], ref dia1) && GetDouble(obj[6], ref dia2)) {
                             int bisVoid = 0;
                             if (GetInt(obj[7], ref bisVoid)) {
                                 // As with half cylinders, only a void flag of 0 produces geometry.
                                 if (bisVoid == 0) {
                                     // Each end becomes a full circle in the plane normal to its
                                     // vector.
-                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d1 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p1Cntr, p1vec1, rad1);
-                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d2 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p2Cntr, p2vec1, rad2);
+                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d1 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p1Cntr, p1vec1, dia1);
+                                    Autodesk.AutoCAD.Geometry.CircularArc3d c3d2 = new Autodesk.AutoCAD.Geometry.CircularArc3d(p2Cntr, p2vec1, dia2);
                                     hc._curves.Add(c3d1);
                                     hc._curves.Add(c3d2);
                                     hc._surfaceType = SurfaceType.HalfCylinder;
