@@ -64,8 +64,9 @@ namespace IFCout_Cloud_AS
             {
                 // A drawing that fails to open is reported, and the remaining ones are still
                 // counted.
+                Autodesk.AdvanceSteel.CADLink.Database.Database _db = null;
                 try {
-                    Autodesk.AdvanceSteel.CADLink.Database.Database _db = Autodesk.AdvanceSteel.CADLink.Database.Database.CreateDatabase();
+                    _db = Autodesk.AdvanceSteel.CADLink.Database.Database.CreateDatabase();
                     _db.Open(dbIds.FileName);
                     Autodesk.AdvanceSteel.DocumentManagement.Document acDoc = new Autodesk.AdvanceSteel.DocumentManagement.Document();
                     acDoc.registerDatabase(_db);
@@ -73,9 +74,14 @@ namespace IFCout_Cloud_AS
                         DocumentManager.LockDocument(acDoc);
                         Autodesk.AutoCAD.DatabaseServices.Database acCurDb = (Autodesk.AutoCAD.DatabaseServices.Database) Autodesk.AutoCAD.Runtime.RXObject.Create(_db.Internal, false);
                         _iCount += (int)acCurDb.ApproxNumObjects;
+                        DocumentManager.UnlockDocument(acDoc);
+                        acDoc.deregisterDatabase(acDoc.CurrentDatabase);
+                        _db.ReleaseDatabase();
                     }
                 } catch (Exception exc) {
                     MDCIFCoutGV.WriteToCommand("Error reading drawing File: " + dbIds.FileName + " Error is " + exc.Message);
+                    if (_db != null)
+                        _db.ReleaseDatabase();
                 }
             }
             // The maximum is the sum of approximate object counts, e.g. drawings of 400 and 600
@@ -108,8 +114,8 @@ namespace IFCout_Cloud_AS
             // measured against the bar's maximum.
             this.ProgressBar.Value = e.ProgressPercentage;
             this.TextLabel.Text = "Processing...  " + e.ProgressPercentage.ToString() + " / " + _iCount.ToString() + " Aprox. [ " + _name + " ]";
-            this.ResultsBox.Items.Add(PnPClassName);
-            MDCIFCoutGV.LogFileLines.Add("\nExporting : " + PnPClassName);
+            this.ResultsBox.Items.Add(e.UserState);
+            MDCIFCoutGV.LogFileLines.Add("\nExporting : " + e.UserState);
         }
 
         void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
@@ -131,6 +137,7 @@ namespace IFCout_Cloud_AS
         private void CancelButton_Click(object sender, RoutedEventArgs e) {
             MessageBoxResult dialogResult = MessageBox.Show("Are you sure you want to end export now?", "Close Confirmation", System.Windows.MessageBoxButton.YesNo);
             if (dialogResult == MessageBoxResult.Yes) {
+                CancellationPending = true;
                 this.Close();
             }
         }
@@ -986,9 +993,9 @@ namespace IFCout_Cloud_AS
                                 // numbered continuously and the progress bar follows the same
                                 // count.
                                 PnPClassName = jcnt.ToString() + "-" + plnt.PnPClassName.Replace("AST", "");
-                                // ReportProgress posts to the UI thread, which reads PnPClassName
-                                // and _name there to label the entry.
-                                worker.ReportProgress(jcnt);
+                                // ReportProgress posts to the UI thread with this member's name,
+                                // and the handler reads _name there to label the entry.
+                                worker.ReportProgress(jcnt, PnPClassName);
                                 jcnt++;
                                 _AllBreps.Add(brep);
                             } catch {
@@ -1010,7 +1017,7 @@ namespace IFCout_Cloud_AS
         private void Tesselate(MDCIFCoutDBX.ExplodedSolids.MgExplodedSolids mgExplode, Autodesk.AutoCAD.DatabaseServices.Transaction acTrans, ref Plant3DPartData plnt, Autodesk.AutoCAD.DatabaseServices.ObjectId id,  ref List<BrepSimpleClone> _AllBreps , bool bExportMesh) {
             int iCount = 0;
             System.Collections.Specialized.StringCollection sc = new System.Collections.Specialized.StringCollection();
-            using (mgExplode) {
+            {
                 var Use2Apis = 1;
                 bExportMesh = true;
                 bool WithFacets = true;
@@ -1145,6 +1152,8 @@ namespace IFCout_Cloud_AS
                         acDoc.registerDatabase(_db);
                     } catch (Exception exc) {
                         MDCIFCoutGV.WriteToCommand("Error reading drawing File: " + dbIds.FileName + " Error is " + exc.Message);
+                        if (_db != null)
+                            _db.ReleaseDatabase();
                         continue;
                     }
                     if (_db != null && acDoc != null) {
