@@ -1457,7 +1457,7 @@ namespace MeltaVan
                         AddTorus(obj, ref brep);
                     }
                     else
-                    if (obj[0].Equals("ECCREDUCER") && obj.Count == 9)
+                    if (obj[0].Equals("ECCREDUCER") && obj.Count == 8)
                     {
                         AddEccReducer(obj, ref brep);
                     }
@@ -1930,8 +1930,9 @@ namespace MeltaVan
 
 
         /// <summary>
-        /// Walks nested block references depth first. Blocks from external references are not
-        /// descended into. Any failure ends the walk silently.
+        /// Walks nested block references depth first and adds their other entities as parts, as
+        /// ProcessACAD does one level down. Blocks from external references are not descended
+        /// into. Any failure ends the walk silently.
         /// </summary>
         private void GetBlockrefEntities(BlockReference blRef, Transaction acTrans, ref List<Plant3DPartData> _AllPlant3DPartEnts)
         {
@@ -1949,6 +1950,10 @@ namespace MeltaVan
                             BlockReference bl = ent as BlockReference;
 
                             GetBlockrefEntities(bl, acTrans, ref _AllPlant3DPartEnts);
+                        }
+                        else if (ent != null && !(ent is BlockReference))
+                        {
+                            AddCADEnt(id, acTrans, ref _AllPlant3DPartEnts, ent);
                         }
                     }
                 }
@@ -2166,8 +2171,8 @@ namespace MeltaVan
 
 
         /// <summary>
-        /// Plant 3D parts are all exploded in the same way, whether or not they are pipes. The
-        /// using block disposes mgExplode when it ends.
+        /// Plant 3D parts are all exploded in the same way, whether or not they are pipes. mgExplode
+        /// is shared by every part and is disposed by ProgressAllObjectIds.
         /// </summary>
         private void AddToShapes(
             MgExplodedSolids mgExplode,
@@ -2175,7 +2180,6 @@ namespace MeltaVan
             ADB.ObjectId id
             )
         {
-            using (mgExplode)
             {
               
                 if (plnt.ExtendedType.ToUpper().Equals("PIPE"))
@@ -2319,7 +2323,6 @@ namespace MeltaVan
             ADB.ObjectId id
             )
         {
-            using (mgExplode)
             {
                 //explode a block into objects and push the created objects to an array of strings
                 bool m_bExportMesh = MDCIFCoutGV.m_bExportMesh;
@@ -2475,7 +2478,8 @@ namespace MeltaVan
             {
                 
                 // One exploder instance serves every drawing and entity. The document lock taken
-                // below is released only at the end of a normal run.
+                // below is released by UnlockDocument at the end of a normal run, and otherwise
+                // when the using block disposes the exploder.
                 using (MgExplodedSolids mgExplode = new MgExplodedSolids())
                 {
                     this._AllBreps = new List<BrepSimpleClone>();
@@ -2485,6 +2489,11 @@ namespace MeltaVan
                     icount = 0;
                     foreach (DatabaseIds ids in MDCIFCoutGV._databaseIds)
                     {
+                        // A null database adds nothing, as in the constructor's count.
+                        if (ids.db == null)
+                        {
+                            continue;
+                        }
                         this._filename = Path.GetFileNameWithoutExtension(ids.db.Filename);
 
                         var name = Path.GetFileNameWithoutExtension(ids.FileExport.FullPath) + ".ifc";
@@ -2736,14 +2745,18 @@ namespace MeltaVan
                     worker.ReportProgress(icnt);
                 }
 
-                p.CreateTheIFCFile();
+                if (!p.CreateTheIFCFile())
+                {
+                    MDCIFCoutGV.WriteToCommand("Failed to create IFC File : " + this.FilePath + " ERROR: " + p.csMessage);
+                }
 
-                // Set only after a file was created. Worker_RunWorkerCompleted closes the window
-                // and writes the log only when this is true.
+                // Set once the file was written or its failure reported. Worker_RunWorkerCompleted
+                // closes the window and writes the log only when this is true.
                 this.bAllDone = true;
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                MDCIFCoutGV.WriteToCommand("Failed to create IFC File : " + this.FilePath + " ERROR: " + e.Message);
             }
         }
     }
