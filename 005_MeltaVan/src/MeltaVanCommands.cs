@@ -246,7 +246,7 @@ namespace MeltaVan
             try
             {
                 XmlSerializer _XmlSerializer = new XmlSerializer(typeof(IFCCloudSettings));
-                StreamReader streamReader = new StreamReader(MDCIFCoutGV.WorkingFolder_Location);
+                using StreamReader streamReader = new StreamReader(MDCIFCoutGV.WorkingFolder_Location);
 
                 if (streamReader != null)
                 {
@@ -627,11 +627,12 @@ namespace MeltaVan
         /// <summary>
         /// Walks two levels below the named table. A derived table that has derived tables of its
         /// own is represented only by those children, not by itself. A derived table with no
-        /// children is recorded directly. Deeper levels are not visited.
+        /// children is recorded directly. Deeper levels are not visited. A table missing from the
+        /// project adds nothing.
         /// </summary>
         private void SetSubTableData(string tablename, ref List<CustomizedProps> _CustomizedProps, List<string> PropsCol, PnPDatabase db)
         {
-            StringCollection tableStringCollection = db.Tables[tablename].DerivedTables;
+            StringCollection tableStringCollection = db.Tables[tablename]?.DerivedTables ?? new StringCollection();
 
             foreach (var tableName in tableStringCollection)
             {
@@ -831,7 +832,7 @@ namespace MeltaVan
                         // The list is serialised as XML to the chosen file, and an existing file
                         // is overwritten.
                         XmlSerializer _XmlSerializer = new XmlSerializer(_CustomizedProps.GetType());
-                        StreamWriter TextWriter = new StreamWriter(_fileName);
+                        using StreamWriter TextWriter = new StreamWriter(_fileName);
                         _XmlSerializer.Serialize(TextWriter, _CustomizedProps);
                         TextWriter.Close();
                         
