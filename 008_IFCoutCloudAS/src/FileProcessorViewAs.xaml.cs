@@ -713,7 +713,7 @@ namespace IFCout_Cloud_AS
                         AddCone(obj, ref brep);
                     else if (obj[0].Equals("TORUS") && obj.Count > 9)
                         AddTorus(obj, ref brep);
-                    else if (obj[0].Equals("ECCREDUCER") && obj.Count == 9)
+                    else if (obj[0].Equals("ECCREDUCER") && obj.Count == 8)
                         AddEccReducer(obj, ref brep);
                     else if (obj[0].Equals("CIRCLE") && obj.Count == 4)
                         AddCircle(obj, ref brep);
