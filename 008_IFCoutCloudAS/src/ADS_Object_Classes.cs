@@ -186,9 +186,9 @@ namespace IFCout_Cloud_AS
         protected string Material { get; set; }
 
         /// <summary>
-        /// The key "RoleDescription" is added here a second time, read here as well since the
-        /// ConstructionElement level runs only after this one. A consumer that builds a dictionary
-        /// from propKeys will therefore see that key twice.
+        /// The key "RoleDescription" is added here a second time. Its value is read from the atom
+        /// here, because the ConstructionElement level runs only after this one. A consumer that
+        /// builds a dictionary from propKeys will therefore see that key twice.
         /// </summary>
         internal void SetParentData(AtomicElement atom)
         {
