@@ -13,7 +13,7 @@ using Autodesk.AutoCAD.Geometry;
 namespace MeltaVan
 {
     /// <summary>
-    /// Interaction logic for WelcomeScreen (007's MDCIFCoutWelcomeScreen_Fenlevel.xaml)
+    /// Interaction logic for WelcomeScreen.xaml
     /// </summary>
     public partial class WelcomeScreen : Window
     {
