@@ -44,15 +44,15 @@ public static class GlobalVars
 
         // This path is passed with /i only for ADS. It resolves under the user's roaming AppData,
         // for example C:\Users\x\AppData\Roaming\Autodesk\ApplicationPlugins\...\ASTemplate.dwt.
-        string strPathToOpenDrawingScript =
+        string strTemplateDrawingPath =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
            , "Autodesk\\ApplicationPlugins\\MDCIFCout_Cloud.bundle\\Contents\\ASTemplate.dwt");
         // The script file is overwritten on every configuration. With ConfigFilePath "C:\cfg" the
         // result is "C:\cfg\ifcoutscript.scr".
         string filepath = Path.Combine(new string[] { _IFCCloudSettings.ConfigFilePath + "\\ifcoutscript.scr" });
 
-        string IFCout_version = _IFCCloudSettings.IFCoutAppToLoadDBX;
-        string IFCout_version_app = _IFCCloudSettings.IFCoutAppToLoad;
+        string AppToLoadDBX = _IFCCloudSettings.IFCoutAppToLoadDBX;
+        string AppToLoad = _IFCCloudSettings.IFCoutAppToLoad;
         string Language = "en-US";
         String[] LinesToWrite = null;
 
@@ -70,8 +70,8 @@ public static class GlobalVars
                 {
                 "SETVAR","USERS1",Path.Combine(new string[] {_IFCCloudSettings.ConfigFilePath + "\\" +_IFCCloudSettings.ConfigFileName}) + ".ifcc",
                 "SETVAR","PLANTINSULATIONDISPLAY","ON",
-                "netload",IFCout_version,
-                "netload",IFCout_version_app,
+                "netload",AppToLoadDBX,
+                "netload",AppToLoad,
                 "MDCIFCoutCloud",
                 "FileDia","1",
                 "SETVAR","PLANTINSULATIONDISPLAY","OFF"
@@ -84,8 +84,8 @@ public static class GlobalVars
                 LinesToWrite = new String[]
                 {
                 "SETVAR","USERS1",Path.Combine(new string[] {_IFCCloudSettings.ConfigFilePath + "\\" +_IFCCloudSettings.ConfigFileName}) + ".ifcc",
-                "netload",IFCout_version,
-                "netload",IFCout_version_app,
+                "netload",AppToLoadDBX,
+                "netload",AppToLoad,
                 "MDCIFCoutCloud",
                 "FileDia","1"
                 };
@@ -98,12 +98,12 @@ public static class GlobalVars
 
         {
             string product = "ADVS";
-            CommandLineOptions += " /i \"" + strPathToOpenDrawingScript + "\" /product \"" + product + "\"";
+            CommandLineOptions += " /i \"" + strTemplateDrawingPath + "\" /product \"" + product + "\"";
             LinesToWrite = new String[]
             {
             "SETVAR","USERS1",Path.Combine(new string[] {_IFCCloudSettings.ConfigFilePath + "\\" +_IFCCloudSettings.ConfigFileName}) + ".ifcc",
-            "netload",IFCout_version,
-            "netload",IFCout_version_app,
+            "netload",AppToLoadDBX,
+            "netload",AppToLoad,
             "MDCIFCoutCloud_AS",
             "FileDia","1"
             };
@@ -119,7 +119,7 @@ public static class GlobalVars
             LinesToWrite = new String[]
             {
             "SETVAR","USERS1",Path.Combine(new string[] {_IFCCloudSettings.ConfigFilePath + "\\" +_IFCCloudSettings.ConfigFileName}) + ".ifcc",
-            "netload",IFCout_version_app,
+            "netload",AppToLoad,
              "MDCIFCoutCloud_AEC",
             "FileDia","1"
             };
@@ -133,7 +133,7 @@ public static class GlobalVars
             LinesToWrite = new String[]
             {
             "SETVAR","USERS1",Path.Combine(new string[] {_IFCCloudSettings.ConfigFilePath + "\\" +_IFCCloudSettings.ConfigFileName}) + ".ifcc",
-                               "netload",IFCout_version_app,
+                               "netload",AppToLoad,
                "MDCIFCoutCloud_AEC",
             "FileDia","1"
             };
@@ -150,8 +150,8 @@ public static class GlobalVars
             LinesToWrite = new String[]
             {
                 "SETVAR","USERS1",Path.Combine(new string[] {_IFCCloudSettings.ConfigFilePath + "\\" +_IFCCloudSettings.ConfigFileName}) + ".ifcc",
-                "netload",IFCout_version,
-                "netload",IFCout_version_app,
+                "netload",AppToLoadDBX,
+                "netload",AppToLoad,
                 "MDCIFCoutCloud",
                 "FileDia","1"
             };

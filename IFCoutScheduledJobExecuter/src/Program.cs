@@ -74,8 +74,7 @@ internal class Program
         {
             // This kills the current process after all jobs finish or fail, ending it immediately
             // instead of returning normally. Any failure to kill is ignored.
-            System.Diagnostics.Process proc1 = System.Diagnostics.Process.GetCurrentProcess();
-            proc1.Kill();
+            System.Diagnostics.Process.GetCurrentProcess().Kill();
           
         }
         catch

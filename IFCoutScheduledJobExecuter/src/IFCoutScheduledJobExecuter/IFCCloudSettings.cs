@@ -38,7 +38,7 @@ namespace IFCoutScheduledJobExecuter
     }
 
     /// <summary>
-    /// Class for saving the IFCout Cloud sattings
+    /// Class for saving the IFCout Cloud settings
     /// </summary>
     [System.Serializable]
     public class IFCCloudSettings
