@@ -36,7 +36,7 @@ namespace IFCoutCloud
         public LogView()
         {
             InitializeComponent();
-            Icon = (ImageSource)GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
+            Icon = GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
             DeleteButton.IsEnabled = false;
 
             string sLang = "";

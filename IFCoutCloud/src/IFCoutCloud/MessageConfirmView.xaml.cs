@@ -37,7 +37,7 @@ namespace IFCoutCloud
             NoButton.Content = Translate("No");
             // GetEmbeddedImage here adds the "IFCoutCloud." prefix itself, so only the file name
             // is passed.
-            Icon = (ImageSource)GetEmbeddedImage("ifcoutcld.ico");
+            Icon = GetEmbeddedImage("ifcoutcld.ico");
             (MessageEditBox.Document.Blocks.FirstBlock as System.Windows.Documents.Paragraph).LineHeight = 3;
             // Replacing the empty selection inserts the translated message into the document's
             // first paragraph.

@@ -12,7 +12,7 @@ namespace IFCoutCloud
             InitializeComponent();
             (MessageEditBox.Document.Blocks.FirstBlock as System.Windows.Documents.Paragraph).LineHeight = 3;
             MessageEditBox.Selection.Text = s;
-            Icon = (ImageSource)GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
+            Icon = GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
             // Any message containing "error", in any case, is also passed to ReportError along
             // with MDCIFCoutGV.Email each time the box is built. s must not be null.
             if (s.ToUpper().Contains("ERROR"))

@@ -45,7 +45,7 @@ namespace IFCoutCloud
         {
             InitializeComponent();
 
-            this.Icon = (ImageSource)GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
+            this.Icon = GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
             _bShowTooltips = bShowTooltips;
             string csLang = "";
             // Called only for its side effect on bTranslate. Moving it after the label assignments

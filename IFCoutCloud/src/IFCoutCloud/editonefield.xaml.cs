@@ -26,7 +26,7 @@ namespace IFCoutCloud
         public EditOneField(string name)
         {
             InitializeComponent();
-            this.Icon = (ImageSource)GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
+            this.Icon = GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
             string csLang = "";
             ReadLangRegistry("Language", "Key", ref csLang);
             this.Title = Translate("New Configuration");
