@@ -385,7 +385,7 @@ namespace IFCoutCloud
                 GeneralUtils.DisplayMessage(Translate("Error IFCout : 106" + ex.Message));
             }
         }
-        private void SetInitialDrwingLists()
+        private void SetInitialDrawingLists()
         {
             try
             {
@@ -401,7 +401,7 @@ namespace IFCoutCloud
         {
             try
             {
-                SetInitialDrwingLists();
+                SetInitialDrawingLists();
                 SpecifyAutodeskDocs.Text = "";
             }
             catch (Exception ex)
@@ -411,14 +411,14 @@ namespace IFCoutCloud
         }
         private void SetConfigFileData()
         {
-            DisplayCofigData();
+            DisplayConfigData();
             LogFilePathTB.Text = _IFCCloudSettings.LogFilesFolder;
         }
         /// <summary>
         /// Rebuilds the export list from the settings. The display name is the file-name part of
         /// each stored path, and an entry that throws is skipped alone.
         /// </summary>
-        private void DisplayCofigData()
+        private void DisplayConfigData()
         {
             if (_IFCCloudSettings != null)
             {
