@@ -498,15 +498,15 @@ namespace IFCoutCloud
                 GeneralUtils.DisplayMessage(Translate("Log File File Path " + LogFilePathTB.Text + " cannot be null"));
                 return;
             }
-            string ff = IFCLocationFolderTextBox.Text.Trim();
-            if (ff.Length == 0 && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
+            string sIFCFolder = IFCLocationFolderTextBox.Text.Trim();
+            if (sIFCFolder.Length == 0 && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
             {
                 GeneralUtils.DisplayMessage(Translate("Output IFC files folder cannot be null"));
                 return;
             }
-            if (!Directory.Exists(ff) && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
+            if (!Directory.Exists(sIFCFolder) && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
             {
-                GeneralUtils.DisplayMessage(Translate("Output IFC files folder " + ff + " doesn't exist"));
+                GeneralUtils.DisplayMessage(Translate("Output IFC files folder " + sIFCFolder + " doesn't exist"));
                 return;
             }
             if (DrawingList.Count == 0)
@@ -544,10 +544,10 @@ namespace IFCoutCloud
             {
                 System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
                 f.Description = "Select Drawing Files Folder";
-                string sadFolder = "";
-                if (GeneralUtils.ReadFromRegistry("DrawingFilesPath", "Path", ref sadFolder)) // has been written
+                string sLastFolder = "";
+                if (GeneralUtils.ReadFromRegistry("DrawingFilesPath", "Path", ref sLastFolder)) // has been written
                 {
-                    f.SelectedPath = sadFolder;
+                    f.SelectedPath = sLastFolder;
                 }
                 var result = f.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
@@ -576,10 +576,10 @@ namespace IFCoutCloud
             {
                 System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
                 f.Description = "Select Log Files Folder";
-                string sadFolder = "";
-                if (GeneralUtils.ReadFromRegistry("LogFilesPath", "Path", ref sadFolder)) // has been written
+                string sLastFolder = "";
+                if (GeneralUtils.ReadFromRegistry("LogFilesPath", "Path", ref sLastFolder)) // has been written
                 {
-                    f.SelectedPath = sadFolder;
+                    f.SelectedPath = sLastFolder;
                 }
                 var result = f.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
@@ -607,10 +607,10 @@ namespace IFCoutCloud
             {
                 System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
                 f.Description = "Specify IFC folder";
-                string sadFolder = "";
-                if (GeneralUtils.ReadFromRegistry("IFCFilesPath", "Path", ref sadFolder)) // has been written
+                string sLastFolder = "";
+                if (GeneralUtils.ReadFromRegistry("IFCFilesPath", "Path", ref sLastFolder)) // has been written
                 {
-                    f.SelectedPath = sadFolder;
+                    f.SelectedPath = sLastFolder;
                 }
                 var result = f.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
