@@ -53,9 +53,9 @@ namespace IFCoutCloud
 
             try
             {
-                string sXregistry = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings" + "\\" + csSection;
+                string sRegKey = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings" + "\\" + csSection;
 
-                csValue = (string)Registry.GetValue(sXregistry, csKey, "");
+                csValue = (string)Registry.GetValue(sRegKey, csKey, "");
                 if (csValue == null)
                 {
                     csValue = "";

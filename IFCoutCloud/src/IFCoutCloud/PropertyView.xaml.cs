@@ -134,8 +134,8 @@ namespace IFCoutCloud
         {
             try
             {
-                string sVal = "HKEY_CURRENT_USER\\SOFTWARE\\VELRENIA Software Solutions LLC\\VELRENIALanguages\\Settings\\" + csSection;
-                csValue = (string)Microsoft.Win32.Registry.GetValue(sVal, csKey, "");
+                string sRegKey = "HKEY_CURRENT_USER\\SOFTWARE\\VELRENIA Software Solutions LLC\\VELRENIALanguages\\Settings\\" + csSection;
+                csValue = (string)Microsoft.Win32.Registry.GetValue(sRegKey, csKey, "");
                 if (csValue == null)
                 {
                     csValue = "";

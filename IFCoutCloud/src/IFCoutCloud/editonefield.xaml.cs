@@ -40,10 +40,10 @@ namespace IFCoutCloud
         /// </summary>
         private bool ReadLangRegistry(string csSection, string csKey, ref string csValue)
         {
-            string csHklm = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
+            string csRegKey = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
             try
             {
-                csValue = (string)Microsoft.Win32.Registry.GetValue(csHklm, csKey, "");
+                csValue = (string)Microsoft.Win32.Registry.GetValue(csRegKey, csKey, "");
                 if (csValue == null)
                 {
                     csValue = "";
