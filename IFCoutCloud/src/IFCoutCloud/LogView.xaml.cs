@@ -31,7 +31,7 @@ namespace IFCoutCloud
         /// <summary>
         /// When false, lines containing "Exporting :" or "Processing an AutoCAD entity" are hidden.
         /// </summary>
-        bool bListDetils = true;
+        bool bListDetails = true;
 
         public LogView()
         {
@@ -145,7 +145,7 @@ namespace IFCoutCloud
             // if the folder no longer exists.
             List<FileInfo> FilesList = new DirectoryInfo(folder).GetFiles().OrderBy(f => f.LastWriteTime).ToList();
             FilesList.Reverse();
-            string sDefault = "LogFile_";
+            string sLogPrefix = "LogFile_";
             LogFilesList.Items.Clear();
             _logFilePaths.Clear();
 
@@ -155,7 +155,7 @@ namespace IFCoutCloud
                 string fileName = Path.GetFileNameWithoutExtension(fi.Name);
 
                 // Filter for specific files
-                if (fileName.StartsWith(sDefault))
+                if (fileName.StartsWith(sLogPrefix))
                 {
                     // This strips a second extension as well, e.g. "LogFile_a.log.txt" shows as
                     // "LogFile_a".
@@ -198,7 +198,7 @@ namespace IFCoutCloud
                     // translated.
                     if (s.Length > 0)
                     {
-                        if (bListDetils) LogItems.Items.Add(Translate(s));
+                        if (bListDetails) LogItems.Items.Add(Translate(s));
 
                         else if (!s.Contains("Exporting :") && !s.Contains("Processing an AutoCAD entity"))
                         {
@@ -250,18 +250,18 @@ namespace IFCoutCloud
             // Both handlers read IsChecked rather than assuming a state, then reload the file
             // currently shown.
             if (SgoeDetailCheck.IsChecked.GetValueOrDefault())
-            { bListDetils = true; }
+            { bListDetails = true; }
             else
-            { bListDetils = false; }
+            { bListDetails = false; }
             ListFileLines();
         }
 
         private void SgoeDetailCheck_Unchecked(object sender, RoutedEventArgs e)
         {
             if (SgoeDetailCheck.IsChecked.GetValueOrDefault())
-            { bListDetils = true; }
+            { bListDetails = true; }
             else
-            { bListDetils = false; }
+            { bListDetails = false; }
             ListFileLines();
         }
     }
