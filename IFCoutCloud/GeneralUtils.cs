@@ -106,7 +106,7 @@ namespace IFCoutCloud
         public string Name { get; set; } = "";
     }
 
-    public class PropertExport
+    public class PropertyExport
     {
         public string Source = "";
     }

@@ -35,7 +35,7 @@ namespace IFCoutCloud
         private string _sPLNTFile = "";
         private List<TreeViewModel> _adsProperties = new List<TreeViewModel>();
         private bool _bShowTooltips;
-        private PropertExport _PropertExport = new PropertExport();
+        private PropertyExport _PropertyExport = new PropertyExport();
         public PropertyView(IFCCloudSettings setting, bool bShowTooltips)
         {
             InitializeComponent();
@@ -102,14 +102,14 @@ namespace IFCoutCloud
                 PropertyTreeCtrl.ItemsSource = _adsProperties;
                 CheclAllProp.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameADS;
-                _PropertExport.Source = "ADS";
+                _PropertyExport.Source = "ADS";
             }
             else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
             {
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNamePlant;
-                _PropertExport.Source = "PLANT";
+                _PropertyExport.Source = "PLANT";
                 SetProperties();
             }
             else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD)
@@ -117,7 +117,7 @@ namespace IFCoutCloud
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameACAD;
-                _PropertExport.Source = "ACAD";
+                _PropertyExport.Source = "ACAD";
                 SetProperties();
             }
             else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.ADT)
@@ -125,7 +125,7 @@ namespace IFCoutCloud
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameACAD;
-                _PropertExport.Source = "ACAD";
+                _PropertyExport.Source = "ACAD";
                 SetADTProperties();
             }
         }
