@@ -28,7 +28,7 @@ namespace IFCoutCloud
         private string sadsfile = "IFCout_ADVS_Props.prts";
         private bool bTranslate;
         private IFCoutCommon.EntryPoint ep;
-        private int inum;
+        private int nCheckedProps;
         public bool OK;
         private List<TreeItemExport> treeExport = new List<TreeItemExport>();
         private string _sADSFile = "";
@@ -443,7 +443,7 @@ namespace IFCoutCloud
                     topic.IsChecked = tvb._isChecked;
                     if (topic.IsChecked == true)
                     {
-                        inum++;
+                        nCheckedProps++;
                     }
                     topic.Parent = sparent;
                     PropertyList.Add(topic);
@@ -741,7 +741,7 @@ namespace IFCoutCloud
                     {
                         SaveADS(tvb, tvb.Name);
                     }
-                    _IFCCloudSettings.NumProps = inum.ToString();
+                    _IFCCloudSettings.NumProps = nCheckedProps.ToString();
                     _IFCCloudSettings.PropertyList = this.PropertyList;
                     _IFCCloudSettings._adsProperties = _adsProperties;
                 }
@@ -751,10 +751,10 @@ namespace IFCoutCloud
                     {
                         if (t.IsChecked == true)
                         {
-                            inum++;
+                            nCheckedProps++;
                         }
                     }
-                    _IFCCloudSettings.NumProps = inum.ToString();
+                    _IFCCloudSettings.NumProps = nCheckedProps.ToString();
                     _IFCCloudSettings.PropertyList = PropertyList;
                 }
                 else if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.ADT))
@@ -763,10 +763,10 @@ namespace IFCoutCloud
                     {
                         if (t.IsChecked == true)
                         {
-                            inum++;
+                            nCheckedProps++;
                         }
                     }
-                    _IFCCloudSettings.NumProps = inum.ToString();
+                    _IFCCloudSettings.NumProps = nCheckedProps.ToString();
                     _IFCCloudSettings.PropertyList = PropertyList;
                 }
 
