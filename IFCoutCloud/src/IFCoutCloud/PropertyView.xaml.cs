@@ -458,10 +458,10 @@ namespace IFCoutCloud
             SetDefaultProps();
             foreach (string sv in PropsCol)
             {
-                string[] bds = sv.Split('=');
+                string[] sParts = sv.Split('=');
                 Topic t = new Topic();
-                t.Name = bds[0];
-                t.Parent = bds[1];
+                t.Name = sParts[0];
+                t.Parent = sParts[1];
                 bool bexist = false;
                 foreach (Topic t1 in _IFCCloudSettings.PropertyList)
                 {
@@ -627,9 +627,9 @@ namespace IFCoutCloud
                     using (StreamReader reader = new StreamReader(FileName))
                     if (reader != null)
                     {
-                        List<CustomizedProps> ndData = (List<CustomizedProps>)deserializer.Deserialize(reader);
+                        List<CustomizedProps> customProps = (List<CustomizedProps>)deserializer.Deserialize(reader);
                         HashSet<string> uniqueParent = new HashSet<string>();
-                        foreach (CustomizedProps pd in ndData)
+                        foreach (CustomizedProps pd in customProps)
                         {
                             foreach (PropData aps in pd._PropData)
                             {
