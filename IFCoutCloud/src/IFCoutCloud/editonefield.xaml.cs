@@ -97,13 +97,13 @@ namespace IFCoutCloud
         {
             try
             {
-                string sy = EditValue.Text.Trim();
-                if (sy.Length == 0)
+                string sName = EditValue.Text.Trim();
+                if (sName.Length == 0)
                 {
                     GeneralUtils.DisplayMessage("Name cannot be null");
                     return;
                 }
-                this.Value = sy;
+                this.Value = sName;
                 OK = true;
                 this.Close();
             }
