@@ -28,14 +28,14 @@ namespace IFCoutCloud
         private string sadsfile = "IFCout_ADVS_Props.prts";
         private bool bTranslate;
         private IFCoutCommon.EntryPoint ep;
-        private int inum;
+        private int nCheckedProps;
         public bool OK;
         private List<TreeItemExport> treeExport = new List<TreeItemExport>();
         private string _sADSFile = "";
         private string _sPLNTFile = "";
         private List<TreeViewModel> _adsProperties = new List<TreeViewModel>();
         private bool _bShowTooltips;
-        private PropertExport _PropertExport = new PropertExport();
+        private PropertyExport _PropertyExport = new PropertyExport();
         public PropertyView(IFCCloudSettings setting, bool bShowTooltips)
         {
             InitializeComponent();
@@ -102,14 +102,14 @@ namespace IFCoutCloud
                 PropertyTreeCtrl.ItemsSource = _adsProperties;
                 CheclAllProp.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameADS;
-                _PropertExport.Source = "ADS";
+                _PropertyExport.Source = "ADS";
             }
             else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.PLANT3D)
             {
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNamePlant;
-                _PropertExport.Source = "PLANT";
+                _PropertyExport.Source = "PLANT";
                 SetProperties();
             }
             else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD)
@@ -117,7 +117,7 @@ namespace IFCoutCloud
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameACAD;
-                _PropertExport.Source = "ACAD";
+                _PropertyExport.Source = "ACAD";
                 SetProperties();
             }
             else if (_IFCCloudSettings.m_SourceProgram == SourceProgram.ADT)
@@ -125,7 +125,7 @@ namespace IFCoutCloud
                 PropertiesListView.Visibility = Visibility.Visible;
                 PropertyTreeCtrl.Visibility = Visibility.Hidden;
                 MDCIFCoutGV.sFullPath = _IFCCloudSettings.PropFileNameACAD;
-                _PropertExport.Source = "ACAD";
+                _PropertyExport.Source = "ACAD";
                 SetADTProperties();
             }
         }
@@ -134,8 +134,8 @@ namespace IFCoutCloud
         {
             try
             {
-                string sVal = "HKEY_CURRENT_USER\\SOFTWARE\\VELRENIA Software Solutions LLC\\VELRENIALanguages\\Settings\\" + csSection;
-                csValue = (string)Microsoft.Win32.Registry.GetValue(sVal, csKey, "");
+                string sRegKey = "HKEY_CURRENT_USER\\SOFTWARE\\VELRENIA Software Solutions LLC\\VELRENIALanguages\\Settings\\" + csSection;
+                csValue = (string)Microsoft.Win32.Registry.GetValue(sRegKey, csKey, "");
                 if (csValue == null)
                 {
                     csValue = "";
@@ -443,7 +443,7 @@ namespace IFCoutCloud
                     topic.IsChecked = tvb._isChecked;
                     if (topic.IsChecked == true)
                     {
-                        inum++;
+                        nCheckedProps++;
                     }
                     topic.Parent = sparent;
                     PropertyList.Add(topic);
@@ -458,10 +458,10 @@ namespace IFCoutCloud
             SetDefaultProps();
             foreach (string sv in PropsCol)
             {
-                string[] bds = sv.Split('=');
+                string[] sParts = sv.Split('=');
                 Topic t = new Topic();
-                t.Name = bds[0];
-                t.Parent = bds[1];
+                t.Name = sParts[0];
+                t.Parent = sParts[1];
                 bool bexist = false;
                 foreach (Topic t1 in _IFCCloudSettings.PropertyList)
                 {
@@ -627,9 +627,9 @@ namespace IFCoutCloud
                     using (StreamReader reader = new StreamReader(FileName))
                     if (reader != null)
                     {
-                        List<CustomizedProps> ndData = (List<CustomizedProps>)deserializer.Deserialize(reader);
+                        List<CustomizedProps> customProps = (List<CustomizedProps>)deserializer.Deserialize(reader);
                         HashSet<string> uniqueParent = new HashSet<string>();
-                        foreach (CustomizedProps pd in ndData)
+                        foreach (CustomizedProps pd in customProps)
                         {
                             foreach (PropData aps in pd._PropData)
                             {
@@ -741,7 +741,7 @@ namespace IFCoutCloud
                     {
                         SaveADS(tvb, tvb.Name);
                     }
-                    _IFCCloudSettings.NumProps = inum.ToString();
+                    _IFCCloudSettings.NumProps = nCheckedProps.ToString();
                     _IFCCloudSettings.PropertyList = this.PropertyList;
                     _IFCCloudSettings._adsProperties = _adsProperties;
                 }
@@ -751,10 +751,10 @@ namespace IFCoutCloud
                     {
                         if (t.IsChecked == true)
                         {
-                            inum++;
+                            nCheckedProps++;
                         }
                     }
-                    _IFCCloudSettings.NumProps = inum.ToString();
+                    _IFCCloudSettings.NumProps = nCheckedProps.ToString();
                     _IFCCloudSettings.PropertyList = PropertyList;
                 }
                 else if ((_IFCCloudSettings.m_SourceProgram == SourceProgram.AutoCAD) || (_IFCCloudSettings.m_SourceProgram == SourceProgram.ADT))
@@ -763,10 +763,10 @@ namespace IFCoutCloud
                     {
                         if (t.IsChecked == true)
                         {
-                            inum++;
+                            nCheckedProps++;
                         }
                     }
-                    _IFCCloudSettings.NumProps = inum.ToString();
+                    _IFCCloudSettings.NumProps = nCheckedProps.ToString();
                     _IFCCloudSettings.PropertyList = PropertyList;
                 }
 

@@ -45,7 +45,7 @@ namespace IFCoutCloud
         {
             InitializeComponent();
 
-            this.Icon = (ImageSource)GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
+            this.Icon = GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
             _bShowTooltips = bShowTooltips;
             string csLang = "";
             // Called only for its side effect on bTranslate. Moving it after the label assignments
@@ -90,10 +90,10 @@ namespace IFCoutCloud
         /// </summary>
         private bool ReadLangRegistry(string csSection, string csKey, ref string csValue)
         {
-            string csHklm = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
+            string csRegKey = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
             try
             {
-                csValue = (string)Microsoft.Win32.Registry.GetValue(csHklm, csKey, "");
+                csValue = (string)Microsoft.Win32.Registry.GetValue(csRegKey, csKey, "");
                 if (csValue == null)
                 {
                     csValue = "";
@@ -385,7 +385,7 @@ namespace IFCoutCloud
                 GeneralUtils.DisplayMessage(Translate("Error IFCout : 106" + ex.Message));
             }
         }
-        private void SetInitialDrwingLists()
+        private void SetInitialDrawingLists()
         {
             try
             {
@@ -401,7 +401,7 @@ namespace IFCoutCloud
         {
             try
             {
-                SetInitialDrwingLists();
+                SetInitialDrawingLists();
                 SpecifyAutodeskDocs.Text = "";
             }
             catch (Exception ex)
@@ -411,14 +411,14 @@ namespace IFCoutCloud
         }
         private void SetConfigFileData()
         {
-            DisplayCofigData();
+            DisplayConfigData();
             LogFilePathTB.Text = _IFCCloudSettings.LogFilesFolder;
         }
         /// <summary>
         /// Rebuilds the export list from the settings. The display name is the file-name part of
         /// each stored path, and an entry that throws is skipped alone.
         /// </summary>
-        private void DisplayCofigData()
+        private void DisplayConfigData()
         {
             if (_IFCCloudSettings != null)
             {
@@ -498,15 +498,15 @@ namespace IFCoutCloud
                 GeneralUtils.DisplayMessage(Translate("Log File File Path " + LogFilePathTB.Text + " cannot be null"));
                 return;
             }
-            string ff = IFCLocationFolderTextBox.Text.Trim();
-            if (ff.Length == 0 && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
+            string sIFCFolder = IFCLocationFolderTextBox.Text.Trim();
+            if (sIFCFolder.Length == 0 && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
             {
                 GeneralUtils.DisplayMessage(Translate("Output IFC files folder cannot be null"));
                 return;
             }
-            if (!Directory.Exists(ff) && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
+            if (!Directory.Exists(sIFCFolder) && !_IFCCloudSettings.PlaceIFCFileInSameFolder)
             {
-                GeneralUtils.DisplayMessage(Translate("Output IFC files folder " + ff + " doesn't exist"));
+                GeneralUtils.DisplayMessage(Translate("Output IFC files folder " + sIFCFolder + " doesn't exist"));
                 return;
             }
             if (DrawingList.Count == 0)
@@ -544,10 +544,10 @@ namespace IFCoutCloud
             {
                 System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
                 f.Description = "Select Drawing Files Folder";
-                string sadFolder = "";
-                if (GeneralUtils.ReadFromRegistry("DrawingFilesPath", "Path", ref sadFolder)) // has been written
+                string sLastFolder = "";
+                if (GeneralUtils.ReadFromRegistry("DrawingFilesPath", "Path", ref sLastFolder)) // has been written
                 {
-                    f.SelectedPath = sadFolder;
+                    f.SelectedPath = sLastFolder;
                 }
                 var result = f.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
@@ -576,10 +576,10 @@ namespace IFCoutCloud
             {
                 System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
                 f.Description = "Select Log Files Folder";
-                string sadFolder = "";
-                if (GeneralUtils.ReadFromRegistry("LogFilesPath", "Path", ref sadFolder)) // has been written
+                string sLastFolder = "";
+                if (GeneralUtils.ReadFromRegistry("LogFilesPath", "Path", ref sLastFolder)) // has been written
                 {
-                    f.SelectedPath = sadFolder;
+                    f.SelectedPath = sLastFolder;
                 }
                 var result = f.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)
@@ -607,10 +607,10 @@ namespace IFCoutCloud
             {
                 System.Windows.Forms.FolderBrowserDialog f = new System.Windows.Forms.FolderBrowserDialog();
                 f.Description = "Specify IFC folder";
-                string sadFolder = "";
-                if (GeneralUtils.ReadFromRegistry("IFCFilesPath", "Path", ref sadFolder)) // has been written
+                string sLastFolder = "";
+                if (GeneralUtils.ReadFromRegistry("IFCFilesPath", "Path", ref sLastFolder)) // has been written
                 {
-                    f.SelectedPath = sadFolder;
+                    f.SelectedPath = sLastFolder;
                 }
                 var result = f.ShowDialog();
                 if (result == System.Windows.Forms.DialogResult.OK)

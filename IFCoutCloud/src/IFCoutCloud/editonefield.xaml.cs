@@ -26,7 +26,7 @@ namespace IFCoutCloud
         public EditOneField(string name)
         {
             InitializeComponent();
-            this.Icon = (ImageSource)GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
+            this.Icon = GeneralUtils.GetEmbeddedImage("IFCoutCloud.ifcoutcld.ico");
             string csLang = "";
             ReadLangRegistry("Language", "Key", ref csLang);
             this.Title = Translate("New Configuration");
@@ -40,10 +40,10 @@ namespace IFCoutCloud
         /// </summary>
         private bool ReadLangRegistry(string csSection, string csKey, ref string csValue)
         {
-            string csHklm = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
+            string csRegKey = @"HKEY_CURRENT_USER\SOFTWARE\VELRENIA Software Solutions LLC\VELRENIALanguages\Settings\" + csSection;
             try
             {
-                csValue = (string)Microsoft.Win32.Registry.GetValue(csHklm, csKey, "");
+                csValue = (string)Microsoft.Win32.Registry.GetValue(csRegKey, csKey, "");
                 if (csValue == null)
                 {
                     csValue = "";
@@ -97,13 +97,13 @@ namespace IFCoutCloud
         {
             try
             {
-                string sy = EditValue.Text.Trim();
-                if (sy.Length == 0)
+                string sName = EditValue.Text.Trim();
+                if (sName.Length == 0)
                 {
                     GeneralUtils.DisplayMessage("Name cannot be null");
                     return;
                 }
-                this.Value = sy;
+                this.Value = sName;
                 OK = true;
                 this.Close();
             }
