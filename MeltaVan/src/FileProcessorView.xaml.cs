@@ -76,7 +76,7 @@ namespace MeltaVan
         private bool m_bManual;
         private List<string> m_entityfilter;
 
-        List<int> _insulationIdices;
+        List<int> _insulationIndices;
 
         bool CancellationPending = false;
 
@@ -1743,7 +1743,7 @@ namespace MeltaVan
         /// <summary>
         /// Keeps the original order, because callers pair these names by index with geometry lists.
         /// </summary>
-        private StringCollection RemoveAnynumousBlks(StringCollection entNamesSub)
+        private StringCollection RemoveAnonymousBlocks(StringCollection entNamesSub)
         {
             StringCollection names = new StringCollection();
             foreach (string name in entNamesSub)
@@ -2285,18 +2285,18 @@ namespace MeltaVan
 
         /// <summary>
         /// Explodes one Plant 3D part. A pipe's records are its wall and insulation cylinders and
-        /// go to DoPipe. For other parts the groups the exploder lists in _insulationIdices become
+        /// go to DoPipe. For other parts the groups the exploder lists in _insulationIndices become
         /// insulation breps (when insulation export is on), and the rest form one brep.
         /// </summary>
         private void ExplodeInDBX(MgExplodedSolids mgExplode, Plant3DPartData plnt, ADB.ObjectId id)
         {
             StringCollection entNames = new StringCollection();
             StringCollection entNamesSub = new StringCollection();
-            _insulationIdices = new List<int>();
+            _insulationIndices = new List<int>();
             mgExplode.ExplodeSolid(id, MDCIFCoutGV.UnitMultiplier, plnt.PnPClassName,
                     MDCIFCoutGV.MaxNumber, MDCIFCoutGV._MinArea, ref entNames, MDCIFCoutGV.m_bExportMesh, _bIncludeAcadEntities, MDCIFCoutGV.ImportingProgram, MDCIFCoutGV._ExplodeBlocksCheck, plnt.IsBlock, plnt.Mat.Translation, ref entNamesSub, MDCIFCoutGV.ExportNestedEntities, MDCIFCoutGV._HatchPatternOptions,
                     plnt.InsulationDiameter,
-                    ref _insulationIdices);
+                    ref _insulationIndices);
 
             List<List<StringCollection>> objData5 = new List<List<StringCollection>>();
             mgExplode.ConvertFromMgdClass5(ref objData5);
@@ -2310,7 +2310,7 @@ namespace MeltaVan
             List<List<StringCollection>> objData7 = new List<List<StringCollection>>();
             for (int i = 0; i < objData5.Count; i++)
             {
-                if (!_insulationIdices.Contains(i))
+                if (!_insulationIndices.Contains(i))
                     objData7.Add(objData5[i]);
                 else if (MDCIFCoutGV.AddInsulation)
                     this.AddInsulation(plnt, objData5[i]);
@@ -2336,7 +2336,7 @@ namespace MeltaVan
                 mgExplode.ExplodeSolid(id, MDCIFCoutGV.UnitMultiplier, plnt.PnPClassName,
                         MDCIFCoutGV.MaxNumber, MDCIFCoutGV._MinArea, ref entNames, m_bExportMesh, _bIncludeAcadEntities, MDCIFCoutGV.ImportingProgram, MDCIFCoutGV._ExplodeBlocksCheck, plnt.IsBlock, plnt.Mat.Translation, ref entNamesSub, MDCIFCoutGV.ExportNestedEntities, MDCIFCoutGV._HatchPatternOptions,
                         plnt.InsulationDiameter,
-                        ref _insulationIdices);
+                        ref _insulationIndices);
 
                 List<List<StringCollection>> objData5 = new List<List<StringCollection>>();
                 // Yields one list of records per exploded sub-entity, in the exploder's order. The
@@ -2354,7 +2354,7 @@ namespace MeltaVan
                     // Anonymous blocks, whose names start with '*', are removed first. Matching
                     // then applies only when the remaining named sub-blocks line up one to one
                     // with the geometry lists.
-                    StringCollection names = this.RemoveAnynumousBlks(entNamesSub);
+                    StringCollection names = this.RemoveAnonymousBlocks(entNamesSub);
                         if (names.Count > 0 && plnt.XDATAListCol.Count > 0)
                     {
                             if (names.Count == objData5.Count) // Does it have attributes with subblocks?
