@@ -144,7 +144,7 @@ namespace MeltaVan
              return FoundFiles;
         }
 
-        private List<string> GetAllDirDrwings(string sname)
+        private List<string> GetAllDirDrawings(string sname)
         {
             return ListSingleFolder(sname);
         }
@@ -175,7 +175,7 @@ namespace MeltaVan
                         string DirectoryPath = Path.GetDirectoryName(LocalDWGPath);
                         if (Directory.Exists(DirectoryPath))
                         {
-                            List<string> _allfiles = GetAllDirDrwings(DirectoryPath); 
+                            List<string> _allfiles = GetAllDirDrawings(DirectoryPath); 
 
                             foreach (string sfullpath in _allfiles)
                             {
