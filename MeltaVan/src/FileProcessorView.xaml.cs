@@ -754,9 +754,9 @@ namespace MeltaVan
                 Autodesk.AutoCAD.Geometry.Point3d cen2 = Autodesk.AutoCAD.Geometry.Point3d.Origin;
                 if (GetPoint(obj[1], ref cen1) && GetPoint(obj[2], ref cen2))
                 {
-                    Autodesk.AutoCAD.Geometry.Vector3d pt1 = Autodesk.AutoCAD.Geometry.Vector3d.XAxis;
-                    Autodesk.AutoCAD.Geometry.Vector3d pt2 = Autodesk.AutoCAD.Geometry.Vector3d.XAxis;
-                    if (GetVector(obj[3], ref pt1) && GetVector(obj[4], ref pt2))
+                    Autodesk.AutoCAD.Geometry.Vector3d norm1 = Autodesk.AutoCAD.Geometry.Vector3d.XAxis;
+                    Autodesk.AutoCAD.Geometry.Vector3d norm2 = Autodesk.AutoCAD.Geometry.Vector3d.XAxis;
+                    if (GetVector(obj[3], ref norm1) && GetVector(obj[4], ref norm2))
                     {
                         double r1 = 0.0;
                         double r2 = 0.0;
@@ -768,8 +768,8 @@ namespace MeltaVan
                                 if (iVoid == 0)
                                 {
 
-                                    Autodesk.AutoCAD.Geometry.CircularArc3d arc1 = new Autodesk.AutoCAD.Geometry.CircularArc3d(cen1, pt1, r1);
-                                    Autodesk.AutoCAD.Geometry.CircularArc3d arc2 = new Autodesk.AutoCAD.Geometry.CircularArc3d(cen2, pt2, r2);
+                                    Autodesk.AutoCAD.Geometry.CircularArc3d arc1 = new Autodesk.AutoCAD.Geometry.CircularArc3d(cen1, norm1, r1);
+                                    Autodesk.AutoCAD.Geometry.CircularArc3d arc2 = new Autodesk.AutoCAD.Geometry.CircularArc3d(cen2, norm2, r2);
                                     cyl._curves.Add(arc1);
                                     cyl._curves.Add(arc2);
                                     cyl._surfaceType = SurfaceType.HalfCylinder;
@@ -803,14 +803,14 @@ namespace MeltaVan
                 Autodesk.AutoCAD.Geometry.Point3d cen = Autodesk.AutoCAD.Geometry.Point3d.Origin;
                 if (GetPoint(obj[1], ref cen))
                 {
-                    Autodesk.AutoCAD.Geometry.Vector3d pt1 = Autodesk.AutoCAD.Geometry.Vector3d.XAxis;
-                    if (GetVector(obj[2], ref pt1))
+                    Autodesk.AutoCAD.Geometry.Vector3d norm = Autodesk.AutoCAD.Geometry.Vector3d.XAxis;
+                    if (GetVector(obj[2], ref norm))
                     {
                         double r1 = 0.0;
                         if (GetDouble(obj[3], ref r1))
                         {
                             circle.Center = new PointXYZ(cen.X,cen.Y,cen.Z);
-                            circle.Normal = new VectorXYZ(pt1.X, pt1.Y, pt1.Z);
+                            circle.Normal = new VectorXYZ(norm.X, norm.Y, norm.Z);
                             circle.Radius = r1;
                             brep._curves.Add(circle);
                         }
@@ -1059,10 +1059,10 @@ namespace MeltaVan
             CEEllipse d = null;
             CECircle c = null;
 
-            List<string> coll = new List<string>();
-            List<string> coll2 = new List<string>();
-            List<string> coll3 = new List<string>();
-            List<string> coll4 = new List<string>();
+            List<string> ellipseTokens = new List<string>();
+            List<string> nurbTokens = new List<string>();
+            List<string> lineTokens = new List<string>();
+            List<string> arcTokens = new List<string>();
             bool bNurbs = false;
             bool bArc = false;
             bool bLine = false;
@@ -1176,7 +1176,7 @@ namespace MeltaVan
                 // checks at the END markers depend on it.
                 if (bLine)
                 {
-                    coll3.Add(str);
+                    lineTokens.Add(str);
                 }
                 if (str.Equals("CrvTypeLINE"))
                 {
@@ -1189,23 +1189,23 @@ namespace MeltaVan
                     bLine = false;
                     // A valid line block holds two points plus the collected END marker, so it has
                     // three entries. Only the first two entries are read as points.
-                    if (coll3.Count > 2)
+                    if (lineTokens.Count > 2)
                     {
                         Autodesk.AutoCAD.Geometry.Point3d pt = Autodesk.AutoCAD.Geometry.Point3d.Origin;
                         Autodesk.AutoCAD.Geometry.Point3d pt2 = Autodesk.AutoCAD.Geometry.Point3d.Origin;
 
-                        if (GetPoint(coll3[0], ref pt) && GetPoint(coll3[1], ref pt2))
+                        if (GetPoint(lineTokens[0], ref pt) && GetPoint(lineTokens[1], ref pt2))
                         {
                             l.StartPt = new PointXYZ(pt.X, pt.Y, pt.Z);
                             l.EndPt = new PointXYZ(pt2.X, pt2.Y, pt2.Z);
                             nurb.lineCurves.Add(l);
                         }
                     }
-                    coll3 = new List<string>();
+                    lineTokens = new List<string>();
                 }
                 if (bArc)
                 {
-                    coll4.Add(str);
+                    arcTokens.Add(str);
                 }
                 if (str.Equals("CrvTypeARC"))
                 {
@@ -1222,7 +1222,7 @@ namespace MeltaVan
                     // An arc block holds exactly seven entries. These are three points, a normal,
                     // a radius, a kind token, and the END marker. Any other count drops the block
                     // silently.
-                    if (coll4.Count == 7)
+                    if (arcTokens.Count == 7)
                     {
                         Autodesk.AutoCAD.Geometry.Point3d pt1 = Autodesk.AutoCAD.Geometry.Point3d.Origin;
                         Autodesk.AutoCAD.Geometry.Point3d pt2 = Autodesk.AutoCAD.Geometry.Point3d.Origin;
@@ -1230,12 +1230,12 @@ namespace MeltaVan
 
                         Autodesk.AutoCAD.Geometry.Vector3d norm = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
                         double radius = 0;
-                        if (GetPoint(coll4[0], ref pt1) && GetPoint(coll4[1], ref pt2) && GetPoint(coll4[2], ref pt3) && GetVector(coll4[3], ref norm) && GetDouble(coll4[4], ref radius))
+                        if (GetPoint(arcTokens[0], ref pt1) && GetPoint(arcTokens[1], ref pt2) && GetPoint(arcTokens[2], ref pt3) && GetVector(arcTokens[3], ref norm) && GetDouble(arcTokens[4], ref radius))
                         {
                             // When the kind token is "Circle", the first point is used as the
                             // centre and the other two points are ignored. Any other kind token
                             // builds a three-point arc.
-                            if (coll4[5].Equals("Circle"))
+                            if (arcTokens[5].Equals("Circle"))
                             {
                                 c.Center = new PointXYZ(pt1.X, pt1.Y, pt1.Z);
                                 c.Radius = radius;
@@ -1255,11 +1255,11 @@ namespace MeltaVan
 
                         }
                     }
-                    coll4 = new List<string>();
+                    arcTokens = new List<string>();
                 }
                 if (bEllipse)
                 {
-                    coll.Add(str);
+                    ellipseTokens.Add(str);
                 }
                 if (str.Equals("CrvTypeELLIPSE"))
                 {
@@ -1273,13 +1273,13 @@ namespace MeltaVan
                     bEllipse = false;
                     // An ellipse block holds exactly five entries: centre, major radius, minor
                     // radius, normal, and the END marker.
-                    if (coll.Count == 5)
+                    if (ellipseTokens.Count == 5)
                     {
                         Autodesk.AutoCAD.Geometry.Point3d cenPt = Autodesk.AutoCAD.Geometry.Point3d.Origin;
                         double major = 0;
                         double minor = 0;
                         Autodesk.AutoCAD.Geometry.Vector3d norm = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
-                        if (GetPoint(coll[0], ref cenPt) && GetDouble(coll[1], ref major) && GetDouble(coll[2], ref minor) && GetVector(coll[3], ref norm))
+                        if (GetPoint(ellipseTokens[0], ref cenPt) && GetDouble(ellipseTokens[1], ref major) && GetDouble(ellipseTokens[2], ref minor) && GetVector(ellipseTokens[3], ref norm))
                         {
                             d.Center = new PointXYZ(cenPt.X, cenPt.Y, cenPt.Z);
                             d.MajorRadius = major;
@@ -1288,11 +1288,11 @@ namespace MeltaVan
                             nurb.ellipsCurves.Add(d);
                         }
                     }
-                    coll = new List<string>();
+                    ellipseTokens = new List<string>();
                 }
                 if (bNurbs)
                 {
-                    coll2.Add(str);
+                    nurbTokens.Add(str);
                 }
                 if (str.Equals("CrvTypeNURB"))
                 {
@@ -1306,7 +1306,7 @@ namespace MeltaVan
                     // Curve tokens are matched in a fixed order by substring. A token matching an
                     // earlier key never reaches a later one, so new keys must not contain an
                     // existing key.
-                    foreach (var str2 in coll2)
+                    foreach (var str2 in nurbTokens)
                     {
                         if (str2.Contains("GCrv"))
                         {
@@ -1382,7 +1382,7 @@ namespace MeltaVan
                         }
                     }
                     nurb.nurbCurves.Add(curve);
-                    coll2 = new List<string>();
+                    nurbTokens = new List<string>();
                 }
                 // The surface is stored only when this marker appears. A record without it yields
                 // nothing. A record with the marker twice adds the same surface object twice.
@@ -1502,14 +1502,14 @@ namespace MeltaVan
                             // Points after the last separator are not added to any group.
                             IFCTessellate tessellate = new IFCTessellate();
                             Autodesk.AutoCAD.Geometry.Point3d pt = Autodesk.AutoCAD.Geometry.Point3d.Origin;
-                            List<Autodesk.AutoCAD.Geometry.Point3d> vecs = new List<Autodesk.AutoCAD.Geometry.Point3d>();
+                            List<Autodesk.AutoCAD.Geometry.Point3d> points = new List<Autodesk.AutoCAD.Geometry.Point3d>();
                             for (int i = 1; i < obj.Count; i++)
                             {
                                 string str = obj[i];
                                 if (str.Split('=').Length == 2)
                                 {
-                                    tessellate._AllPoints.Add(vecs);
-                                    vecs = new List<Autodesk.AutoCAD.Geometry.Point3d>();
+                                    tessellate._AllPoints.Add(points);
+                                    points = new List<Autodesk.AutoCAD.Geometry.Point3d>();
                                 }
                                 else
                                 {
@@ -1520,7 +1520,7 @@ namespace MeltaVan
                                         {
                                             if (GetPoint(str, ref pt))
                                             {
-                                                vecs.Add(pt);
+                                                points.Add(pt);
                                             }
                                         }
                                     }
@@ -1650,16 +1650,16 @@ namespace MeltaVan
                 {
                     var col1 = cols1[0];
                     var col2 = cols1[1];
-                    double dexst, dnew;
+                    double radius1, radius2;
                     // Index 4 is the cylinder radius field as written by the exploder. It is
                     // compared unscaled, with culture-dependent parsing. A record whose radius
                     // does not parse skips both cylinders.
-                    if (col1.Count > 6 && col2.Count > 6 && double.TryParse(col1[4], out dexst) && double.TryParse(col2[4], out dnew))
+                    if (col1.Count > 6 && col2.Count > 6 && double.TryParse(col1[4], out radius1) && double.TryParse(col2[4], out radius2))
                     {
                         // The record with the larger radius is the insulation. For example, radii
                         // 75 and 57 make the first record the insulation and the second the pipe.
                         // Equal radii make the second record the insulation.
-                        if (dexst > dnew)
+                        if (radius1 > radius2)
                         {
                             BrepSimpleClone brep = new BrepSimpleClone();
                             AddPipe(ref brep, col1, true, entNames, plnt);
@@ -1805,13 +1805,13 @@ namespace MeltaVan
             }
             else if (acEnt is PipeInlineAsset)
             {
-                Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset acPipe = acEnt as Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset;
+                Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset acAsset = acEnt as Autodesk.ProcessPower.PnP3dObjects.PipeInlineAsset;
 
                 // Inline assets carry insulation data only when insulation export is on. Pipes
                 // always carry their insulation diameter.
                 if (MDCIFCoutGV.AddInsulation)
                 {
-                    newPart.InsulationDiameter = acPipe.InsulationDiameter;
+                    newPart.InsulationDiameter = acAsset.InsulationDiameter;
                     newPart.Transparency = MDCIFCoutGV.InsulationTranceperancy;
                 }
             }
@@ -2094,25 +2094,25 @@ namespace MeltaVan
 
                         
 
-                        foreach (ADB.ObjectId i in acBlkTblRec2)
+                        foreach (ADB.ObjectId subId in acBlkTblRec2)
                         {
-                            if (i.IsEffectivelyErased)
+                            if (subId.IsEffectivelyErased)
                             {
                                 continue;
                             }
-                            Entity eq2 = acTrans.GetObject(i, OpenMode.ForRead, false, true) as Entity;
-                            if (eq2 == null)
+                            Entity subEnt = acTrans.GetObject(subId, OpenMode.ForRead, false, true) as Entity;
+                            if (subEnt == null)
                             {
                                 continue;
                             }
-                            if (i.ObjectClass.Name == RXObject.GetClass(typeof(BlockReference)).Name)
+                            if (subId.ObjectClass.Name == RXObject.GetClass(typeof(BlockReference)).Name)
                             {
 
-                                BlockReference bl2 = eq2 as BlockReference;
+                                BlockReference bl2 = subEnt as BlockReference;
                                GetBlockrefEntities(bl2, acTrans, ref _AllPlant3DPartEnts);
                                 continue;
                             }
-                            AddCADEnt(i, acTrans, ref _AllPlant3DPartEnts, eq2);
+                            AddCADEnt(subId, acTrans, ref _AllPlant3DPartEnts, subEnt);
                         }
                         continue;
                     }
