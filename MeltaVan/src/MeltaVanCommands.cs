@@ -593,31 +593,31 @@ namespace MeltaVan
         /// matches a key in PropsCol; otherwise the display name is kept. Map lines that do not
         /// split into exactly two parts are ignored. An error on one column skips only that column.
         /// </summary>
-        private void AddToUniqueData(ref CustomizedProps ComppropItem, PnPTable tblPipes,List<string> PropsCol)
+        private void AddToUniqueData(ref CustomizedProps tableProps, PnPTable table,List<string> PropsCol)
         {
 
-            foreach (PnPColumn tblPipesColumn in tblPipes.AllColumns)
+            foreach (PnPColumn column in table.AllColumns)
             {
                 try
                 {
-                    string temp = tblPipes.GetColumnAttribute(tblPipesColumn.Name.Trim(), "DisplayName");
+                    string displayName = table.GetColumnAttribute(column.Name.Trim(), "DisplayName");
                     foreach (string PropMapLine in PropsCol)
                     {
                         string[] PropMapArr = PropMapLine.Split('=');
                         if (PropMapArr.Length == 2)
                         {
-                            if (temp.Equals(PropMapArr[0]))
+                            if (displayName.Equals(PropMapArr[0]))
                             {
-                                temp = PropMapArr[1];
+                                displayName = PropMapArr[1];
                                 break;
                             }
                         }
                     }
 
                     PropData comppropItem = new PropData();
-                    comppropItem.Property = tblPipesColumn.Name;
-                    comppropItem.ModifiedProperty = temp;
-                    ComppropItem._PropData.Add(comppropItem);
+                    comppropItem.Property = column.Name;
+                    comppropItem.ModifiedProperty = displayName;
+                    tableProps._PropData.Add(comppropItem);
 
                 }
                 catch (System.Exception ) { }
@@ -636,10 +636,10 @@ namespace MeltaVan
 
             foreach (var tableName in tableStringCollection)
             {
-                PnPTable tblPipes = db.Tables[tableName];
-                if (tblPipes != null)
+                PnPTable table = db.Tables[tableName];
+                if (table != null)
                 {
-                    StringCollection CTableStringCollection = tblPipes.DerivedTables;
+                    StringCollection CTableStringCollection = table.DerivedTables;
                     if (CTableStringCollection.Count > 0)
                     {
                         foreach (var TbName in CTableStringCollection)
@@ -658,7 +658,7 @@ namespace MeltaVan
                     {
                         CustomizedProps comppropItem = new CustomizedProps();
                         comppropItem.Name = tableName;
-                        AddToUniqueData(ref comppropItem, tblPipes, PropsCol);
+                        AddToUniqueData(ref comppropItem, table, PropsCol);
                         _CustomizedProps.Add(comppropItem);
                     }
                 }
