@@ -356,8 +356,7 @@ namespace MeltaVan
         {
             try
             {
-                double x = GeneralUtils.ConvertToDouble(s);
-                d = GeneralUtils.MultBy(x);
+                d = GeneralUtils.MultBy(GeneralUtils.ConvertToDouble(s));
                 return true;
             }
             catch
@@ -374,8 +373,7 @@ namespace MeltaVan
         {
             try
             {
-                double x = GeneralUtils.ConvertToDouble(s);
-                d =Math.Round(x, MDCIFCoutGV.RoundVal);
+                d =Math.Round(GeneralUtils.ConvertToDouble(s), MDCIFCoutGV.RoundVal);
                 return true;
             }
             catch
@@ -2584,7 +2582,7 @@ namespace MeltaVan
                                     this.AddToShapesACAD(mgExplode, entData, id);
                                 }
 
-                                this._name = this._name = id.ObjectClass.DxfName + " # " + "Faces= " + this.icount.ToString();
+                                this._name = id.ObjectClass.DxfName + " # " + "Faces= " + this.icount.ToString();
                                 this.PnPClassName = entData.PnPClassName;
 
                                 // The running entity count across all drawings is passed as the
@@ -2634,8 +2632,7 @@ namespace MeltaVan
         private double TR(double d)
         {
             // Rounds to five decimals. For example, 12.3456789 becomes 12.34568.
-            double doub = Math.Round(d, 5);
-            return doub;
+            return Math.Round(d, 5);
         }
 
 
@@ -2706,8 +2703,7 @@ namespace MeltaVan
                 int icnt = 0;
                 p.SetNumOFEntities(this._AllBreps.Count);
                 p.SetExportLayer(MDCIFCoutGV.ExportLayer);
-                IFCoutCommon.ExportedPropertyMode mode = IFCoutCommon.ExportedPropertyMode.PSET_WITH_REVITALISTID;
-                p.SetExportedPropertyMode(mode);
+                p.SetExportedPropertyMode(IFCoutCommon.ExportedPropertyMode.PSET_WITH_REVITALISTID);
                 p.SetExportWithValueOnly(MDCIFCoutGV._bExportWithValueOnly);
                 List<Autodesk.AutoCAD.Geometry.Point3d> raw = new List<Autodesk.AutoCAD.Geometry.Point3d>();
                 this.AppendToAllPoints(ref raw);
