@@ -91,7 +91,7 @@ namespace MeltaVan
             InitializeComponent();
             this.DataContext = _ResultDataCol;
 
-            this.Icon = (System.Windows.Media.ImageSource)GeneralUtils.GetEmbeddedImage("MeltaVan.ifcoutcld.ico");
+            this.Icon = GeneralUtils.GetEmbeddedImage("MeltaVan.ifcoutcld.ico");
 
             DrawingBox.ItemsSource = null;
 
