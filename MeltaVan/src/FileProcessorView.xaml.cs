@@ -261,7 +261,7 @@ namespace MeltaVan
         {
             try
             {
-                int iBlockCount = 0;
+                int iEntCount = 0;
                 using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
                 {
                     BlockTable acBlkTbl;
@@ -271,11 +271,11 @@ namespace MeltaVan
                     {
                         if (!acObjId.IsErased && !acObjId.IsEffectivelyErased)
                         {
-                            iBlockCount++;
+                            iEntCount++;
                         }
                     }
                 }
-                return iBlockCount;
+                return iEntCount;
             }
             catch (System.Exception)
             {
