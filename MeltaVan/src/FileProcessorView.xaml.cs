@@ -2629,10 +2629,10 @@ namespace MeltaVan
 
         }
 
-        private double Round5(double d)
+        private double RoundCoord(double d)
         {
-            // Rounds to five decimals. For example, 12.3456789 becomes 12.34568.
-            return Math.Round(d, 5);
+            // Rounds to RoundVal (five) decimals. For example, 12.3456789 becomes 12.34568.
+            return Math.Round(d, MDCIFCoutGV.RoundVal);
         }
 
 
@@ -2652,7 +2652,7 @@ namespace MeltaVan
                     {
                         foreach (Autodesk.AutoCAD.Geometry.Point3d pt in coll)
                         {
-                            raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(Round5(pt.X), Round5(pt.Y), Round5(pt.Z)));
+                            raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(RoundCoord(pt.X), RoundCoord(pt.Y), RoundCoord(pt.Z)));
                         }
                     }
                 }
@@ -2662,10 +2662,10 @@ namespace MeltaVan
                     {
                         CELine ln = (CELine)c;
                         Autodesk.AutoCAD.Geometry.Point3d pt = new Autodesk.AutoCAD.Geometry.Point3d(ln.StartPt.x, ln.StartPt.y, ln.StartPt.z);
-                        raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(Round5(pt.X), Round5(pt.Y), Round5(pt.Z)));
+                        raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(RoundCoord(pt.X), RoundCoord(pt.Y), RoundCoord(pt.Z)));
 
                         pt = new Autodesk.AutoCAD.Geometry.Point3d(ln.EndPt.x, ln.EndPt.y, ln.EndPt.z);
-                        raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(Round5(pt.X), Round5(pt.Y), Round5(pt.Z)));
+                        raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(RoundCoord(pt.X), RoundCoord(pt.Y), RoundCoord(pt.Z)));
                     }
                 }
                 foreach (var plane in brep._planes)
@@ -2673,15 +2673,15 @@ namespace MeltaVan
                     foreach (var pxyz in plane._points)
                     {
                         Autodesk.AutoCAD.Geometry.Point3d pt = new Autodesk.AutoCAD.Geometry.Point3d(pxyz.x, pxyz.y, pxyz.z);
-                        raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(Round5(pt.X), Round5(pt.Y), Round5(pt.Z)));
+                        raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(RoundCoord(pt.X), RoundCoord(pt.Y), RoundCoord(pt.Z)));
                     }
                 }
                 foreach (var cyl in brep._cylinders)
                 {
                     Autodesk.AutoCAD.Geometry.Point3d pt = new Autodesk.AutoCAD.Geometry.Point3d(cyl.startPt.X, cyl.startPt.Y, cyl.startPt.Z);
-                    raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(Round5(pt.X), Round5(pt.Y), Round5(pt.Z)));
+                    raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(RoundCoord(pt.X), RoundCoord(pt.Y), RoundCoord(pt.Z)));
                     pt = new Autodesk.AutoCAD.Geometry.Point3d(cyl.endPt.X, cyl.endPt.Y, cyl.endPt.Z);
-                    raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(Round5(pt.X), Round5(pt.Y), Round5(pt.Z)));
+                    raw.Add(new Autodesk.AutoCAD.Geometry.Point3d(RoundCoord(pt.X), RoundCoord(pt.Y), RoundCoord(pt.Z)));
                 }
             }
         }
