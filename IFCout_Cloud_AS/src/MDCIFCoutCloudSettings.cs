@@ -222,7 +222,7 @@ namespace IFCout_Cloud_AS
         public static string sFile = "IFCout_ADVS_Props.xml";
         public static string sFullPath = "";
         public static bool bCadTypeSet = false;
-        public static bool TranformCheck = false;
+        public static bool TransformCheck = false;
         internal static string _LanguageFile = "\\Language.txt";
         internal static string FilePath = "";
 
@@ -329,14 +329,14 @@ namespace IFCout_Cloud_AS
         /// </summary>
         public static double UnitMultiplier()
         {
-            return _dUnitrMultiplier;
+            return _dUnitMultiplier;
         }
 
         private static int _iMultiplierIndex = 1;
         /// <summary>
         /// Stays -1 until a handled index is set, while the index already reads 1.
         /// </summary>
-        private static double _dUnitrMultiplier = -1;
+        private static double _dUnitMultiplier = -1;
 
         public static int MultiplierIndex()
         {
@@ -361,69 +361,69 @@ namespace IFCout_Cloud_AS
             if (index == 0)//meter
             {
                 if (_IFCUnits == IFCUnits.Meter)
-                    _dUnitrMultiplier = 1.00;
+                    _dUnitMultiplier = 1.00;
                 else if (_IFCUnits == IFCUnits.Centimetre)
-                    _dUnitrMultiplier = 100.00;
+                    _dUnitMultiplier = 100.00;
                 else if (_IFCUnits == IFCUnits.Millimetre)
-                    _dUnitrMultiplier = 1000.00;
+                    _dUnitMultiplier = 1000.00;
                 else if (_IFCUnits == IFCUnits.Foot)
-                    _dUnitrMultiplier = 3.280840;
+                    _dUnitMultiplier = 3.280840;
                 else if (_IFCUnits == IFCUnits.Inch)
-                    _dUnitrMultiplier = 39.3701;
+                    _dUnitMultiplier = 39.3701;
             }
             else if (index == 1)//centimeter
             {
                 if (_IFCUnits == IFCUnits.Centimetre)
-                    _dUnitrMultiplier = 1.00;
+                    _dUnitMultiplier = 1.00;
                 else if (_IFCUnits == IFCUnits.Meter)
-                    _dUnitrMultiplier = 1 / 100.00;
+                    _dUnitMultiplier = 1 / 100.00;
                 else if (_IFCUnits == IFCUnits.Millimetre)
-                    _dUnitrMultiplier = 10.00;
+                    _dUnitMultiplier = 10.00;
                 else if (_IFCUnits == IFCUnits.Foot)
-                    _dUnitrMultiplier = 0.0328084;
+                    _dUnitMultiplier = 0.0328084;
                 else if (_IFCUnits == IFCUnits.Inch)
-                    _dUnitrMultiplier = 0.393701;
+                    _dUnitMultiplier = 0.393701;
             }
             else if (index == 2)//millimeter
             {
                 if (_IFCUnits == IFCUnits.Millimetre)
-                    _dUnitrMultiplier = 1.00;
+                    _dUnitMultiplier = 1.00;
                 else if (_IFCUnits == IFCUnits.Meter)
-                    _dUnitrMultiplier = 1 / 1000.00;
+                    _dUnitMultiplier = 1 / 1000.00;
                 else if (_IFCUnits == IFCUnits.Centimetre)
-                    _dUnitrMultiplier = 1 / 10.00;
+                    _dUnitMultiplier = 1 / 10.00;
                 else if (_IFCUnits == IFCUnits.Foot)
-                    _dUnitrMultiplier = 0.00328084;
+                    _dUnitMultiplier = 0.00328084;
                 else if (_IFCUnits == IFCUnits.Inch)
-                    _dUnitrMultiplier = 0.0393701;
+                    _dUnitMultiplier = 0.0393701;
             }
             else if (index == 3)//foot
             {
                 // This row uses exact factors (0.3048 m, 12 in), unlike the rounded reciprocals
                 // elsewhere.
                 if (_IFCUnits == IFCUnits.Foot)
-                    _dUnitrMultiplier = 1.00;
+                    _dUnitMultiplier = 1.00;
                 else if (_IFCUnits == IFCUnits.Meter)
-                    _dUnitrMultiplier = 0.3048;
+                    _dUnitMultiplier = 0.3048;
                 else if (_IFCUnits == IFCUnits.Centimetre)
-                    _dUnitrMultiplier = 30.48;
+                    _dUnitMultiplier = 30.48;
                 else if (_IFCUnits == IFCUnits.Millimetre)
-                    _dUnitrMultiplier = 304.8;
+                    _dUnitMultiplier = 304.8;
                 else if (_IFCUnits == IFCUnits.Inch)
-                    _dUnitrMultiplier = 12;
+                    _dUnitMultiplier = 12;
             }
             else if (index == 4) //inches
             {
                 if (_IFCUnits == IFCUnits.Inch)
-                    _dUnitrMultiplier = 1.00;
+                    _dUnitMultiplier = 1.00;
                 else if (_IFCUnits == IFCUnits.Meter)
-                    _dUnitrMultiplier = 0.0254;
+                    _dUnitMultiplier = 0.0254;
                 else if (_IFCUnits == IFCUnits.Centimetre)
-                    _dUnitrMultiplier = 2.54;
+                    _dUnitMultiplier = 2.54;
                 else if (_IFCUnits == IFCUnits.Millimetre)
-                    _dUnitrMultiplier = 25.4;
+                    _dUnitMultiplier = 25.4;
                 else if (_IFCUnits == IFCUnits.Foot)
-                    _dUnitrMultiplier = 0.0833333;
+                    _dUnitMultiplier = 0.0833333;
             }
 
         }

@@ -130,7 +130,7 @@ namespace IFCout_Cloud_AS
             }
             return Files;
         }
-        private List<string> GetAllDirDrwings(string sname)
+        private List<string> GetAllDirDrawings(string sname)
         {
             return ListSingleFolder(sname);
         }
@@ -156,7 +156,7 @@ namespace IFCout_Cloud_AS
                     // file mode.
                     if (Directory.Exists(dirname))
                     {
-                        List<string> AllFiles = GetAllDirDrwings(dirname);
+                        List<string> AllFiles = GetAllDirDrawings(dirname);
                         foreach (string sFile in AllFiles)
                         {
                             // Paths are compared as exact strings, so the same file written with
