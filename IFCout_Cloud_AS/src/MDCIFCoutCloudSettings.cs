@@ -251,7 +251,7 @@ namespace IFCout_Cloud_AS
         internal static bool CalledFromSignInForm = false;
         internal static string _IsPointInBoundary = "";
         internal static string sLastMessage = "";
-        internal static int bRevmo8CommandIssued = 0;
+        internal static int Revmo8CommandsIssued = 0;
         internal static bool IncludeXref = false;
 
 

@@ -383,7 +383,7 @@ namespace IFCout_Cloud_AS
                     return;
                 }
                 // Incremented once per run that gets past the settings step.
-                MDCIFCoutGV.bRevmo8CommandIssued++;
+                MDCIFCoutGV.Revmo8CommandsIssued++;
                 // Exceptions thrown while processing go to the command line and the log, not to the
                 // outer handler's message.
                 try
