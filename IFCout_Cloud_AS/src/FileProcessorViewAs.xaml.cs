@@ -593,14 +593,14 @@ namespace IFCout_Cloud_AS
                 Autodesk.AutoCAD.Geometry.Point3d ptCntr = new Autodesk.AutoCAD.Geometry.Point3d();
                 if (GetPoint(obj[1], ref ptCntr)) {
                     to.Center = ptCntr;
-                    double ds22 = 0;
+                    double startAngle = 0;
                     // Both angle fields are only rounded and never unit-scaled, while both radii
                     // below are scaled.
-                    if (GetDoubleNoScale(obj[2], ref ds22)) {
-                        to.ds21 = ds22;
-                        double ds23 = 0;
-                        if (GetDoubleNoScale(obj[3], ref ds23)) {
-                            to.ds22 = ds23;
+                    if (GetDoubleNoScale(obj[2], ref startAngle)) {
+                        to.ds21 = startAngle;
+                        double endAngle = 0;
+                        if (GetDoubleNoScale(obj[3], ref endAngle)) {
+                            to.ds22 = endAngle;
                             double major = 0;
                             if (GetDouble(obj[4], ref major)) {
                                 to.MajorRadius = major;
@@ -640,9 +640,8 @@ namespace IFCout_Cloud_AS
                                                     Autodesk.AutoCAD.Geometry.Vector3d uvec = (pnt1 - to.Center).GetNormal();
                                                     Autodesk.AutoCAD.Geometry.Vector3d vvec = (pnt2 - to.Center).GetNormal();
                                                     // Angle takes the value read from obj[2], the same
-                                                    // one stored in ds21. The local names are shifted by
-                                                    // one against the fields they fill.
-                                                    to.Angle = ds22;
+                                                    // one stored in ds21.
+                                                    to.Angle = startAngle;
                                                     brep.AddToToruses(to);
                                                 }
                                             }
@@ -731,8 +730,8 @@ namespace IFCout_Cloud_AS
                         try {
                             CEText txt = new CEText();
                             Autodesk.AutoCAD.Geometry.Point3d insPt = new Autodesk.AutoCAD.Geometry.Point3d();
-                            Autodesk.AutoCAD.Geometry.Vector3d ins_NOrm = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
-                            if (GetPoint(obj[1], ref insPt) && GetVector(obj[2], ref ins_NOrm)) {
+                            Autodesk.AutoCAD.Geometry.Vector3d insNorm = Autodesk.AutoCAD.Geometry.Vector3d.ZAxis;
+                            if (GetPoint(obj[1], ref insPt) && GetVector(obj[2], ref insNorm)) {
                                 txt.Point = new PointXYZ(insPt.X, insPt.Y, insPt.Z);
                                 double rot = 0;
                                 // The rotation is parsed with Double.TryParse in the current
@@ -748,7 +747,7 @@ namespace IFCout_Cloud_AS
                                             // The text direction is the Y axis turned by rot
                                             // around the insertion normal. With the Z axis as
                                             // normal and rot = π/2 it becomes (-1, 0, 0).
-                                            Autodesk.AutoCAD.Geometry.Vector3d nvec = Autodesk.AutoCAD.Geometry.Vector3d.YAxis.RotateBy(rot, new Autodesk.AutoCAD.Geometry.Vector3d(ins_NOrm.X, ins_NOrm.Y, ins_NOrm.Z));
+                                            Autodesk.AutoCAD.Geometry.Vector3d nvec = Autodesk.AutoCAD.Geometry.Vector3d.YAxis.RotateBy(rot, new Autodesk.AutoCAD.Geometry.Vector3d(insNorm.X, insNorm.Y, insNorm.Z));
                                             txt.Normal = new VectorXYZ(nvec.X, nvec.Y, nvec.Z);
                                             // Text that is empty or only whitespace is dropped.
                                             if (txt.Text.Trim().Length > 0)
@@ -935,7 +934,7 @@ namespace IFCout_Cloud_AS
 
         }
 
-        private List<BrepSimpleClone> ProgressAllObjectIds(Entity acEnt, ref List<BrepSimpleClone> _AllBreps, Autodesk.AutoCAD.DatabaseServices.Transaction acTrans, MDCIFCoutDBX.ExplodedSolids.MgExplodedSolids mgExplode) {
+        private List<BrepSimpleClone> ProcessEntity(Entity acEnt, ref List<BrepSimpleClone> _AllBreps, Autodesk.AutoCAD.DatabaseServices.Transaction acTrans, MDCIFCoutDBX.ExplodedSolids.MgExplodedSolids mgExplode) {
             IFCoutGrid iFCoutGrid = new IFCoutGrid();
             try {
                 Autodesk.AutoCAD.DatabaseServices.ObjectId obid = acEnt.ObjectId;
@@ -1097,7 +1096,7 @@ namespace IFCout_Cloud_AS
                                     // layers are still read.
                                     Entity acEnt = acTrans.GetObject(id, OpenMode.ForRead, false, true) as Entity;
                                     if (acEnt != null) {
-                                        ProgressAllObjectIds(acEnt, ref breps, acTrans, mgExplode);
+                                        ProcessEntity(acEnt, ref breps, acTrans, mgExplode);
                                     }
                                 } catch {
                                 }
@@ -1260,8 +1259,8 @@ namespace IFCout_Cloud_AS
                 try {
                     // A brep that fails to convert or generate is left out, and the rest still
                     // export.
-                    IFCoutCommon.BrepSimpleClone cLone = (IFCoutCommon.BrepSimpleClone)brep;
-                    entryPt.GenerateIFCModel(cLone, isQuazi);
+                    IFCoutCommon.BrepSimpleClone clone = (IFCoutCommon.BrepSimpleClone)brep;
+                    entryPt.GenerateIFCModel(clone, isQuazi);
                 } catch (Exception) {
                 }
             }
