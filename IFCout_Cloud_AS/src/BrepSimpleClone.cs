@@ -175,15 +175,15 @@ namespace IFCout_Cloud_AS
             {
                 var tess = new IFCoutCommon.IFCTessellate();
                 var _AllPoints = new List<List<IFCoutCommon.PointXYZ>>();
-                foreach (var AP3 in item._AllPoints)
+                foreach (var group in item._AllPoints)
                 {
-                    var AP1 = new List<IFCoutCommon.PointXYZ>();
-                    foreach (var AP2 in AP3)
+                    var points = new List<IFCoutCommon.PointXYZ>();
+                    foreach (var pt in group)
                     {
-                        IFCoutCommon.PointXYZ lpt = new IFCoutCommon.PointXYZ(AP2.X, AP2.Y, AP2.Z);
-                        AP1.Add(lpt);
+                        IFCoutCommon.PointXYZ lpt = new IFCoutCommon.PointXYZ(pt.X, pt.Y, pt.Z);
+                        points.Add(lpt);
                     }
-                    _AllPoints.Add(AP1);
+                    _AllPoints.Add(points);
                 }
                 tess._AllPoints = _AllPoints;
                 _tesselates.Add(tess);
@@ -337,7 +337,7 @@ namespace IFCout_Cloud_AS
                 if (item is CEPolyline)
                 {
                     var zitem = item as CEPolyline;
-                    var arms = zitem.Arcs;
+                    var arcs = zitem.Arcs;
                     var lines = zitem.Lines;
                     foreach (var itlines in lines)
                     {
@@ -349,16 +349,16 @@ namespace IFCout_Cloud_AS
                         SetCurveData(__curvl, itlines);
                         _curves.Add(__curvl);
                     }
-                    foreach (var itarms in arms)
+                    foreach (var itarcs in arcs)
                     {
                         var __curv1 = new IFCoutCommon.CEArc();
-                        __curv1.Angle1 = itarms.Angle1;
-                        __curv1.Angle2 = itarms.Angle2;
-                        __curv1.Pt1 = new IFCoutCommon.PointXYZ(itarms.Pt1.x, itarms.Pt1.y, itarms.Pt1.z);
-                        __curv1.Pt2 = new IFCoutCommon.PointXYZ(itarms.Pt2.x, itarms.Pt2.y, itarms.Pt2.z);
-                        __curv1.Pt3 = new IFCoutCommon.PointXYZ(itarms.Pt3.x, itarms.Pt3.y, itarms.Pt3.z);
-                        __curv1.CalculatedRadius = itarms.CalculatedRadius;
-                        SetCurveData(__curv1, itarms);
+                        __curv1.Angle1 = itarcs.Angle1;
+                        __curv1.Angle2 = itarcs.Angle2;
+                        __curv1.Pt1 = new IFCoutCommon.PointXYZ(itarcs.Pt1.x, itarcs.Pt1.y, itarcs.Pt1.z);
+                        __curv1.Pt2 = new IFCoutCommon.PointXYZ(itarcs.Pt2.x, itarcs.Pt2.y, itarcs.Pt2.z);
+                        __curv1.Pt3 = new IFCoutCommon.PointXYZ(itarcs.Pt3.x, itarcs.Pt3.y, itarcs.Pt3.z);
+                        __curv1.CalculatedRadius = itarcs.CalculatedRadius;
+                        SetCurveData(__curv1, itarcs);
                         _curves.Add(__curv1);
                     }
                     continue;
