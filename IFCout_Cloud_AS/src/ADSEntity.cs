@@ -167,10 +167,10 @@ namespace IFCout_Cloud_AS
                 {
                     Autodesk.AdvanceSteel.Modelling.BoltPattern boltPattern = (dbObj as Autodesk.AdvanceSteel.Modelling.BoltPattern);
                     ADSScrewBoltPattern b = new ADSScrewBoltPattern();
-                    // The bolt pattern is cast to ScrewBoltPattern through object. This throws
+                    // The bolt pattern is cast to ScrewBoltPattern. This throws
                     // InvalidCastException unless the runtime type is a ScrewBoltPattern, and the
                     // catch then turns that into false.
-                    b.SetParentData((Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern)(object)boltPattern);
+                    b.SetParentData((Autodesk.AdvanceSteel.Modelling.ScrewBoltPattern)boltPattern);
 
                     plnt.PropNames = b.propKeys;
                     plnt.PropValues = b.propValues;

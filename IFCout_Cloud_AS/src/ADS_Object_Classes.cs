@@ -337,7 +337,7 @@ namespace IFCout_Cloud_AS
                 // The weight is the standard weight reported by the API call. It is formatted with
                 // ToString() and is therefore culture-dependent.
                 Weight = mal.GetStandardWeight();
-                _ = ((AtomicElement)mal).SpecificGravity;
+                _ = mal.SpecificGravity;
                 PONumber = mal.PONumber;
                 Supplier = mal.Supplier;
                 FabricationStation = mal.FabricationStation;

@@ -264,7 +264,7 @@ namespace IFCout_Cloud_AS
                         // The fields are centre, normal and radius. The circle is added only when
                         // all three parse.
                         if (GetDouble(obj[3], ref radius)) {
-                            crcl.Center = new PointXYZ((double)ptCntr.X, (double)ptCntr.Y, (double)ptCntr.Z);
+                            crcl.Center = new PointXYZ(ptCntr.X, ptCntr.Y, ptCntr.Z);
                             crcl.Normal = new VectorXYZ(ptNorm.X, ptNorm.Y, ptNorm.Z);
                             crcl.Radius = radius;
                             brep._curves.Add(crcl);
