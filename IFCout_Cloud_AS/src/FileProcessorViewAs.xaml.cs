@@ -1227,8 +1227,7 @@ namespace IFCout_Cloud_AS
                     foreach (Feature f in brep._plnt.Features) {
                         // Grid lines parallel to the X axis form the first list. Every other
                         // direction, diagonals included, goes into the second.
-                        bool ii = (f.EndPt - f.StartPt).GetNormal().IsParallelTo(Autodesk.AdvanceSteel.Geometry.Vector3d.kXAxis);
-                        if (ii)
+                        if ((f.EndPt - f.StartPt).GetNormal().IsParallelTo(Autodesk.AdvanceSteel.Geometry.Vector3d.kXAxis))
                             xAxisGrid.Add(f);
                         else
                             yAxisGrid.Add(f);
@@ -1264,8 +1263,7 @@ namespace IFCout_Cloud_AS
                 } catch (Exception) {
                 }
             }
-            bool b = entryPt.CreateTheIFCFile();
-            if (b) {
+            if (entryPt.CreateTheIFCFile()) {
                 // iCount is updated only when the file was written.
                 iCount = entryPt.Count();
                 return true;

@@ -145,9 +145,7 @@ namespace IFCout_Cloud_AS
         {
             // Strict comparison, so equal distances return false and the earlier point keeps its
             // place.
-            bool ret = startPt.DistanceTo(tempPt1) < startPt.DistanceTo(tempPt2);
-
-            return (ret);
+            return startPt.DistanceTo(tempPt1) < startPt.DistanceTo(tempPt2);
         }
 
         /// <summary>
