@@ -198,9 +198,9 @@ namespace IFCout_Cloud_AS
                 }
                 else if (dbObj is Autodesk.AdvanceSteel.ConstructionTypes.CompoundConstructionObject)
                 {
-                    Autodesk.AdvanceSteel.ConstructionTypes.CompoundConstructionObject compundConstruction = dbObj as Autodesk.AdvanceSteel.ConstructionTypes.CompoundConstructionObject;
+                    Autodesk.AdvanceSteel.ConstructionTypes.CompoundConstructionObject compoundConstruction = dbObj as Autodesk.AdvanceSteel.ConstructionTypes.CompoundConstructionObject;
                     ADSConstructionElement a = new ADSConstructionElement();
-                    a.SetParentData(compundConstruction);
+                    a.SetParentData(compoundConstruction);
                 }
                 else if (dbObj is Autodesk.AdvanceSteel.Modelling.PlateFoldRelation)
                 {

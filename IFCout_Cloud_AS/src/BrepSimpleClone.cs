@@ -258,8 +258,8 @@ namespace IFCout_Cloud_AS
                 };
                 List<IFCoutCommon.PointXYZ> _samplePoints = new List<IFCoutCommon.PointXYZ>();
                 var floor_curv = new CircularArc3d(Point3d.Origin, Vector3d.ZAxis, Vector3d.XAxis, item.Radius, 0.0, Math.PI);
-                var txtPts = floor_curv.GetSamplePoints(15);
-                foreach (var ipt in txtPts)
+                var samplePts = floor_curv.GetSamplePoints(15);
+                foreach (var ipt in samplePts)
                 {
                     _samplePoints.Add(new IFCoutCommon.PointXYZ(ipt.Point.X, ipt.Point.Y, ipt.Point.Z));
                 }

@@ -141,9 +141,9 @@ namespace IFCout_Cloud_AS
                 this.Close();
             }
         }
-        private void AddOneModelBody(ModelBody modelbody, ref System.Collections.Generic.List<IFCFlatPlane> ifccys, ref BrepSimpleClone brep) {
+        private void AddOneModelBody(ModelBody modelbody, ref System.Collections.Generic.List<IFCFlatPlane> ifcPlanes, ref BrepSimpleClone brep) {
             // Poly-face bodies keep only the first three points of each face. All faces go into
-            // one IFCFlatPlane, which is returned through ifccys.
+            // one IFCFlatPlane, which is returned through ifcPlanes.
             if (modelbody.UsePolyFaces) {
                 List<List<Autodesk.AutoCAD.Geometry.Point3d>> polyFaces = modelbody.PolyFaces;
                 IFCFlatPlane pln = new IFCFlatPlane();
@@ -155,7 +155,7 @@ namespace IFCout_Cloud_AS
                     }
                     pln._surfaceType = SurfaceType.Plane;
                 }
-                ifccys.Add(pln);
+                ifcPlanes.Add(pln);
             } else {
                 ModelerBody.FaceInfo[] ainfo = modelbody.faces;
                 Autodesk.AdvanceSteel.Geometry.Point3d[] _vertex = modelbody.vertices;
@@ -193,7 +193,7 @@ namespace IFCout_Cloud_AS
                                     pln._innerpoints.Add(lst);
                             }
                         }
-                        // Faces in this branch go straight into brep. ifccys stays empty, so for
+                        // Faces in this branch go straight into brep. ifcPlanes stays empty, so for
                         // this body the caller leaves _planes and _Multiplanes as they are.
                         brep.AddToPlanes(pln);
                     }
@@ -972,17 +972,17 @@ namespace IFCout_Cloud_AS
                                     // its own list in _Multiplanes, so their faces stay apart.
                                     if (plnt.modelbodies.Count == 1) {
                                         // only one modelbody
-                                        System.Collections.Generic.List<IFCFlatPlane> ifccys = new System.Collections.Generic.List<IFCFlatPlane>();
-                                        AddOneModelBody(plnt.modelbodies[0], ref ifccys, ref brep);
-                                        if (ifccys.Count > 0) {
-                                            brep._planes = ifccys;
+                                        System.Collections.Generic.List<IFCFlatPlane> ifcPlanes = new System.Collections.Generic.List<IFCFlatPlane>();
+                                        AddOneModelBody(plnt.modelbodies[0], ref ifcPlanes, ref brep);
+                                        if (ifcPlanes.Count > 0) {
+                                            brep._planes = ifcPlanes;
                                         }
                                     } else if (plnt.modelbodies.Count > 1) {
                                         for (int i = 0; i < plnt.modelbodies.Count; i++) {
-                                            System.Collections.Generic.List<IFCFlatPlane> ifccys = new System.Collections.Generic.List<IFCFlatPlane>();
-                                            AddOneModelBody(plnt.modelbodies[i], ref ifccys, ref brep);
-                                            if(ifccys.Count > 0) {
-                                                brep._Multiplanes.Add(ifccys);
+                                            System.Collections.Generic.List<IFCFlatPlane> ifcPlanes = new System.Collections.Generic.List<IFCFlatPlane>();
+                                            AddOneModelBody(plnt.modelbodies[i], ref ifcPlanes, ref brep);
+                                            if(ifcPlanes.Count > 0) {
+                                                brep._Multiplanes.Add(ifcPlanes);
                                             }
                                         }
                                     }

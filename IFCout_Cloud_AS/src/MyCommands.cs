@@ -589,7 +589,7 @@ namespace IFCout_Cloud_AS
                         menuitems.Add(_temp);
 
                     }
-                    List<TreeItemExport> LL = new List<TreeItemExport>();
+                    List<TreeItemExport> exportItems = new List<TreeItemExport>();
                     // Only the children are written, each carrying its parent's name. Parent nodes
                     // themselves are not written, so a group with no keys does not appear in the
                     // file.
@@ -601,12 +601,12 @@ namespace IFCout_Cloud_AS
                             ee.Name = tt.Name;
                             ee.ParentName = tt._parent.Name;
                             ee._isSelected = tt.IsSelected;
-                            LL.Add(ee);
+                            exportItems.Add(ee);
                         }                        
                     }
-                    XmlSerializer SerializerObj1 = new XmlSerializer(LL.GetType());
+                    XmlSerializer SerializerObj1 = new XmlSerializer(exportItems.GetType());
                     using (StreamWriter WriteFileStream1 = new StreamWriter(fileName))
-                        SerializerObj1.Serialize(WriteFileStream1, LL);
+                        SerializerObj1.Serialize(WriteFileStream1, exportItems);
                     GeneralUtils.DisplayMessage("File " + fileName + " has been saved");
                     return;
 
