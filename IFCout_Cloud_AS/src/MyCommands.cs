@@ -130,7 +130,7 @@ namespace IFCout_Cloud_AS
             }
             return Files;
         }
-        private List<string> GetAllDirDrwings(string sname)
+        private List<string> GetAllDirDrawings(string sname)
         {
             return ListSingleFolder(sname);
         }
@@ -156,7 +156,7 @@ namespace IFCout_Cloud_AS
                     // file mode.
                     if (Directory.Exists(dirname))
                     {
-                        List<string> AllFiles = GetAllDirDrwings(dirname);
+                        List<string> AllFiles = GetAllDirDrawings(dirname);
                         foreach (string sFile in AllFiles)
                         {
                             // Paths are compared as exact strings, so the same file written with
@@ -383,7 +383,7 @@ namespace IFCout_Cloud_AS
                     return;
                 }
                 // Incremented once per run that gets past the settings step.
-                MDCIFCoutGV.bRevmo8CommandIssued++;
+                MDCIFCoutGV.Revmo8CommandsIssued++;
                 // Exceptions thrown while processing go to the command line and the log, not to the
                 // outer handler's message.
                 try
@@ -589,7 +589,7 @@ namespace IFCout_Cloud_AS
                         menuitems.Add(_temp);
 
                     }
-                    List<TreeItemExport> LL = new List<TreeItemExport>();
+                    List<TreeItemExport> exportItems = new List<TreeItemExport>();
                     // Only the children are written, each carrying its parent's name. Parent nodes
                     // themselves are not written, so a group with no keys does not appear in the
                     // file.
@@ -601,12 +601,12 @@ namespace IFCout_Cloud_AS
                             ee.Name = tt.Name;
                             ee.ParentName = tt._parent.Name;
                             ee._isSelected = tt.IsSelected;
-                            LL.Add(ee);
+                            exportItems.Add(ee);
                         }                        
                     }
-                    XmlSerializer SerializerObj1 = new XmlSerializer(LL.GetType());
+                    XmlSerializer SerializerObj1 = new XmlSerializer(exportItems.GetType());
                     using (StreamWriter WriteFileStream1 = new StreamWriter(fileName))
-                        SerializerObj1.Serialize(WriteFileStream1, LL);
+                        SerializerObj1.Serialize(WriteFileStream1, exportItems);
                     GeneralUtils.DisplayMessage("File " + fileName + " has been saved");
                     return;
 
