@@ -179,11 +179,11 @@ namespace IFCoutCommon
             }
             else if (plnt.PnPClassName.Equals("Furnace", StringComparison.CurrentCultureIgnoreCase))
             {
-                IfcBoiler iValve = new IfcBoiler(_building,
+                IfcBoiler iBoiler = new IfcBoiler(_building,
                     null, _rep, null);
-                iValve.PredefinedType = IfcBoilerTypeEnum.STEAM;
-                iValve.Name = plnt.PnPClassName;
-                SetProperties(iValve, plnt.PnPClassName);
+                iBoiler.PredefinedType = IfcBoilerTypeEnum.STEAM;
+                iBoiler.Name = plnt.PnPClassName;
+                SetProperties(iBoiler, plnt.PnPClassName);
                 return true;
 
             }
@@ -194,10 +194,10 @@ namespace IFCoutCommon
                 // is exported as a beam.
                 if (plnt.ExtendedType.Equals("COLUMN"))
                 {
-                    IfcColumn iBeam = new IfcColumn(_building, null, _rep);
-                    iBeam.PredefinedType = IfcColumnTypeEnum.COLUMN;
-                    iBeam.Name = plnt.PnPClassName;
-                    SetProperties(iBeam, "Column");
+                    IfcColumn iColumn = new IfcColumn(_building, null, _rep);
+                    iColumn.PredefinedType = IfcColumnTypeEnum.COLUMN;
+                    iColumn.Name = plnt.PnPClassName;
+                    SetProperties(iColumn, "Column");
                     return true;
 
                 }
@@ -223,48 +223,48 @@ namespace IFCoutCommon
             }
             else if (StructuralName.Equals("AcPpDb3dPipe", StringComparison.CurrentCultureIgnoreCase) || plnt.ExtendedType.Equals("PIPE", StringComparison.CurrentCultureIgnoreCase))
             {
-                IfcPipeSegment pipeFit = new IfcPipeSegment(_building, null, _rep, null);
-                pipeFit.PredefinedType = IfcPipeSegmentTypeEnum.RIGIDSEGMENT;
-                pipeFit.Name = "Pipe";
-                SetProperties(pipeFit, "Pipe");
+                IfcPipeSegment pipeSegment = new IfcPipeSegment(_building, null, _rep, null);
+                pipeSegment.PredefinedType = IfcPipeSegmentTypeEnum.RIGIDSEGMENT;
+                pipeSegment.Name = "Pipe";
+                SetProperties(pipeSegment, "Pipe");
                 return true;
 
             }
             else if (StructuralName.Equals("AcPpDb3dSupport", StringComparison.CurrentCultureIgnoreCase))
             {
 
-                IfcMember supTx = new IfcMember(_building, null, _rep);
-                supTx.PredefinedType = IfcMemberTypeEnum.STRINGER;
-                supTx.Name = plnt.PnPClassName;
-                SetProperties(supTx, "Pipe Support");
+                IfcMember member = new IfcMember(_building, null, _rep);
+                member.PredefinedType = IfcMemberTypeEnum.STRINGER;
+                member.Name = plnt.PnPClassName;
+                SetProperties(member, "Pipe Support");
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dStructureRailing", StringComparison.CurrentCultureIgnoreCase))
             {
 
-                IfcRailing presupTx = new IfcRailing(_building, null, _rep);
-                presupTx.PredefinedType = IfcRailingTypeEnum.HANDRAIL;
-                presupTx.Name = plnt.PnPClassName;
-                SetProperties(presupTx, "Structure Railing");
+                IfcRailing railing = new IfcRailing(_building, null, _rep);
+                railing.PredefinedType = IfcRailingTypeEnum.HANDRAIL;
+                railing.Name = plnt.PnPClassName;
+                SetProperties(railing, "Structure Railing");
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dStructureGrating", StringComparison.CurrentCultureIgnoreCase))
             {
 
-                IfcSlab presupTx = new IfcSlab(_building, null, _rep);
-                presupTx.PredefinedType = IfcSlabTypeEnum.FLOOR;
-                presupTx.Name = plnt.PnPClassName;
-                SetProperties(presupTx, "Structure Grating");
+                IfcSlab slab = new IfcSlab(_building, null, _rep);
+                slab.PredefinedType = IfcSlabTypeEnum.FLOOR;
+                slab.Name = plnt.PnPClassName;
+                SetProperties(slab, "Structure Grating");
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dStructureStair", StringComparison.CurrentCultureIgnoreCase))
             {
 
 
-                IfcStair presupTx = new IfcStair(_building, null, _rep);
-                presupTx.PredefinedType = IfcStairTypeEnum.STRAIGHT_RUN_STAIR;
-                presupTx.Name = plnt.PnPClassName;
-                SetProperties(presupTx, "Structure Stair");
+                IfcStair stair = new IfcStair(_building, null, _rep);
+                stair.PredefinedType = IfcStairTypeEnum.STRAIGHT_RUN_STAIR;
+                stair.Name = plnt.PnPClassName;
+                SetProperties(stair, "Structure Stair");
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dStructureLadder",
@@ -272,29 +272,29 @@ namespace IFCoutCommon
             {
 
 
-                IfcStair presupTx = new IfcStair(_building, null, _rep);
-                presupTx.PredefinedType = IfcStairTypeEnum.LADDER;
-                presupTx.Name = plnt.PnPClassName;
-                SetProperties(presupTx, plnt.PnPClassName);
+                IfcStair stair = new IfcStair(_building, null, _rep);
+                stair.PredefinedType = IfcStairTypeEnum.LADDER;
+                stair.Name = plnt.PnPClassName;
+                SetProperties(stair, plnt.PnPClassName);
 
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dStructurePlate", StringComparison.CurrentCultureIgnoreCase))
             {
 
-                IfcPlate presupTx = new IfcPlate(_building, null, _rep);
-                presupTx.PredefinedType = IfcPlateTypeEnum.WEB_PLATE;
-                presupTx.Name = plnt.PnPClassName;
-                SetProperties(presupTx, "Structure Plate");
+                IfcPlate plate = new IfcPlate(_building, null, _rep);
+                plate.PredefinedType = IfcPlateTypeEnum.WEB_PLATE;
+                plate.Name = plnt.PnPClassName;
+                SetProperties(plate, "Structure Plate");
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dStructureAnchorage", StringComparison.CurrentCultureIgnoreCase))
             {
 
-                IfcFooting presupTx = new IfcFooting(_building, null, _rep);
-                presupTx.PredefinedType = IfcFootingTypeEnum.FOOTING_BEAM;
-                presupTx.Name = plnt.PnPClassName;
-                SetProperties(presupTx, "Structure Anchorage");
+                IfcFooting footing = new IfcFooting(_building, null, _rep);
+                footing.PredefinedType = IfcFootingTypeEnum.FOOTING_BEAM;
+                footing.Name = plnt.PnPClassName;
+                SetProperties(footing, "Structure Anchorage");
                 return true;
             }
             else if (StructuralName.Equals("AcPpDb3dPipeInlineAsset", StringComparison.CurrentCultureIgnoreCase))
@@ -380,53 +380,53 @@ namespace IFCoutCommon
                 else if (plnt.PnPClassName.Equals("InlineInstrument",
                   StringComparison.CurrentCultureIgnoreCase))
                 {
-                    IfcFlowInstrument heatX = new IfcFlowInstrument(_building,
+                    IfcFlowInstrument instrument = new IfcFlowInstrument(_building,
                         null, _rep, null);
-                    heatX.PredefinedType = IfcFlowInstrumentTypeEnum.PRESSUREGAUGE;
-                    heatX.Name = plnt.PnPClassName;
-                    SetProperties(heatX, plnt.PnPClassName);
+                    instrument.PredefinedType = IfcFlowInstrumentTypeEnum.PRESSUREGAUGE;
+                    instrument.Name = plnt.PnPClassName;
+                    SetProperties(instrument, plnt.PnPClassName);
                     return true;
                 }
                 else if (plnt.PnPClassName.Equals("Tank", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    IfcTank heatX = new IfcTank(_building, null, _rep, null);
-                    heatX.PredefinedType = IfcTankTypeEnum.VESSEL;
-                    heatX.Name = plnt.PnPClassName;
-                    SetProperties(heatX, plnt.PnPClassName);
+                    IfcTank tank = new IfcTank(_building, null, _rep, null);
+                    tank.PredefinedType = IfcTankTypeEnum.VESSEL;
+                    tank.Name = plnt.PnPClassName;
+                    SetProperties(tank, plnt.PnPClassName);
                     return true;
                 }
                 else if (plnt.PnPClassName.Contains("Equipment"))
                 {
-                    IfcFlowInstrument heatX = new IfcFlowInstrument(_building, null, _rep, null);
-                    heatX.PredefinedType = IfcFlowInstrumentTypeEnum.USERDEFINED;
-                    heatX.Name = plnt.PnPClassName;
-                    SetProperties(heatX, plnt.PnPClassName);
+                    IfcFlowInstrument instrument = new IfcFlowInstrument(_building, null, _rep, null);
+                    instrument.PredefinedType = IfcFlowInstrumentTypeEnum.USERDEFINED;
+                    instrument.Name = plnt.PnPClassName;
+                    SetProperties(instrument, plnt.PnPClassName);
                     return true;
                 }
                 else if (plnt.PnPClassName.Contains("Motor"))
                 {
-                    IfcElectricMotor heatX = new IfcElectricMotor(_building, null,
+                    IfcElectricMotor motor = new IfcElectricMotor(_building, null,
                         _rep, null);
-                    heatX.PredefinedType = IfcElectricMotorTypeEnum.USERDEFINED;
-                    heatX.Name = plnt.PnPClassName;
-                    SetProperties(heatX, plnt.PnPClassName);
+                    motor.PredefinedType = IfcElectricMotorTypeEnum.USERDEFINED;
+                    motor.Name = plnt.PnPClassName;
+                    SetProperties(motor, plnt.PnPClassName);
                     return true;
                 }
                 else if (plnt.PnPClassName.Contains("Compressor"))
                 {
-                    IfcCompressor heatX = new IfcCompressor(_building, null, _rep, null);
-                    heatX.PredefinedType = IfcCompressorTypeEnum.USERDEFINED;
-                    heatX.Name = plnt.PnPClassName;
-                    SetProperties(heatX, plnt.PnPClassName);
+                    IfcCompressor compressor = new IfcCompressor(_building, null, _rep, null);
+                    compressor.PredefinedType = IfcCompressorTypeEnum.USERDEFINED;
+                    compressor.Name = plnt.PnPClassName;
+                    SetProperties(compressor, plnt.PnPClassName);
                     return true;
                 }
                 else
                 {
-                    IfcUnitaryEquipment heatX = new IfcUnitaryEquipment(_building, null,
+                    IfcUnitaryEquipment equipment = new IfcUnitaryEquipment(_building, null,
                         _rep, null);
-                    heatX.PredefinedType = IfcUnitaryEquipmentTypeEnum.USERDEFINED;
-                    heatX.Name = plnt.PnPClassName;
-                    SetProperties(heatX, plnt.PnPClassName);
+                    equipment.PredefinedType = IfcUnitaryEquipmentTypeEnum.USERDEFINED;
+                    equipment.Name = plnt.PnPClassName;
+                    SetProperties(equipment, plnt.PnPClassName);
                     return true;
                 }
             }
