@@ -23,7 +23,7 @@ namespace IFCoutCommon
             _db = new DatabaseIfc(true, _ReleaseVersion);
             // The model tolerance comes from the shared rounding value, so geometry written to the
             // file follows the same precision.
-            _db.Tolerance = (double)RoundVal;
+            _db.Tolerance = RoundVal;
             string stepFileName = Path.GetFileNameWithoutExtension(_sFile);
             _building = new IfcBuilding(_db, stepFileName);
             _db.Factory.ApplicationVersion = CurrentVersion;
