@@ -149,8 +149,7 @@ namespace IFCoutCommon
             // Enables translation globally for every later MDCIFCoutGV.Translate call, not just
             // this one.
             MDCIFCoutGV.bTranslate = true;
-            string result = MDCIFCoutGV.Translate(s);
-            return result;
+            return MDCIFCoutGV.Translate(s);
         }
 
         public string csMessage = "";

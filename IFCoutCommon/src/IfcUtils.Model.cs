@@ -336,10 +336,9 @@ namespace IFCoutCommon
                 }
                 else if (plnt.PnPClassName.Equals("ACPPCONNECTOR", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    IfcPipeFitting iIp = pipeFit;
-                    iIp.PredefinedType = IfcPipeFittingTypeEnum.CONNECTOR;
-                    iIp.Name = plnt.PnPClassName;
-                    SetProperties(iIp, "Connector");
+                    pipeFit.PredefinedType = IfcPipeFittingTypeEnum.CONNECTOR;
+                    pipeFit.Name = plnt.PnPClassName;
+                    SetProperties(pipeFit, "Connector");
                     return true;
                 }
                 else

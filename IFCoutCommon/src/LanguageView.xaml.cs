@@ -64,8 +64,7 @@ namespace IFCoutCommon
             string sIndex = "";
             if (MDCIFCoutGV.ReadFromRegistry("Language", "Index", ref sIndex))
             {
-                int iTemp = Convert.ToInt32(sIndex);
-                ComboLang.SelectedIndex = iTemp;
+                ComboLang.SelectedIndex = Convert.ToInt32(sIndex);
             }
         }
 

@@ -259,8 +259,7 @@ namespace IFCoutCommon
                 for (int i = 0; i < LanguageItems.Count; i++)
                 {
                     LanguageItem languageItem = LanguageItems[i];
-                    string line = languageItem.English + "]!![" + languageItem.Local;
-                    str[i + 1] = line;
+                    str[i + 1] = languageItem.English + "]!![" + languageItem.Local;
                 }
                 File.WriteAllLines(sPath, str);
             }
@@ -363,7 +362,6 @@ namespace IFCoutCommon
 
                 List<Translation> list1 = new List<Translation>();
                 var list = translationlist.OrderBy(x => x.name);
-                list1 = new List<Translation>();
                 foreach (var x in list)
                 {
                     list1.Add(x);
