@@ -852,9 +852,9 @@ namespace IFCoutCommon
                         || _currentPart.StructuralName.Equals("SpecialPart", StringComparison.CurrentCultureIgnoreCase))
                     {
 
-                        IfcBuildingElementProxy et = new IfcBuildingElementProxy(_building, null, _rep);
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
                        
-                        SetProperties(et, "SpecialPart");
+                        SetProperties(proxy, "SpecialPart");
 
                         _iCounter++;
                         return;
@@ -862,10 +862,10 @@ namespace IFCoutCommon
 
                     if (_currentPart.PnPClassName.Equals("ASTISOLATEDFOOTING", StringComparison.CurrentCultureIgnoreCase))
                     {
-                        IfcFooting eft = new IfcFooting(_building, null, _rep);
-                        AddOpening(eft);
-                        eft.PredefinedType = IfcFootingTypeEnum.PAD_FOOTING;
-                        SetProperties(eft, "ISOLATEDFOOTING");
+                        IfcFooting footing = new IfcFooting(_building, null, _rep);
+                        AddOpening(footing);
+                        footing.PredefinedType = IfcFootingTypeEnum.PAD_FOOTING;
+                        SetProperties(footing, "ISOLATEDFOOTING");
 
                         _iCounter++;
 
@@ -899,9 +899,9 @@ namespace IFCoutCommon
                     // Any class name starting with ASTBOLT is treated as a bolt.
                     if (_currentPart.PnPClassName.ToUpper().StartsWith("ASTBOLT"))
                     {
-                        IfcMechanicalFastener mfa = new IfcMechanicalFastener(_building, null, _rep);
-                        mfa.PredefinedType = IfcMechanicalFastenerTypeEnum.BOLT;
-                        SetProperties(mfa, "BOLT");
+                        IfcMechanicalFastener fastener = new IfcMechanicalFastener(_building, null, _rep);
+                        fastener.PredefinedType = IfcMechanicalFastenerTypeEnum.BOLT;
+                        SetProperties(fastener, "BOLT");
 
                         _iCounter++;
                         return;
@@ -913,15 +913,15 @@ namespace IFCoutCommon
                         // written as a BOLT.
                         if(_ReleaseVersion == ReleaseVersion.IFC2x3)
                         {
-                            IfcMechanicalFastener mfa = new IfcMechanicalFastener(_building, null, _rep);
-                            mfa.PredefinedType = IfcMechanicalFastenerTypeEnum.BOLT;
-                            SetProperties(mfa, "BOLT");
+                            IfcMechanicalFastener fastener = new IfcMechanicalFastener(_building, null, _rep);
+                            fastener.PredefinedType = IfcMechanicalFastenerTypeEnum.BOLT;
+                            SetProperties(fastener, "BOLT");
                         }
                         else
                         {
-                            IfcMechanicalFastener mfa = new IfcMechanicalFastener(_building, null, _rep);
-                            mfa.PredefinedType = IfcMechanicalFastenerTypeEnum.ANCHORBOLT;
-                            SetProperties(mfa, "ANCHORBOLT");
+                            IfcMechanicalFastener fastener = new IfcMechanicalFastener(_building, null, _rep);
+                            fastener.PredefinedType = IfcMechanicalFastenerTypeEnum.ANCHORBOLT;
+                            SetProperties(fastener, "ANCHORBOLT");
                         }
 
                         _iCounter++;
@@ -949,85 +949,85 @@ namespace IFCoutCommon
                     else if (_currentPart.RoleDescription.ToUpper().Equals("BRACE"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.BRACE;
-                        SetProperties(memrb, "BRACE");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.BRACE;
+                        SetProperties(member, "BRACE");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("RAFTER") || _currentPart.RoleDescription.ToUpper().Equals("HIP RAFTER") ||
                         _currentPart.RoleDescription.ToUpper().Equals("CRANKED RAFTER"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.RAFTER;
-                        SetProperties(memrb, "RAFTER");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.RAFTER;
+                        SetProperties(member, "RAFTER");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("VERTICAL BRACING") || _currentPart.RoleDescription.ToUpper().Equals("ROOF BRACING"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.BRACE;
-                        SetProperties(memrb, "BRACE");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.BRACE;
+                        SetProperties(member, "BRACE");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TIE BEAM"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "TIE_BEAM");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "TIE_BEAM");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Contains("FOUNDATION"))
                     {
 
-                        IfcFooting efo = new IfcFooting(_building, null, _rep);
-                        efo.PredefinedType = IfcFootingTypeEnum.FOOTING_BEAM;
-                        SetProperties(efo, "CONCRETEBEAM");
+                        IfcFooting footing = new IfcFooting(_building, null, _rep);
+                        footing.PredefinedType = IfcFootingTypeEnum.FOOTING_BEAM;
+                        SetProperties(footing, "CONCRETEBEAM");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("FRAME"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.NOTDEFINED;
-                        SetProperties(memrb, "FRAME");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.NOTDEFINED;
+                        SetProperties(member, "FRAME");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("STEP"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.NOTDEFINED;
-                        SetProperties(memrb, "STEP");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.NOTDEFINED;
+                        SetProperties(member, "STEP");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("STRINGER"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.STRINGER;
-                        SetProperties(memrb, "STRINGER");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.STRINGER;
+                        SetProperties(member, "STRINGER");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TOP LANDING"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.PLATE;
-                        SetProperties(memrb, "LANDING");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.PLATE;
+                        SetProperties(member, "LANDING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("BOTTOM LANDING"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.PLATE;
-                        SetProperties(memrb, "LANDING");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.PLATE;
+                        SetProperties(member, "LANDING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("RAILING HANDRAIL STAIR"))
@@ -1068,127 +1068,127 @@ namespace IFCoutCommon
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TRUSS CHORD"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.CHORD;
-                        SetProperties(memrb, "CHORD");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.CHORD;
+                        SetProperties(member, "CHORD");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TRUSS BOTTOM CHORD"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.CHORD;
-                        SetProperties(memrb, "BOTTOM_CHORD");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.CHORD;
+                        SetProperties(member, "BOTTOM_CHORD");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TRUSS TOP CHORD"))
                     {
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.CHORD;
-                        SetProperties(memrb, "TOP_CHORD");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.CHORD;
+                        SetProperties(member, "TOP_CHORD");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TRUSS DIAGONAL ELEMENT"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.CHORD;
-                        SetProperties(memrb, "WEB");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.CHORD;
+                        SetProperties(member, "WEB");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TRUSS VERTICAL ELEMENT"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);   
-                        memrb.PredefinedType = IfcMemberTypeEnum.CHORD;
-                        SetProperties(memrb, "WEB");
+                        IfcMember member = new IfcMember(_building, null, _rep);   
+                        member.PredefinedType = IfcMemberTypeEnum.CHORD;
+                        SetProperties(member, "WEB");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("TURNBUCKLE BRACING"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.BRACE;
-                        SetProperties(memrb, "BRACE");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.BRACE;
+                        SetProperties(member, "BRACE");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("GRATING"))
                     {
 
-                        IfcSlab memrb = new IfcSlab(_building, null, _rep);
-                        memrb.PredefinedType = IfcSlabTypeEnum.LANDING;
-                        SetProperties(memrb, "GRATING");
+                        IfcSlab slab = new IfcSlab(_building, null, _rep);
+                        slab.PredefinedType = IfcSlabTypeEnum.LANDING;
+                        SetProperties(slab, "GRATING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("CLADDING PROFILE"))
                     {
 
-                        IfcCovering memrb = new IfcCovering(_building, null, _rep);
-                        memrb.PredefinedType = IfcCoveringTypeEnum.CLADDING;
-                        SetProperties(memrb, "CLADDING");
+                        IfcCovering covering = new IfcCovering(_building, null, _rep);
+                        covering.PredefinedType = IfcCoveringTypeEnum.CLADDING;
+                        SetProperties(covering, "CLADDING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("CLADDING SHEET"))
                     {
 
-                        IfcCovering memrb = new IfcCovering(_building, null, _rep);
-                        memrb.PredefinedType = IfcCoveringTypeEnum.CLADDING;
-                        SetProperties(memrb, "CLADDING");
+                        IfcCovering covering = new IfcCovering(_building, null, _rep);
+                        covering.PredefinedType = IfcCoveringTypeEnum.CLADDING;
+                        SetProperties(covering, "CLADDING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("CLADDING FLASHING"))
                     {
 
-                        IfcCovering memrb = new IfcCovering(_building, null, _rep);
-                        memrb.PredefinedType = IfcCoveringTypeEnum.CLADDING;
-                        SetProperties(memrb, "CLADDING");
+                        IfcCovering covering = new IfcCovering(_building, null, _rep);
+                        covering.PredefinedType = IfcCoveringTypeEnum.CLADDING;
+                        SetProperties(covering, "CLADDING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("ACIS OBJECTS"))
                     {
 
-                        IfcBuildingElementProxy memrb = new IfcBuildingElementProxy(_building, null, _rep);
-                        memrb.PredefinedType = IfcBuildingElementProxyTypeEnum.ELEMENT;
-                        SetProperties(memrb, "");
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
+                        proxy.PredefinedType = IfcBuildingElementProxyTypeEnum.ELEMENT;
+                        SetProperties(proxy, "");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("EAVES BEAM BRACKET - STOOL"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "BRACKET");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "BRACKET");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("EAVES BEAM BRACKET – CLEAT"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "BRACKET");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "BRACKET");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("EAVES BEAM BRACKET – ENDPLATE"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "BRACKET");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "BRACKET");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("EAVES BEAM BRACKET - END PLATE"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "BRACKET");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "BRACKET");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("EAVES BEAM BRACKET - CLIP"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "BRACKET");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "BRACKET");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("RAILING POST LANDING"))
@@ -1224,35 +1224,35 @@ namespace IFCoutCommon
                     if (_currentPart.RoleDescription.ToUpper().Equals("COLD ROLLED C SECTION"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "COLD_ROLLED");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "COLD_ROLLED");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("COLD ROLLED EAVES BEAM"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "EAVES_BEAM");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "EAVES_BEAM");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("COLD ROLLED FLOOR BEAM"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "JOIST");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "JOIST");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("COLD ROLLED SIDE RAIL"))
                     {
 
-                        IfcMember memrb = new IfcMember(_building, null, _rep);
-                        AddOpening(memrb);
-                        memrb.PredefinedType = IfcMemberTypeEnum.MEMBER;
-                        SetProperties(memrb, "SIDE_RAIL");
+                        IfcMember member = new IfcMember(_building, null, _rep);
+                        AddOpening(member);
+                        member.PredefinedType = IfcMemberTypeEnum.MEMBER;
+                        SetProperties(member, "SIDE_RAIL");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("RAILING KNEERAIL LANDING"))
@@ -1264,16 +1264,16 @@ namespace IFCoutCommon
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("GRATE COVER - TOP"))
                     {
-                        IfcSlab slb = new IfcSlab(_building, null, _rep);
-                        slb.PredefinedType = IfcSlabTypeEnum.FLOOR ;
-                        SetProperties(slb, "GRATING");
+                        IfcSlab slab = new IfcSlab(_building, null, _rep);
+                        slab.PredefinedType = IfcSlabTypeEnum.FLOOR ;
+                        SetProperties(slab, "GRATING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("GRATE COVER - BOTTOM"))
                     {
-                        IfcSlab slb = new IfcSlab(_building, null, _rep);
-                        slb.PredefinedType = IfcSlabTypeEnum.FLOOR;
-                        SetProperties(slb, "GRATING");
+                        IfcSlab slab = new IfcSlab(_building, null, _rep);
+                        slab.PredefinedType = IfcSlabTypeEnum.FLOOR;
+                        SetProperties(slab, "GRATING");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("HAUNCH BEAM"))
@@ -1292,30 +1292,30 @@ namespace IFCoutCommon
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("SOLID OBJECTS"))
                     {
-                        IfcBuildingElementProxy bem = new IfcBuildingElementProxy(_building, null, _rep);
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
                       
-                        SetProperties(bem,"ACIS");
+                        SetProperties(proxy,"ACIS");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("NUT"))
                     {
-                        IfcBuildingElementProxy bem = new IfcBuildingElementProxy(_building, null, _rep);
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
 
-                        SetProperties(bem, "NUT");
+                        SetProperties(proxy, "NUT");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("PAD"))
                     {
-                        IfcBuildingElementProxy bem = new IfcBuildingElementProxy(_building, null, _rep);
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
 
-                        SetProperties(bem, "PAD");
+                        SetProperties(proxy, "PAD");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("GROUP"))
                     {
-                        IfcBuildingElementProxy bem = new IfcBuildingElementProxy(_building, null, _rep);
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
 
-                        SetProperties(bem, "BLOCK");
+                        SetProperties(proxy, "BLOCK");
                     }
                     else
                     if (_currentPart.RoleDescription.ToUpper().Equals("FLAT"))
@@ -1337,26 +1337,26 @@ namespace IFCoutCommon
                     else
                     if (_currentPart.PnPClassName.Equals("ASTWALL"))
                     {
-                        IfcWall bem = new IfcWall(_building, null, _rep);
-                        AddOpening(bem);
-                        bem.PredefinedType = IfcWallTypeEnum.SOLIDWALL;
-                        SetProperties(bem,"WALL");
+                        IfcWall wall = new IfcWall(_building, null, _rep);
+                        AddOpening(wall);
+                        wall.PredefinedType = IfcWallTypeEnum.SOLIDWALL;
+                        SetProperties(wall,"WALL");
 
                     }
                     else
                     if (_currentPart.PnPClassName.Equals("ASTBLOCKREFERENCEEX"))
                     {
-                        IfcBuildingElementProxy bem = new IfcBuildingElementProxy(_building, null, _rep);
+                        IfcBuildingElementProxy proxy = new IfcBuildingElementProxy(_building, null, _rep);
 
-                        SetProperties(bem,"BLOCK REFERENCE ");
+                        SetProperties(proxy,"BLOCK REFERENCE ");
 
                     }
                     else
                     {
 
-                        IfcVirtualElement eve =
+                        IfcVirtualElement virtualElement =
                             new IfcVirtualElement(_building, null, _rep);
-                        SetProperties(eve,"NotSupported");
+                        SetProperties(virtualElement,"NotSupported");
                     }
                     // The counter rises for every element created by the role and class chain
                     // below the early returns, including the IfcVirtualElement fallback.
