@@ -98,11 +98,11 @@ namespace IFCoutCommon
             {
                 if (_brepSimpleClone._toruses.Count > 0)
                 {
-                    foreach (IFCTorus cyl in _brepSimpleClone._toruses)
+                    foreach (IFCTorus tor in _brepSimpleClone._toruses)
                     {
-                        if (!cyl.bIsVoid)
+                        if (!tor.bIsVoid)
                         {
-                            IfcSolidModel ifcSolidModel = DoSingleTorus(cyl);
+                            IfcSolidModel ifcSolidModel = DoSingleTorus(tor);
                             if (ifcSolidModel != null)
                             {
                                 AddShape(ifcSolidModel, SolidModel);
@@ -122,11 +122,11 @@ namespace IFCoutCommon
             {
                 if (_brepSimpleClone._spheres.Count > 0)
                 {
-                    foreach (IFCSphere cyl in _brepSimpleClone._spheres)
+                    foreach (IFCSphere sp in _brepSimpleClone._spheres)
                     {
-                        if (!cyl.bIsVoid)
+                        if (!sp.bIsVoid)
                         {
-                            IfcSolidModel ifcSolidModel = DoSingleSphere(cyl);
+                            IfcSolidModel ifcSolidModel = DoSingleSphere(sp);
                             if (ifcSolidModel != null)
                             {
                                 AddShape(ifcSolidModel, SolidModel);
@@ -146,11 +146,11 @@ namespace IFCoutCommon
             {
                 if (_brepSimpleClone._cones.Count > 0)
                 {
-                    foreach (IFCCone cyl in _brepSimpleClone._cones)
+                    foreach (IFCCone cn in _brepSimpleClone._cones)
                     {
-                        if (!cyl.bIsVoid)
+                        if (!cn.bIsVoid)
                         {
-                            IfcSolidModel ifcSolidModel = DoSingleCone(cyl);
+                            IfcSolidModel ifcSolidModel = DoSingleCone(cn);
                             if (ifcSolidModel != null)
                             {
                                 AddShape(ifcSolidModel, SolidModel);
@@ -171,9 +171,9 @@ namespace IFCoutCommon
                 // External surfaces have no void check and are all exported.
                 if (_brepSimpleClone._externalSurfaces.Count > 0)
                 {
-                    foreach (IFCExternalSurface cyl in _brepSimpleClone._externalSurfaces)
+                    foreach (IFCExternalSurface ex in _brepSimpleClone._externalSurfaces)
                     {
-                        ExportExtenalSurface(cyl);
+                        ExportExtenalSurface(ex);
                     }
 
                 }
