@@ -196,7 +196,7 @@ namespace IFCoutCommon
                 faces.Add(new IfcFace(new IfcFaceOuterBound(new IfcPolyLoop(pts), true)));
         }
 
-        protected void ExportExtenalSurface(IFCExternalSurface ex)
+        protected void ExportExternalSurface(IFCExternalSurface ex)
         {
             List<IfcFace> faces = new List<IfcFace>();
             AddFace(faces, ex._AllPoints.Select(p => { IfcCartesianPoint c = null; GetPointFromList(ref c, p); return c; }).ToList());

@@ -173,7 +173,7 @@ namespace IFCoutCommon
                 {
                     foreach (IFCExternalSurface ex in _brepSimpleClone._externalSurfaces)
                     {
-                        ExportExtenalSurface(ex);
+                        ExportExternalSurface(ex);
                     }
 
                 }

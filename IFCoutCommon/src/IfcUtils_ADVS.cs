@@ -285,7 +285,7 @@ namespace IFCoutCommon
                 if (_brepSimpleClone._externalSurfaces.Count > 0)
                 {
                     foreach (var ex in _brepSimpleClone._externalSurfaces)
-                        ExportExtenalSurface(ex);
+                        ExportExternalSurface(ex);
                 }
             }
             catch
