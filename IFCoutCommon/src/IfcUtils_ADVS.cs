@@ -723,7 +723,7 @@ namespace IFCoutCommon
         }
 
         /// <summary>
-        /// Collects each hole as a circular extrusion with its centre, normal and Negate direction,
+        /// Collects each hole as a circular extrusion with its centre, normal and Perp direction,
         /// so that AddOpening1 can later place it. Earlier openings are replaced only when the part
         /// has features. Otherwise the previous list stays as it was.
         /// </summary>
@@ -742,7 +742,7 @@ namespace IFCoutCommon
                         op.OpenSol = space;
                         op.Normal = fea.Normal;
                         op.Center = fea.Center;
-                        op.Perp = fea.Negate;
+                        op.Perp = fea.Perp;
                         openings.Add(op);
                     }
                 }

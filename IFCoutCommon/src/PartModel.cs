@@ -105,7 +105,7 @@ namespace IFCoutCommon
         public PointXYZ StartPt { get; set; } = new PointXYZ();
         public PointXYZ EndPt { get; set; } = new PointXYZ();
         public VectorXYZ Normal { get; set; } = new VectorXYZ(0, 0, 1);
-        public VectorXYZ Negate { get; set; } = new VectorXYZ(1, 0, 0);
+        public VectorXYZ Perp { get; set; } = new VectorXYZ(1, 0, 0);
         public string Tag1 { get; set; } = "";
     }
 

@@ -503,8 +503,8 @@ namespace IFCout_Cloud_AS
                 lfeat.Center = new IFCoutCommon.PointXYZ(item.Center.x, item.Center.y, item.Center.z);
 
                 lfeat.Normal = new IFCoutCommon.VectorXYZ(item.Normal.x, item.Normal.y, item.Normal.z);
-                // The exchange field Negate receives PerpVector as given.
-                lfeat.Negate = new IFCoutCommon.VectorXYZ(item.PerpVector.x, item.PerpVector.y, item.PerpVector.z);
+                // The exchange field Perp receives PerpVector as given.
+                lfeat.Perp = new IFCoutCommon.VectorXYZ(item.PerpVector.x, item.PerpVector.y, item.PerpVector.z);
                 lfeat.Tag1 = item.Tag1;
                 lfeat.IsHole = item.IsHole;
                 lFeatures.Add(lfeat);
