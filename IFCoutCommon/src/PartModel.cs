@@ -208,7 +208,7 @@ namespace IFCoutCommon
     public class IFCCone
     {
         public bool bIsVoid;
-        public double Radius, LowerBound, HalfAngle, Length, totlaleng, apexLength;
+        public double Radius, LowerBound, HalfAngle, Length, totalLength, apexLength;
         public VectorXYZ AxisOfSymmetry, ReferenceAxis;
         public PointXYZ Apex, BaseCenter, conebase, pt1, pt3, pt4;
     }

@@ -453,7 +453,7 @@ namespace IFCout_Cloud_AS
                 var cbaserad = apexLength * Math.Tan(item.HalfAngle);
                 var pt4 = Point3d.Origin + YAxis * cbaserad;
                 var up3 = bas + YAxis * baserad;
-                _ff.totlaleng = totlaleng;
+                _ff.totalLength = totlaleng;
                 _ff.apexLength = apexLength;
 
                 _ff.pt1 = new IFCoutCommon.PointXYZ(bas.X, bas.Y, bas.Z);
