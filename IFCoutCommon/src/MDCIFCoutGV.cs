@@ -29,7 +29,7 @@ namespace IFCoutCommon
 
         /// <summary>
         /// Tries the Microsoft Translator service first. Any exception, including a failed request,
-        /// falls back to TranslateText1, and the original phrase is returned if no "translations"
+        /// falls back to TranslateTextGoogle, and the original phrase is returned if no "translations"
         /// entry is found.
         /// </summary>
         public static string TranslateText(string sPhrase)
@@ -88,7 +88,7 @@ namespace IFCoutCommon
             }
             catch (Exception ex)
             {
-                return TranslateText1(sPhrase);
+                return TranslateTextGoogle(sPhrase);
             }
         }
 
@@ -103,7 +103,7 @@ namespace IFCoutCommon
         /// Fallback translator, always from English into CurrentLanguage. The word is URL-encoded
         /// so spaces and symbols survive the query string.
         /// </summary>
-        public static string TranslateText1(string word)
+        public static string TranslateTextGoogle(string word)
         {
             string csTo = CurrentLanguage;
             var fromLanguage = "en";
