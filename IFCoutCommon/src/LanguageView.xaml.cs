@@ -77,14 +77,14 @@ namespace IFCoutCommon
         {
             try
             {
-                int iCurretIndex = ComboLang.SelectedIndex;
-                if(iCurretIndex< 0)
+                int iCurrentIndex = ComboLang.SelectedIndex;
+                if(iCurrentIndex< 0)
                 {
                     return;
                 }
                 string currentLanguage = "";
                 MDCIFCoutGV.ReadFromRegistry("Language", "Key", ref currentLanguage);
-                Translation translation = MDCIFCoutGV._languages[iCurretIndex];
+                Translation translation = MDCIFCoutGV._languages[iCurrentIndex];
                 if (translation.Symbol.Equals("en"))
                 {
                     MDCIFCoutGV.DeleteRegistry("Language");
@@ -106,7 +106,7 @@ namespace IFCoutCommon
                 MDCIFCoutGV.LanguageItems.Clear();
                 MDCIFCoutGV.DeleteRegistry("Language");
                 MDCIFCoutGV.WriteToRegistry("Language", "Key", MDCIFCoutGV._translation.Symbol);
-                MDCIFCoutGV.WriteToRegistry("Language", "Index", iCurretIndex.ToString());
+                MDCIFCoutGV.WriteToRegistry("Language", "Index", iCurrentIndex.ToString());
                 MDCIFCoutGV.CurrentLanguage = MDCIFCoutGV._translation.Symbol;
                 string sLocalizationSampleFile = sDir + MDCIFCoutGV._LanguageFileUpdate;
                 if(File.Exists(sLocalizationSampleFile))
