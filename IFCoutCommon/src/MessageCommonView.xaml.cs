@@ -17,7 +17,7 @@ namespace IFCoutCommon
             MessageEditBox.Selection.Text = MDCIFCoutGV.Translate(s);
             Icon = GetEmbeddedImage("IFCoutCommon.ifcoutcld.ico");
         }
-        public MessageCommonView(string s, bool no)
+        public MessageCommonView(string s, bool noTranslation)
         {
             InitializeComponent();
             (MessageEditBox.Document.Blocks.FirstBlock as System.Windows.Documents.Paragraph).LineHeight = 3;
