@@ -242,7 +242,6 @@ namespace IFCoutCommon
                 // shape is added.
                 if (_brepSimpleClone._planes.Count > 0)
                 {
-                    List<Tuple<double, double, double>> nrms = new List<Tuple<double, double, double>>();
                     List<IfcFace> faces = new List<IfcFace>();
                     foreach (IFCFlatPlane pl in _brepSimpleClone._planes)
                     {
@@ -293,7 +292,6 @@ namespace IFCoutCommon
                 // as flat planes.
                 if (_brepSimpleClone._tesselates.Count > 0)
                 {
-                    List<Tuple<double, double, double>> nrms = new List<Tuple<double, double, double>>();
                     List<IfcFace> faces = new List<IfcFace>();
                     foreach (IFCTessellate pl in _brepSimpleClone._tesselates)
                     {

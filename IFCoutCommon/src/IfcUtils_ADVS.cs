@@ -100,7 +100,6 @@ namespace IFCoutCommon
         {
 
             List<IfcFace> _pFaces = new List<IfcFace>();
-            List<IfcFace> _mFaces = new List<IfcFace>();
             foreach (var pl in planes)
             {
                 try
@@ -362,14 +361,6 @@ namespace IFCoutCommon
 
             try
             {
-                int _ipCount = _brepSimpleClone._planes.Count;
-            }
-            catch
-            {
-
-            }
-            try
-            {
                 if (_brepSimpleClone._nurbSurfaces.Count > 0)
                 {
                     // The faces built from NURBS surfaces become one advanced brep.
@@ -458,7 +449,6 @@ namespace IFCoutCommon
                 {
                     try
                     {
-                        List<IfcShell> _shells = new List<IfcShell>();
                         cartpts = new List<IfcCartesianPoint>();
                         AllPointsIndexes = new List<int>();
                         // A single-plane part always uses AllPoints[0].
@@ -487,7 +477,6 @@ namespace IFCoutCommon
 
                 if (brepSimpleClone._tesselates.Count > 0)
                 {
-                    List<Tuple<double, double, double>> lsts = new List<Tuple<double, double, double>>();
                     List<IfcFace> faces = new List<IfcFace>();
                     // The loop reads _brepSimpleClone, the field, not the parameter.
                     // GenerateIFCModel sets that field to the same object before calling here.
