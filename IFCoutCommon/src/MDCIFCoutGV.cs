@@ -175,7 +175,7 @@ namespace IFCoutCommon
                     }
                 }
 
-                bool blNew = false;
+                bool bFound = false;
 
                 if (LanguageItems.Count > 0)
                     foreach (LanguageItem languageItem in LanguageItems)
@@ -184,12 +184,12 @@ namespace IFCoutCommon
                         // share one cache entry.
                         if (languageItem.English.Equals(s, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            blNew = true;
+                            bFound = true;
                             return languageItem.Local;
                         }
                     }
 
-                if (!blNew)
+                if (!bFound)
                 {
                     string sLanguage = "";
                     // The language is read from the registry only on a cache miss. A missing or
