@@ -297,7 +297,7 @@ namespace IFCoutCommon
             {
                 if (_brepSimpleClone._cylinders.Count > 0)
                 {
-                    List<IfcSolidModel> cylss = new List<IfcSolidModel>();
+                    List<IfcSolidModel> cyls = new List<IfcSolidModel>();
 
                     foreach (var cy in _brepSimpleClone._cylinders)
                     {
@@ -311,7 +311,7 @@ namespace IFCoutCommon
                                 _brepSimpleClone.Name.Equals("Cross", StringComparison.CurrentCultureIgnoreCase))
                             {
                                 if (cs != null)
-                                    cylss.Add(cs);
+                                    cyls.Add(cs);
                             }
                             else
                             {
@@ -324,30 +324,30 @@ namespace IFCoutCommon
               
                         // With no collected cylinders, nothing is added here. One cylinder is
                         // added as it is. Two cylinders become a single UNION.
-                        if (cylss.Count == 1)
-                            this.AddShape(cylss[0], SolidModel);
-                        else if (cylss.Count == 2)
+                        if (cyls.Count == 1)
+                            this.AddShape(cyls[0], SolidModel);
+                        else if (cyls.Count == 2)
                         {
                             IfcBooleanResult so = new IfcBooleanResult(
                                                                      IfcBooleanOperator.UNION,
-                                                                     cylss[0],
-                                                                  cylss[1]);
+                                                                     cyls[0],
+                                                                  cyls[1]);
                             this.AddShape(so, SolidModel);
                               
                         }
                         else
-                        if (cylss.Count >2)
+                        if (cyls.Count >2)
                         {
                             IfcBooleanResult so = new IfcBooleanResult(
                                                                      IfcBooleanOperator.UNION,
-                                                                     cylss[0],
-                                                                  cylss[1]);
-                            for(int i = 2; i < cylss.Count; i++)
+                                                                     cyls[0],
+                                                                  cyls[1]);
+                            for(int i = 2; i < cyls.Count; i++)
                             {
                                 so = new IfcBooleanResult(
                                                                      IfcBooleanOperator.UNION,
                                                                      so,
-                                                                  cylss[i]);
+                                                                  cyls[i]);
                             }
                             this.AddShape(so, SolidModel);
                         }
@@ -405,7 +405,7 @@ namespace IFCoutCommon
                     List<IfcShell> _shells = new List<IfcShell>();
                     try
                     {
-                        foreach (var ir in brepSimpleClone._Multiplanes)
+                        foreach (var shellPlanes in brepSimpleClone._Multiplanes)
                         {
                             try
                             {
@@ -415,7 +415,7 @@ namespace IFCoutCommon
                                 AllPointsIndexes = new List<int>();
                                 CreateAllPoints(ix);
                                 IfcClosedShell shell = null;
-                                DoOneShell(ir, ref shell);
+                                DoOneShell(shellPlanes, ref shell);
                                 if (shell != null)
                                 {
                                     _shells.Add(shell);
@@ -749,17 +749,17 @@ namespace IFCoutCommon
             {
                 if (openings.Count > 0)
                 {
-                    foreach (var ar in openings)
+                    foreach (var opening in openings)
                     {
                         IfcProductDefinitionShape rep = new IfcProductDefinitionShape(
-                            new IfcShapeRepresentation(ar.OpenSol, ShapeRepresentationType.SweptSolid));
-                        IfcCartesianPoint cp = new IfcCartesianPoint(_db, ar.Center.x, ar.Center.y, ar.Center.z);
-                        IfcDirection ncp = new IfcDirection(_db, ar.Normal.x, ar.Normal.y, ar.Normal.z);
-                        IfcDirection nperp = new IfcDirection(_db, ar.Perp.x, ar.Perp.y, ar.Perp.z);
+                            new IfcShapeRepresentation(opening.OpenSol, ShapeRepresentationType.SweptSolid));
+                        IfcCartesianPoint cp = new IfcCartesianPoint(_db, opening.Center.x, opening.Center.y, opening.Center.z);
+                        IfcDirection ncp = new IfcDirection(_db, opening.Normal.x, opening.Normal.y, opening.Normal.z);
+                        IfcDirection nperp = new IfcDirection(_db, opening.Perp.x, opening.Perp.y, opening.Perp.z);
                         IfcLocalPlacement lpl = new IfcLocalPlacement(new IfcAxis2Placement3D(cp, ncp, nperp));
-                        IfcOpeningElement slop = new IfcOpeningElement(wall, lpl, rep);
-                        slop.ObjectType = "Hole";
-                        slop.PredefinedType = IfcOpeningElementTypeEnum.OPENING;
+                        IfcOpeningElement openingElement = new IfcOpeningElement(wall, lpl, rep);
+                        openingElement.ObjectType = "Hole";
+                        openingElement.PredefinedType = IfcOpeningElementTypeEnum.OPENING;
                     }
                 }
             }
