@@ -29,7 +29,7 @@ namespace IFCoutCommon
 
         /// <summary>
         /// Tries the Microsoft Translator service first. Any exception, including a failed request,
-        /// falls back to TranslateText1, and the original phrase is returned if no "translations"
+        /// falls back to TranslateTextGoogle, and the original phrase is returned if no "translations"
         /// entry is found.
         /// </summary>
         public static string TranslateText(string sPhrase)
@@ -88,7 +88,7 @@ namespace IFCoutCommon
             }
             catch (Exception ex)
             {
-                return TranslateText1(sPhrase);
+                return TranslateTextGoogle(sPhrase);
             }
         }
 
@@ -103,7 +103,7 @@ namespace IFCoutCommon
         /// Fallback translator, always from English into CurrentLanguage. The word is URL-encoded
         /// so spaces and symbols survive the query string.
         /// </summary>
-        public static string TranslateText1(string word)
+        public static string TranslateTextGoogle(string word)
         {
             string csTo = CurrentLanguage;
             var fromLanguage = "en";
@@ -175,7 +175,7 @@ namespace IFCoutCommon
                     }
                 }
 
-                bool blNew = false;
+                bool bFound = false;
 
                 if (LanguageItems.Count > 0)
                     foreach (LanguageItem languageItem in LanguageItems)
@@ -184,12 +184,12 @@ namespace IFCoutCommon
                         // share one cache entry.
                         if (languageItem.English.Equals(s, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            blNew = true;
+                            bFound = true;
                             return languageItem.Local;
                         }
                     }
 
-                if (!blNew)
+                if (!bFound)
                 {
                     string sLanguage = "";
                     // The language is read from the registry only on a cache miss. A missing or
@@ -259,8 +259,7 @@ namespace IFCoutCommon
                 for (int i = 0; i < LanguageItems.Count; i++)
                 {
                     LanguageItem languageItem = LanguageItems[i];
-                    string line = languageItem.English + "]!![" + languageItem.Local;
-                    str[i + 1] = line;
+                    str[i + 1] = languageItem.English + "]!![" + languageItem.Local;
                 }
                 File.WriteAllLines(sPath, str);
             }
@@ -363,7 +362,6 @@ namespace IFCoutCommon
 
                 List<Translation> list1 = new List<Translation>();
                 var list = translationlist.OrderBy(x => x.name);
-                list1 = new List<Translation>();
                 foreach (var x in list)
                 {
                     list1.Add(x);

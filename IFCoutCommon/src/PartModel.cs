@@ -105,7 +105,7 @@ namespace IFCoutCommon
         public PointXYZ StartPt { get; set; } = new PointXYZ();
         public PointXYZ EndPt { get; set; } = new PointXYZ();
         public VectorXYZ Normal { get; set; } = new VectorXYZ(0, 0, 1);
-        public VectorXYZ Negate { get; set; } = new VectorXYZ(1, 0, 0);
+        public VectorXYZ Perp { get; set; } = new VectorXYZ(1, 0, 0);
         public string Tag1 { get; set; } = "";
     }
 
@@ -208,7 +208,7 @@ namespace IFCoutCommon
     public class IFCCone
     {
         public bool bIsVoid;
-        public double Radius, LowerBound, HalfAngle, Length, totlaleng, apexLength;
+        public double Radius, LowerBound, HalfAngle, Length, totalLength, apexLength;
         public VectorXYZ AxisOfSymmetry, ReferenceAxis;
         public PointXYZ Apex, BaseCenter, conebase, pt1, pt3, pt4;
     }

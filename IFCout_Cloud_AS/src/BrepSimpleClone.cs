@@ -453,7 +453,7 @@ namespace IFCout_Cloud_AS
                 var cbaserad = apexLength * Math.Tan(item.HalfAngle);
                 var pt4 = Point3d.Origin + YAxis * cbaserad;
                 var up3 = bas + YAxis * baserad;
-                _ff.totlaleng = totlaleng;
+                _ff.totalLength = totlaleng;
                 _ff.apexLength = apexLength;
 
                 _ff.pt1 = new IFCoutCommon.PointXYZ(bas.X, bas.Y, bas.Z);
@@ -503,8 +503,8 @@ namespace IFCout_Cloud_AS
                 lfeat.Center = new IFCoutCommon.PointXYZ(item.Center.x, item.Center.y, item.Center.z);
 
                 lfeat.Normal = new IFCoutCommon.VectorXYZ(item.Normal.x, item.Normal.y, item.Normal.z);
-                // The exchange field Negate receives PerpVector as given.
-                lfeat.Negate = new IFCoutCommon.VectorXYZ(item.PerpVector.x, item.PerpVector.y, item.PerpVector.z);
+                // The exchange field Perp receives PerpVector as given.
+                lfeat.Perp = new IFCoutCommon.VectorXYZ(item.PerpVector.x, item.PerpVector.y, item.PerpVector.z);
                 lfeat.Tag1 = item.Tag1;
                 lfeat.IsHole = item.IsHole;
                 lFeatures.Add(lfeat);
