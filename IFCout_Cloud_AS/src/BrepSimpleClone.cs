@@ -441,7 +441,7 @@ namespace IFCout_Cloud_AS
                 // Both lengths are measured from the apex, so the radii are distance ×
                 // tan(HalfAngle). For example, a distance of 10 with a half angle of 0.1 gives a
                 // radius of about 1.003.
-                var totlaleng = item.Apex.DistanceTo(up);
+                var totalLength = item.Apex.DistanceTo(up);
                 var apexLength = item.Apex.DistanceTo(cbase);
                 var XAxis = Vector3d.XAxis;
                 var YAxis = Vector3d.YAxis;
@@ -449,11 +449,11 @@ namespace IFCout_Cloud_AS
                 // pt1 sits at (Length,0,0) on the profile axis. pt4 is at the origin raised by the
                 // cone-base radius, and pt3 is at pt1 raised by the top radius.
                 bas += XAxis * item.Length;// base 
-                var baserad = totlaleng * Math.Tan(item.HalfAngle);
+                var baserad = totalLength * Math.Tan(item.HalfAngle);
                 var cbaserad = apexLength * Math.Tan(item.HalfAngle);
                 var pt4 = Point3d.Origin + YAxis * cbaserad;
                 var up3 = bas + YAxis * baserad;
-                _ff.totalLength = totlaleng;
+                _ff.totalLength = totalLength;
                 _ff.apexLength = apexLength;
 
                 _ff.pt1 = new IFCoutCommon.PointXYZ(bas.X, bas.Y, bas.Z);
